@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace drataVio.core.serverEvent
+{
+	public class UnibillClearEvent: IServerEvent
+	{
+		public void Fire ()
+		{
+			Unibiller.clearTransactions();
+
+		}
+
+	}
+}

@@ -1,0 +1,12 @@
+using drataVio.models;
+
+namespace drataVio.core.actions
+{
+	class MarkAchievementsRead : AbstractUpdate<DefaultResult>
+	{
+		public MarkAchievementsRead()
+			: base("markAchievementsRead")
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using drataVio.models;
+
+namespace drataVio.core.actions
+{
+	class MarkApplicationsRead : AbstractUpdate<DefaultResult>
+	{
+		public MarkApplicationsRead()
+			: base("markAchievementsRead")
+		{
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using drataVio.models.types;
+
+namespace drataVio.core.serverEvent {
+	public class AchievementEvent : IServerEvent {
+		public Achievement achievement;
+
+		#region Event
+
+		public delegate void OnAchievementEventDelegate(AchievementEvent e);
+
+		public static event OnAchievementEventDelegate On;
+
+		public void Fire()
+		{
+			if (On != null)
+				On(this);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,23 @@
+using drataVio.models.chat;
+
+namespace drataVio.core.serverEvent
+{
+	public class ChatMessageEvent : IServerEvent
+	{
+		public Message message;
+
+		#region Event
+
+		public delegate void OnChatMessageEventDelegate(ChatMessageEvent e);
+
+		public static event OnChatMessageEventDelegate On;
+
+		public void Fire()
+		{
+			if (On != null)
+				On(this);
+		}
+
+		#endregion
+	}
+}

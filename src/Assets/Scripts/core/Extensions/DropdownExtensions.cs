@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+public static class DropdownExtensions
+{
+	public static Dropdown ClearOptions(this Dropdown dd)
+	{
+		dd.options.Clear();
+		return dd;
+	}
+
+	public static Dropdown AddOptions(this Dropdown dd, List<string> options)
+	{
+		foreach (var ddo in options)
+		{
+			dd.options.Add(new Dropdown.OptionData(ddo));
+		}
+		return dd;
+	}
+}

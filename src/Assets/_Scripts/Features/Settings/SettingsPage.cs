@@ -1,0 +1,16 @@
+using drataVio.models;
+
+namespace prefabs
+{
+    public class SettingsPage : Page
+    {
+        public SettingsPage()
+        {
+        }
+
+        public override string GetTitle()
+        {
+            return Models.i18n.Get("settings");
+        }
+    }
+}

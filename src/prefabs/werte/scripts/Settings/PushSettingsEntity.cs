@@ -1,0 +1,12 @@
+namespace prefabs
+{
+    using drataVio.models;
+    
+    public class PushSettingsEntity : SettingsEntity
+    {
+        protected override void Refresh()
+        {
+            base.Refresh();
+        }
+    }
+}

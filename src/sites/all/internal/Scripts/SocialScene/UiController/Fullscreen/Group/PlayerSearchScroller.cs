@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using drataVio.models.profiles;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace prefabs
+{
+    [RequireComponent(typeof (InfiniteScroll))]
+    public class PlayerSearchScroller : MonoBehaviour, IInfiniteScrollSetup
+    {
+
+        //Members
+        List<UserProfileable> _data;
+
+        //Fields
+        [Range(1, 99)]
+        [SerializeField]
+        private int _max = 50;
+
+        //Update data
+        public void SetData(List<UserProfileable> data)
+        {
+            _max = data.Count;
+            _data = data;
+
+            gameObject.SetActive(_max > 0);
+        }
+        
+
+        //View actions
+        public void ToFirst()
+        {
+            GetComponent<InfiniteScroll>().Restart(Vector2.up);
+        }
+
+        
+        public void OnPostSetupItems()
+        {
+            var scroller = GetComponent<InfiniteScroll>();
+            scroller.onUpdateItem.AddListener(OnUpdateItem);
+
+
+            // In case the common app treat things differently, modify transform.parent back!                    
+            transform.parent.GetComponent<ScrollRect>().movementType = ScrollRect.MovementType.Elastic;
+            // In the case of the group page, set the height of the content as following
+            var rect = GetComponent<RectTransform>();
+            var sizeDelta = rect.sizeDelta;
+            sizeDelta.y = scroller.ItemScale * _max;
+            rect.sizeDelta = sizeDelta;
+        }
+
+        public void OnUpdateItem(int index, GameObject obj)
+        {
+            if (index < 0 || index >= _max)
+            {
+                obj.SetActive(false);
+            }
+            else
+            {
+                obj.SetActive(true);
+                obj.GetComponent<PlayerSearchResultEntry>().Init(_data[index]);
+            }
+        }
+    }
+}
