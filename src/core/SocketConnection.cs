@@ -8,7 +8,7 @@ using drataVio.core.caching;
 using drataVio.core.serverEvent;
 using drataVio.models;
 using drataVio.models.types;
-using drataVio.scene.ui;
+using scene.ui;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using UnityEngine;
@@ -152,7 +152,7 @@ namespace drataVio.core
                 App.ServerNow.Add(App.REQUEST_TIMEOUT), () =>
                 {
                     _waitingRequests.Remove(requestID);
-                    App.instance.EndRequestEvent();
+                    httpResponseDelegate(null);
                     Debug.LogError(string.Format("request ({0}) timeouted", requestID));
                 });
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using drataVio.scene;
-using drataVio.scene.ui;
+using scene;
+using scene.ui;
 using UnityEngine;
 
 namespace drataVio.core
@@ -95,7 +95,7 @@ namespace drataVio.core
             return _instance ?? (_instance = new TimerController());
         }
 
-        public static UpTimer RegisterUpTimer(DateTime start, UpTimer.TickDelegate tick, int interval)
+        public static UpTimer RegisterUpTimer(DateTime start, UpTimer.TickDelegate tick, int interval = 1)
         {
             var instance = Instance();
             var timer = new UpTimer(start, tick, interval);
@@ -109,9 +109,9 @@ namespace drataVio.core
             return RegisterTimer(end, null, 1, doneDelegate);
         }
 
-        public static Timer RegisterTimer(DateTime end, Timer.TickDelegate tickDelegate, int interval)
+        public static Timer RegisterTimer(DateTime end, Timer.TickDelegate tickDelegate, int updateInterval = 1)
         {
-            return RegisterTimer(end, tickDelegate, interval, null);
+            return RegisterTimer(end, tickDelegate, updateInterval, null);
         }
 
         public static Timer RegisterTimer(DateTime end, Timer.TickDelegate tickDelegate, int interval,

@@ -80,7 +80,7 @@ namespace drataVio.core
             return dts;
         }
 
-        public static string ShortNum(int num, bool signed = false)
+        public static string ShortNum(this int num, bool signed = false)
         {
             int abs = Math.Abs(num);
             if (abs < 1000)
@@ -123,7 +123,7 @@ namespace drataVio.core
             return signed ? (num > 0 ? "+" : string.Empty) + numStr : numStr;
         }
 
-        public static float UpdateScrollableHeight<T>(LayoutGroup scrollable, ICollection<T> items)
+        public static float UpdateScrollableHeight<T>(this LayoutGroup scrollable, ICollection<T> items)
         {
             if (items.Count == 0)
             {

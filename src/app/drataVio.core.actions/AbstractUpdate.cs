@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using drataVio.core.caching;
 using drataVio.models;
-using drataVio.scene.ui;
+using scene.ui;
 using prefabs;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
 using drataVio.core.caching;
 
 namespace drataVio.core.actions
@@ -13,6 +15,63 @@ namespace drataVio.core.actions
 
         public void OnComplete()
         {
+        }
+    }
+
+    // The request side of an error handler: it describes no request of its own, so it is never cached.
+    public abstract partial class AbstractErrorHandler<T>
+    {
+        private readonly Dictionary<string, string> _fields = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
+
+        public SerializationBinder GetBinder()
+        {
+            return new Binder(AbstractUpdate.DEFAULT_MAPPINGS);
+        }
+
+        public Dictionary<string, string> GetFields()
+        {
+            return _fields;
+        }
+
+        public Dictionary<string, string> GetHeaders()
+        {
+            return _headers;
+        }
+
+        public string GetIdentifier()
+        {
+            return string.Empty;
+        }
+
+        public HttpMethod GetHttpMethod()
+        {
+            return HttpMethod.Post;
+        }
+
+        public void AddField(string fieldName, string value)
+        {
+            _fields[fieldName] = value;
+        }
+
+        public void AddField(string fieldName, int value)
+        {
+            AddField(fieldName, value + "");
+        }
+
+        public void AddField(string fieldName, bool value)
+        {
+            AddField(fieldName, value ? "1" : "0");
+        }
+
+        public void AddHeader(string headerName, string value)
+        {
+            _headers[headerName] = value;
+        }
+
+        public void OnSuccess(Response<T> response)
+        {
+            OnComplete();
         }
     }
 }

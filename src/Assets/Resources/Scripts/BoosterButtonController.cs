@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 namespace prefabs
 {

@@ -6,7 +6,7 @@ using scene;
 using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using scene.ui;
 
 namespace prefabs

@@ -4,7 +4,7 @@ using drataVio;
 using drataVio.core;
 using drataVio.core.data;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 namespace prefabs
 {

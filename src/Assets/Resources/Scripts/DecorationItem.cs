@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.models.types;
 using drataVio.core;
 using drataVio.core.actions;

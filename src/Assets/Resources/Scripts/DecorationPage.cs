@@ -1,7 +1,7 @@
 using UnityEngine;
 using drataVio.core;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 namespace prefabs
 {

@@ -178,7 +178,7 @@ namespace prefabs
             {
                 if (result.winner == "none")
                 {
-                    BattleReturnFlag flag = BattleReturnFlag.Review | (GameController.instance.map.gameObject.activeSelf ? BattleReturnFlag.Map : BattleReturnFlag.None);
+                    BattleReturnFlag flag = BattleReturnFlag.OPEN_REPORTS | (GameController.instance.map.gameObject.activeSelf ? BattleReturnFlag.RETURN_TO_MAP : BattleReturnFlag.None);
                     GameController.instance.GetBattleController().ShowBattlePlay(result, flag, null, false);
 
                     Window.Hide(true);

@@ -58,7 +58,7 @@ namespace prefabs
 
         public void OnBattleClicked(BattleEntry battleEntry)
         {
-            var flag = BattleReturnFlag.Review | (GameController.instance.map.gameObject.activeSelf ? BattleReturnFlag.Map : BattleReturnFlag.None);
+            var flag = BattleReturnFlag.OPEN_REPORTS | (GameController.instance.map.gameObject.activeSelf ? BattleReturnFlag.RETURN_TO_MAP : BattleReturnFlag.None);
             GameController.instance.GetBattleController().ShowBattlePlay(
                 battleEntry.battleID, 
                 flag,

@@ -5,7 +5,7 @@ using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models;
 using drataVio.models.profiles;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.town;
 
 using Assets.scripts.models;

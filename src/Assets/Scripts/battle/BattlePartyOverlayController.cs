@@ -5,7 +5,7 @@ using System.Linq;
 
 using drataVio.models;
 using drataVio.models.profiles;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 using prefabs;
 

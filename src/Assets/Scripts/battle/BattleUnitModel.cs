@@ -1,7 +1,7 @@
 using System;
 
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 namespace battle
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace drataVio.core {
 	public static class GOPool {
-		public static GOPool<T> Create<T>(T prefab) where T : MonoBehaviour {
+		public static GOPool<T> Create<T>(this T prefab) where T : MonoBehaviour {
 			return new GOPool<T>(prefab);
 		}
 	}

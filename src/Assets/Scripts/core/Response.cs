@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using drataVio.core.actions;
 using drataVio.models;
-using drataVio.scene;
+using scene;
 
 namespace drataVio.core {
 	public class Response<T> where T : Result {

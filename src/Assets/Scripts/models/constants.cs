@@ -9,8 +9,8 @@ using drataVio.core;
 using drataVio.factories;
 using drataVio.i18n;
 using drataVio.models.types;
-using drataVio.scene;
-using App = drataVio.models.App;
+using scene;
+using App = drataVio.App;
 
 namespace drataVio.models
 {
@@ -94,6 +94,11 @@ namespace drataVio.models
     public Sprite GetRankSprite(int rank)
     {
       return this.rankIcons[rank];
+    }
+
+    public Sprite GetUnitIconSprite(string type)
+    {
+      return this.units[type].typeIcon;
     }
 
     [OnDeserialized]

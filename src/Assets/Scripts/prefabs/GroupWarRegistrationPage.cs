@@ -32,14 +32,14 @@ namespace prefabs
             if (!Models.user.hasGroup)
             {
                 UnityEngine.Debug.Log("GroupWarRegistrationPage opened/refreshed without group");
-                this.Window.Hide(true);
+                Window.Hide(true);
                 return;
             }
 
             if (Models.group.groupWar != null)
             {
                 UnityEngine.Debug.Log("GroupWarRegistrationPage opened/refreshed during groupWar");
-                this.Window.Hide(true);
+                Window.Hide(true);
                 return;
             }
 

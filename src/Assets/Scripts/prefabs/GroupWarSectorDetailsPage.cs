@@ -6,7 +6,7 @@ using battle;
 using drataVio;
 using drataVio.core;
 using drataVio.core.actions;
-using drataVio.core.TimerController;
+using static drataVio.core.TimerController;
 using drataVio.models;
 using drataVio.models.profiles;
 
@@ -90,7 +90,7 @@ namespace prefabs
         {
             if (Models.group.groupWar == null)
             {
-                this.Window.Hide(true);
+                Window.Hide(true);
                 return;
             }
 

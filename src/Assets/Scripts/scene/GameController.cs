@@ -140,7 +140,7 @@ namespace scene
 				}
 				else
 				{
-					town.cameraController.SetView(CameraController.TOWN, false, null, false);
+					town.cameraController.SetView(drataVio.town.CameraController.TOWN, false, null, false);
 					UiController.headUpDisplay.Show(HeadUpDisplayController.View.MAIN);
 					ShowTownSimple();
 				}
@@ -154,7 +154,7 @@ namespace scene
 
 			if (resetCamera)
 			{
-				town.cameraController.SetView(CameraController.TOWN, true, delegate() {
+				town.cameraController.SetView(drataVio.town.CameraController.TOWN, true, delegate() {
 					if (blackFinishedDelegate != null)
 					{
 						blackFinishedDelegate();

@@ -5,7 +5,7 @@ using System.Linq;
 using drataVio.core;
 using drataVio.models;
 using drataVio.models.profiles;
-using drataVio.scene;
+using scene;
 using drataVio.tutorial;
 
 namespace drataVio.map

@@ -1,3 +1,4 @@
+using drataVio.core;
 using UnityEngine;
 using UnityEngine.UI;
 using scene.audio;

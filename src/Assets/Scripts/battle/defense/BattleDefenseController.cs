@@ -1,13 +1,13 @@
 using System.Linq;
-using drataVio.battle;
+using battle;
 using drataVio.core;
 using drataVio.core.actions;
 using drataVio.global;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.models.profiles;
 using prefabs;
-using drataVio.scene.ui;
+using scene.ui;
 using drataVio.town;
 using drataVio.tutorial;
 using scene;
@@ -208,7 +208,7 @@ namespace battle.defense {
                 unitController.SetRotation(Quaternion.LookRotation(direction));
             };
            
-            var battleUnitDisplayUi = unitController.SetDisplayUi<UnitUiController>(unitUiDefenderPrefab);
+            var battleUnitDisplayUi = unitController.SetDisplayUi(unitUiDefenderPrefab);
             if (battleUnitDisplayUi == null) {
                 Debug.LogError("unit ui is not type of BattleDefenseUnitUi");
                 return;

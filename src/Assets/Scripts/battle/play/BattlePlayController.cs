@@ -6,7 +6,7 @@ using drataVio;
 using drataVio.core.actions;
 using drataVio.core.serverEvent;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.models.profiles;
 using UnityEngine;
 using UnityEngine.Events;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using drataVio.scene;
+using scene;
 
 namespace drataVio.core
 {

@@ -124,6 +124,8 @@ namespace drataVio.models {
 
         public bool bannedFromChat = false;
 
+        public Dictionary<string, bool> tutorialSteps;
+
         public void Accept(drataVio.models.profiles.IProfileView view) { view.Visit(this); }
         public bool CanJoinGroup() { return Models.town.buildings["church"].level > 0; }
         public bool CanCreateGroup() { return Models.town.buildings["church"].level > 0; }

@@ -2,7 +2,7 @@ using UnityEngine;
 using drataVio.core;
 using drataVio.models;
 using drataVio.models.types;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 public class DurationItemModel {
 

@@ -3,7 +3,7 @@ using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models;
 using drataVio.models.types;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 public class PremiumItemModel {
 

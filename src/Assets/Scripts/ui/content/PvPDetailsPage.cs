@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using drataVio.models;
 using Map = drataVio.models.Map;
 using drataVio.core.actions;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.core;
 using scene.ui;
 using Assets.scripts.models;
@@ -49,11 +49,11 @@ namespace prefabs {
 
 		void OnEnable() {
 			UiController.overlay.feedback.AddTutorialStep(Tutorial.PVPStep()).Show();
-			Models.user.Changed += OnUserChanged;
+			User.Changed += OnUserChanged;
 		}
 
 		void OnDisable() {
-			Models.user.Changed -= OnUserChanged;
+			User.Changed -= OnUserChanged;
 		}
 
 		void OnUserChanged(object sender, ChangedArgs<User> e) {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using drataVio.models;
 using Map = drataVio.models.Map;
 using drataVio.core.actions;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.models.types;
 using drataVio.models.profiles;
 using drataVio.core;
@@ -46,11 +46,11 @@ namespace prefabs {
 		}
 
 		void OnEnable() {
-			Models.map.Changed += OnMapChanged;
+			Map.Changed += OnMapChanged;
 		}
 
 		void OnDisable() {
-			Models.map.Changed -= OnMapChanged;
+			Map.Changed -= OnMapChanged;
 		}
 
 		public void OnMapChanged(object sender, ChangedArgs<Map> args) {

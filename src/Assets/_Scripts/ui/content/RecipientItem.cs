@@ -1,3 +1,4 @@
+using drataVio.core;
 using UnityEngine;
 using UnityEngine.UI;
 using drataVio;
@@ -5,7 +6,6 @@ using drataVio.core.actions;
 using drataVio.models;
 using prefabs;
 using drataVio.models.profiles;
-using APIConstants = drataVio.models.Constants.API;
 
 namespace prefabs {
 	public class RecipientItem:MonoBehaviour {

@@ -1,8 +1,9 @@
+using drataVio.core;
 using UnityEngine;
 using UnityEngine.UI;
 using drataVio.core.actions;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using scene.audio;
 
 public class ShopItemDefault : MonoBehaviour {

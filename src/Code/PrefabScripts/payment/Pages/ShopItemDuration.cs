@@ -5,7 +5,7 @@ using drataVio;
 using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using scene.audio;
 
 public class ShopItemDuration : MonoBehaviour {

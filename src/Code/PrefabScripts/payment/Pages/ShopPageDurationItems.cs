@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using drataVio.core;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 
 
 public class ShopPageDurationItems : AShopPage {

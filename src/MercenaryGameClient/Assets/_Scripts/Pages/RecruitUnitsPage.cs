@@ -220,7 +220,7 @@ namespace prefabs
             var battleController = gc.GetBattleController();
             
             battleController.ShowBattleDefense();
-            Window.Hide(ignoreHistory: true);
+            Window.Hide(true);
         }
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 
 using drataVio.models;
-using drataVio.models.Town;
+using static drataVio.models.Town;
 using drataVio.core;
 using drataVio.core.actions;
 using scene.audio;

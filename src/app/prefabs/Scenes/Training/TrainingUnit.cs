@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using drataVio.models;
-using drataVio.models.Town;
+using static drataVio.models.Town;
 
 namespace prefabs
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using drataVio.models.Town;
+using static drataVio.models.Town;
 
 namespace prefabs
 {

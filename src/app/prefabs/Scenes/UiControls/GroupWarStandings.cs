@@ -65,7 +65,7 @@ namespace prefabs
 
 			DateTime end = group.groupWar.dtStart +
 						   TimeSpan.FromSeconds(Models.con.game.groupWarMaxDuration);
-			_warTimer = TimerController.RegisterTimer(end, OnWarTick, extraRefreshDelay: 1);
+			_warTimer = TimerController.RegisterTimer(end, OnWarTick, updateInterval: 1);
 
 			myLogo.SetData(group, false);
 			myName.text = group.name;

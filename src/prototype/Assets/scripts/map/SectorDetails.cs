@@ -3,7 +3,7 @@ using System;
 using drataVio.models;
 using drataVio.core;
 using UnityEngine.UI;
-using drataVio.scene.ui;
+using scene.ui;
 
 public class SectorDetails : MonoBehaviour
 {

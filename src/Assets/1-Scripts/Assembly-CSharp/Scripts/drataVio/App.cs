@@ -322,8 +322,11 @@ namespace drataVio
 
                 DateTime start = DateTime.UtcNow;
 
-                SocketConnection.SendHttpRequest(action, (statusCode, rawJson) =>
+                SocketConnection.SendHttpRequest(action, response =>
                 {
+                    int? statusCode = response == null ? (int?)null : response.statusCode;
+                    string rawJson = response == null ? null : response.GetDecompressedResponse();
+
                     if (OnEndRequest != null)
                         OnEndRequest();
 
@@ -332,46 +335,59 @@ namespace drataVio
                         // Check statusCode == null / timeout / no connection, show retry
                         if (!statusCode.HasValue)
                         {
-                            action.OnFailure(null);
+                            action.OnHttpError(response);
                             return;
                         }
                         else if (statusCode.Value == 409) // Conflict - i.e. concurrent transaction, current operation canceled
                         {
                             Dialog.Show(Models.i18n.Get("error"), Models.i18n.Get("requestConflict"));
-                            action.OnFailure(null);
+                            action.OnHttpError(response);
                             return;
                         }
                         else if (statusCode.Value < 200 || statusCode.Value > 299)
                         {
-                            action.OnHTTPFailure(statusCode.Value, rawJson);
+                            action.OnHttpError(response);
 
                             return;
                         }
 
-                        switch (action.jobDone)
+                        Response<T> answer;
+                        try
                         {
-                            case RequestAction<T>.ServerState.DONE:
-                                action.OnSuccess(rawJson);
-                                break;
-                            case RequestAction<T>.ServerState.PENDING:
-                                action.OnFailure(null);
-                                break;
-                            case RequestAction<T>.ServerState.FAILED:
-                                Debug.Log("server says it failed");
-                                action.OnFailure(null);
-                                break;
+                            answer = JsonConvert.DeserializeObject<Response<T>>(rawJson, new JsonSerializerSettings
+                            {
+                                NullValueHandling = NullValueHandling.Ignore,
+                                MissingMemberHandling = MissingMemberHandling.Error,
+                                TypeNameHandling = TypeNameHandling.Auto,
+                                Binder = action.GetBinder()
+                            });
+                        }
+                        catch (JsonException e)
+                        {
+                            action.OnJsonError(e);
+                            return;
+                        }
+
+                        if (answer.result.status == "ok")
+                        {
+                            action.OnSuccess(answer);
+                        }
+                        else
+                        {
+                            Debug.Log("server says it failed");
+                            action.OnError(answer);
                         }
 
                         TimeSpan delta = DateTime.UtcNow - start;
 
                         if (delta.Seconds > 0)
-                            Debug.Log("performing " + action.action + " took " + delta.Seconds + "s");
+                            Debug.Log("performing " + action.GetFields()["action"] + " took " + delta.Seconds + "s");
                         else
-                            Debug.Log("performing " + action.action + " took " + delta.Milliseconds + "ms");
+                            Debug.Log("performing " + action.GetFields()["action"] + " took " + delta.Milliseconds + "ms");
                     }
                     catch (Exception e)
                     {
-                        action.OnFailure(e);
+                        action.OnJsonError(e);
                         ReportClientError("OnRequestSuccess", e, action, rawJson);
                         return;
                     }
@@ -402,13 +418,13 @@ namespace drataVio
                     {
                         if (statusResult.message != null)
                         {
-                            Monitoring.SetActionFailed(action.action, new MonitoringMessage(statusResult.code, statusResult.message));
-                            Debug.LogWarning("performing " + action.action + " failed with: " + statusResult.code + " - " + statusResult.message);
+                            Monitoring.SetActionFailed(action.GetFields()["action"], new MonitoringMessage(statusResult.code, statusResult.message));
+                            Debug.LogWarning("performing " + action.GetFields()["action"] + " failed with: " + statusResult.code + " - " + statusResult.message);
                         }
                         else
                         {
-                            Monitoring.SetActionSuccess(action.action);
-                            Debug.LogWarning("performing " + action.action + " failed: " + value, prefabs.DebugCanvasController.instance);
+                            Monitoring.SetActionSuccess(action.GetFields()["action"]);
+                            Debug.LogWarning("performing " + action.GetFields()["action"] + " failed: " + value, prefabs.DebugCanvasController.instance);
                         }
                     }
 

@@ -108,7 +108,7 @@ namespace prefabs
 
 		public void OnStartBattle()
 		{
-			BattleReturnFlag returnFlag = scene.GameController.instance.map.gameObject.activeSelf ? BattleReturnFlag.MAP : BattleReturnFlag.LIST;
+			BattleReturnFlag returnFlag = scene.GameController.instance.map.gameObject.activeSelf ? BattleReturnFlag.RETURN_TO_MAP : BattleReturnFlag.OPEN_REPORTS;
 			battleController.ShowBattleStart(new BattleTargetModel(_revenge), returnFlag);
 			Close();
 		}

@@ -1,10 +1,10 @@
-using core.actions;
+using drataVio.core.actions;
 using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.models.Conversation;
-using drataVio.models.Group;
+using static drataVio.models.Group;
 using drataVio.models.profiles;
 using scene;
 using scene.audio;
@@ -16,7 +16,6 @@ using Unity.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using ResourceType = drataVio.models.types.ResourceType;
 using Ware = drataVio.models.types.Ware;
 
 namespace prefabs {
@@ -225,7 +224,7 @@ public class BattleReport : FullscreenWindow, IProfileView {
 
 	public void OnPlay() {
 		battle.BattleReturnFlag retFlag = battle.BattleReturnFlag.HIDE_BATTLE_REPORT |
-				(scene.GameController.instance.map.gameObject.activeSelf ? battle.BattleReturnFlag.ENABLE_MAP_CONTROLLER : 0);
+				(scene.GameController.instance.map.gameObject.activeSelf ? battle.BattleReturnFlag.RETURN_TO_MAP : 0);
 		GameController.instance.GetBattleController().ShowBattlePlay(_battle, retFlag, (() => {
 			GameController.instance.GetBattleController().RemoveAllUnits();
 

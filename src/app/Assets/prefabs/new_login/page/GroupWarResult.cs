@@ -1,4 +1,4 @@
-using core.actions;
+using drataVio.core.actions;
 using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models.profiles;

@@ -71,7 +71,7 @@ namespace prefabs
 
         private void InitRandomLogo()
         {
-            var seed = new Random();
+            var seed = new System.Random();
 
             // background between 1 and 15
             var background = string.Format("{0}.{1}.{2}", seed.Next(1, 16), seed.Next(1, 8), seed.Next(1, 8));

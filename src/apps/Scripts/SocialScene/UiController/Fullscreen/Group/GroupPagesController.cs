@@ -1,3 +1,4 @@
+using drataVio.core;
 using UnityEngine;
 
 namespace prefabs

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using drataVio.models;
 using scene;
+using scene.ui;
 using UnityEngine;
 using UnityEngine.UI;
 

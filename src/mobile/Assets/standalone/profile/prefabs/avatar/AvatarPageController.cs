@@ -2,7 +2,7 @@ using drataVio;
 using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using drataVio.models.profiles;
 using drataVio.tutorial;
 using scene.ui;

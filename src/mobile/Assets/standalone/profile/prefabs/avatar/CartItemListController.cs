@@ -1,5 +1,5 @@
 using drataVio.core;
-using drataVio.models.Constants;
+using static drataVio.models.Constants;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,0 +1,39 @@
+using static drataVio.models.Constants;
+using drataVio.town;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace battle.start {
+    public class StartPositionController : PositionController {
+        public GameObject bonusPlate;
+        public Text bonusText;
+        private BattleStartController _controller;
+
+        public void SetData(BattleStartController controller, BattlePartyType type, UnitPosition position) {
+            SetData(controller.battleController, type, position);
+            _controller = controller;
+
+            bonusPlate.SetActive(true);
+            bonusText.text = "+" + position.effectValue + "%";
+
+            controller.battleController.townController.cameraController.OnCameraReady += delegate(CameraController camera) {
+                bonusPlate.transform.rotation = camera.transform.rotation;
+            };
+        }
+
+        public override UnitController SetUnit(BattleController.UnitPrefabType type, BattleUnitModel unitModel, bool runToPosition = false) {
+            var unitController = base.SetUnit(type, unitModel, runToPosition);
+            bonusPlate.SetActive(false);
+            return unitController;
+        }
+
+        public override void RemoveUnit() {
+            base.RemoveUnit();
+            bonusPlate.SetActive(true);
+        }
+
+        public void OnClick() {
+            _controller.OpenBattleStartUnitPage(this);
+        }
+    }
+}

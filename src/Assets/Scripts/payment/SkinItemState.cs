@@ -1,0 +1,6 @@
+public enum SkinItemState
+{
+    NOT_BOUGHT,
+    BOUGHT,
+    ACTIVE
+}

@@ -1,0 +1,12 @@
+using drataVio.models;
+
+namespace prefabs
+{
+    public class BattleBubble : Bubble
+    {
+        protected override int GetCount()
+        {
+            return Models.user.numUnreadBattles;
+        }
+    }
+}

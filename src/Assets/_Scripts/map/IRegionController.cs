@@ -1,0 +1,7 @@
+namespace drataVio.map
+{
+	public interface IRegionController
+	{
+		void ShowSectors();
+	}
+}

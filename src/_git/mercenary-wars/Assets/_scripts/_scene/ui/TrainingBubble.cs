@@ -1,0 +1,10 @@
+namespace prefabs {
+	using drataVio.models;
+	
+	public class TrainingBubble : Bubble {
+		
+		protected override int GetCount() {
+			return Models.town.trainingPointsFree;
+		}
+	}
+}

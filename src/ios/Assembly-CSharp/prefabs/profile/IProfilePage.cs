@@ -1,0 +1,8 @@
+namespace prefabs.profile
+{
+    public interface IProfilePage
+    {
+        void RefreshUser();
+        void RefreshGroup();
+    }
+}
