@@ -20,6 +20,7 @@
 //   removes that member; arrays are replaced) and each changed model's version goes up by one. `events` go into the
 //   answer; `push` sends events to a room as `serverEvents`. Instead of one answer, {cases: [{when: {field: value},
 //   ...an answer}, ...]} picks the first case whose `when` fields all equal the request's fields (no `when`: any).
+//   `statusCode: <n>` answers that HTTP status with no body; `noAnswer: true` leaves the request unanswered.
 // - offer.json: the payment host's answer.
 // Templates in any string of the data: "{{name}}" is the request field `name` (in offer.json the form field);
 // "{{$now}}" the time now, "{{$now+3600}}" / "{{$now-60}}" seconds from now (ISO 8601 UTC); "{{$seq}}" a number that
@@ -177,6 +178,7 @@ function handleHttpRequest(io, request) {
   const fields = request.fields || {};
   const isGet = String(request.method).toLowerCase() === 'get';
   const data = actionData(fields.action, fields);
+  if (data.noAnswer) return null;
   const ctx = { now: serverIn, fields, state };
 
   const result = Object.assign({ status: 'ok' }, resolve(data.result || {}, ctx));
@@ -201,7 +203,7 @@ function handleHttpRequest(io, request) {
   }
 
   const headers = { 'content-type': 'application/json', 'content-encoding': 'gzip' };
-  let statusCode = 200;
+  let statusCode = typeof data.statusCode === 'number' ? data.statusCode : 200;
   if (isGet) {
     // the etag hashes the answer without its times, so an unchanged answer keeps its etag
     const etag = '"' + crypto.createHash('sha1').update(JSON.stringify(typeFirst(body))).digest('hex') + '"';
@@ -213,7 +215,7 @@ function handleHttpRequest(io, request) {
 
   result.serverIn = serverIn / 1000;
   result.serverOut = Date.now() / 1000;
-  const response = statusCode === 304
+  const response = statusCode !== 200
     ? ''
     : zlib.gzipSync(Buffer.from(JSON.stringify(typeFirst(body)), 'utf8')).toString('base64');
 
@@ -274,7 +276,8 @@ io.on('connection', (socket) => {
     let request;
     try {
       request = typeof payload === 'string' ? JSON.parse(payload) : payload;
-      socket.emit('httpResponse', handleHttpRequest(io, request));
+      const answer = handleHttpRequest(io, request);
+      if (answer) socket.emit('httpResponse', answer);
     } catch (error) {
       socket.emit('httpResponse', errorResponse(request, error));
     }

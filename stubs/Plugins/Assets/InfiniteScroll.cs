@@ -1,8 +1,8 @@
 // Stand-in for InfiniteScroll, the recycling list of a uGUI scroll view (an asset outside Unity), and its IInfiniteScrollSetup;
-// only the members the game calls. Nothing scrolls or clips here, so the list shows every row its content is long enough to
-// hold: the setup components set the content's height (ItemScale times their row count) in OnPostSetupItems, and the list has
-// one item per row, made from itemPrefab as children named by their index. Each item is handed its index through onUpdateItem
-// (the setup components listen to it); one whose index is past their data they hide, as with the original's recycled items.
+// only the members the game calls. Nothing scrolls or clips here, so the list shows every row its setup components have data
+// for, one item a row, made from itemPrefab as children named by their index: it hands the items the indices 0, 1, 2 ...
+// through onUpdateItem (each setup component listens to it from OnPostSetupItems) and stops at the first item they hide, as
+// they hide the original's recycled items whose index is past their data; that item and any after it are removed.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public interface IInfiniteScrollSetup
 {
-    // Once, after the list has made its items: a setup component listens to onUpdateItem and sets the content's height.
+    // Once, when the list starts: a setup component listens to onUpdateItem and sets the content's height.
     void OnPostSetupItems();
 
     void OnUpdateItem(int index, GameObject obj);
@@ -33,6 +33,8 @@ public class InfiniteScroll : MonoBehaviour
 
     public OnItemPositionChange onUpdateItem = new OnItemPositionChange();
 
+    private const int MaxItems = 10000;
+
     private readonly List<GameObject> _items = new List<GameObject>();
     private bool _started;
 
@@ -52,7 +54,6 @@ public class InfiniteScroll : MonoBehaviour
         {
             itemPrefab.SetActive(false);
         }
-        MakeItems();
         foreach (var setup in SetupComponents())
         {
             setup.OnPostSetupItems();
@@ -89,47 +90,45 @@ public class InfiniteScroll : MonoBehaviour
         return result;
     }
 
-    // The rows the content holds: its height over a row's height.
-    private int RowCount()
-    {
-        var rect = GetComponent<RectTransform>();
-        var scale = ItemScale;
-        if (rect == null || scale <= 0f)
-        {
-            return 0;
-        }
-        return Mathf.Max(0, Mathf.RoundToInt(rect.sizeDelta.y / scale));
-    }
-
-    private void MakeItems()
+    // Hands the items their indices, making items while the setup components show them.
+    private void UpdateItems()
     {
         if (itemPrefab == null)
         {
             return;
         }
-        var rows = RowCount();
-        while (_items.Count < rows)
+        for (var index = 0; index < MaxItems; index++)
         {
-            var index = _items.Count;
-            var item = Instantiate(itemPrefab);
-            item.transform.SetParent(transform, false);
-            item.name = index.ToString();
-            var rect = item.GetComponent<RectTransform>();
-            if (rect != null)
+            if (index == _items.Count)
             {
-                rect.anchoredPosition = new Vector2(0f, -ItemScale * index);
+                _items.Add(MakeItem(index));
             }
-            item.SetActive(true);
-            _items.Add(item);
+            var item = _items[index];
+            onUpdateItem.Invoke(index, item);
+            if (!item.activeSelf)
+            {
+                for (var i = _items.Count - 1; i >= index; i--)
+                {
+                    DestroyImmediate(_items[i]);
+                    _items.RemoveAt(i);
+                }
+                return;
+            }
         }
+        Debug.LogWarning("InfiniteScroll '" + name + "': more than " + MaxItems + " rows, the rest are not shown");
     }
 
-    private void UpdateItems()
+    private GameObject MakeItem(int index)
     {
-        MakeItems();
-        for (var i = 0; i < _items.Count; i++)
+        var item = Instantiate(itemPrefab);
+        item.transform.SetParent(transform, false);
+        item.name = index.ToString();
+        var rect = item.GetComponent<RectTransform>();
+        if (rect != null)
         {
-            onUpdateItem.Invoke(i, _items[i]);
+            rect.anchoredPosition = new Vector2(0f, -ItemScale * index);
         }
+        item.SetActive(true);
+        return item;
     }
 }

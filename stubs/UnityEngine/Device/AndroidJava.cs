@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: AndroidJavaObject and AndroidJavaClass, a plain stand-in of a device without Java: every call answers the default value of its type.
+// Part of the Unity engine stand-in: AndroidJavaObject and AndroidJavaClass, a plain stand-in of a device without Java: every call answers the default value of its type (a Java object: a blank one, whose calls answer defaults too).
 using System;
 
 namespace UnityEngine
@@ -12,9 +12,14 @@ namespace UnityEngine
 
         internal string className { get; private set; }
 
+        private T Answer<T>()
+        {
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className) : default(T);
+        }
+
         public FieldType Get<FieldType>(string fieldName)
         {
-            return default(FieldType);
+            return Answer<FieldType>();
         }
 
         public void Set<FieldType>(string fieldName, FieldType val)
@@ -23,7 +28,7 @@ namespace UnityEngine
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
-            return default(FieldType);
+            return Answer<FieldType>();
         }
 
         public void SetStatic<FieldType>(string fieldName, FieldType val)
@@ -36,7 +41,7 @@ namespace UnityEngine
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
-            return default(ReturnType);
+            return Answer<ReturnType>();
         }
 
         public void CallStatic(string methodName, params object[] args)
@@ -45,7 +50,7 @@ namespace UnityEngine
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            return default(ReturnType);
+            return Answer<ReturnType>();
         }
 
         public void Dispose()

@@ -11,7 +11,7 @@ namespace drataVio.models {
 
 public sealed class Payment : ChangeEventSource<Payment> {
 
-  private const string BASE_URL  = "https://pay.payments.example/";
+  private static readonly string BASE_URL = Environment.GetEnvironmentVariable("PAYMENT_URL") ?? "https://pay.payments.example/";
 
   private static readonly Uri      ENDPOINT              = new Uri(BASE_URL + "api/unity.php");
   private static readonly TimeSpan AUTO_REFRESH_MINUTES  = TimeSpan.FromMinutes(5);

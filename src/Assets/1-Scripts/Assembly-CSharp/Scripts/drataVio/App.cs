@@ -26,7 +26,7 @@ namespace drataVio
     public class App : MonoBehaviour
     {
 
-        public static readonly Uri BASE_URL = new Uri("https://game-server.example/");
+        public static readonly Uri BASE_URL = new Uri(Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://game-server.example/");
         public static readonly string UNITY_ID = "YOUR_UNITY_PROJECT_ID";
         public static readonly string APP_VERSION = "1.0.7";
 

@@ -1,0 +1,463 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using battle;
+using battle.defense;
+using battle.play;
+using battle.start;
+using drataVio.map;
+using drataVio.town;
+using prefabs;
+using prefabs.profile;
+using scene;
+using scene.audio;
+using scene.ui;
+using UnityEngine;
+using UnityEngine.UI;
+using static Scenes.SceneParts;
+using MapCamera = drataVio.map.CameraController;
+using TownCamera = drataVio.town.CameraController;
+
+namespace Scenes
+{
+	/// <summary>
+	/// The game: the town, the world map and the battle ground, and the UI (head-up display, overlay, content window).
+	/// Pages carry the tag the code opens them with; a page no code names is tagged with its class name in lower camel
+	/// case, a tab of a page collection with the collection's tag, a dot and its own.
+	/// </summary>
+	public static class GameScene
+	{
+		private static readonly (string tag, Type page)[] CONTENT_PAGES = {
+			("news", typeof(NewsPage)),
+			("battleBooster", typeof(BattleBoosterPage)),
+			("battleDefenseUnit", typeof(BattleDefenseUnitPage)),
+			("battleStartUnit", typeof(BattleStartUnitPage)),
+			("revengeDetails", typeof(RevengeDetailsPage)),
+			("pvpDetails", typeof(PvPDetailsPage)),
+			("sectorDetails", typeof(SectorDetailsPage)),
+			("groupWarRegistration", typeof(GroupWarRegistrationPage)),
+			("groupWarSectorDetails", typeof(GroupWarSectorDetailsPage)),
+			("buildingUpgrade", typeof(BuildingUpgradePage)),
+			("barracks", typeof(RecruitUnitsPage)), // a recruit page recruits for the building its tag names
+			("defense", typeof(RecruitUnitsPage)),
+			("menu", typeof(MenuPage)),
+			("settings", typeof(SettingsPage)),
+			("support", typeof(SupportPage)),
+			("supportLB", typeof(SupportPageLB)),
+			("money", typeof(MoneyPage)),
+			("ranks", typeof(RanksPage)),
+			("quests", typeof(QuestsPage)),
+			("achievements", typeof(AchievementsPage)),
+			("nextList", typeof(NextListPage)),
+			("xmasEvent", typeof(XmasEventPage)),
+		};
+
+		private static readonly (string tag, Type collection, (string tag, Type page)[] tabs)[] PAGE_COLLECTIONS = {
+			("battleReports", typeof(BattleReportPages), new[] {
+				("battleReports", typeof(BattleReportsPage)),
+				("revenges", typeof(RevengesPage)) }),
+			("outpost", typeof(OutpostPages), TRADE_WARES.Select(ware => (ware, typeof(OutpostPage))).ToArray()),
+			("messages", typeof(MessagingPages), new[] {
+				("user", typeof(ViewThreadsPage)),
+				("group", typeof(ViewThreadsPage)),
+				("composeMessage", typeof(ComposeMessagePage)) }),
+			("rankings", typeof(PageCollection), new[] {
+				("battle", typeof(RankingsPage)),
+				("liberation", typeof(RankingsPage)),
+				("town", typeof(RankingsPage)),
+				("group", typeof(RankingsPage)),
+				("hof", typeof(HofPage)),
+				("groupHof", typeof(HofPage)) }),
+			("friends", typeof(PageCollection), new[] {
+				("friendlist", typeof(FriendlistPage)),
+				("playerSearch", typeof(PlayerSearchPage)) }),
+		};
+
+		private static readonly (string tag, Type page)[] FULLSCREEN_PAGES = {
+			("nameOrLogin", typeof(NameOrLogin)),
+			("loginWithCredentials", typeof(LoginWithCredentials)),
+			("enterPin", typeof(EnterPin)),
+			("addCredentials", typeof(AddCredentials)),
+			("userBlocked", typeof(UserBlocked)),
+			("updateWarning", typeof(UpdateWarning)),
+			("battleReport", typeof(BattleReport)),
+			("group", typeof(GroupPagesController)),
+			("groupWarResult", typeof(GroupWarResult)),
+			("profile", typeof(ProfilePagesController)),
+			("training", typeof(Training)),
+			("sectorLiberation", typeof(SectorLiberation)),
+		};
+
+		private static readonly (string tag, Type page)[] SHOP_PAGES = {
+			("shop_coins", typeof(ShopPageCoins)),
+			("shop_items", typeof(ShopPageItems)),
+			("shop_skins", typeof(ShopPageSkins)),
+			("shop_durationItems", typeof(ShopPageDurationItems)),
+		};
+
+		private const string BUILD_BUILDINGS = "build_strategic";
+		private const string BUILD_DECORATIONS = "build_decoration";
+
+		private const int REGIONS = 29;
+		private const int SECTORS = 10;
+		private const int GROUP_WAR_SECTORS = 10;
+
+
+		public static void Build()
+		{
+			GameObject soundRoot = Root("Sound");
+			BuildSound(soundRoot);
+
+			GameObject gameRoot = Root("Game");
+			GameController game = Parts(gameRoot.AddComponent<GameController>());
+
+			GameObject townRoot = Root("Town");
+			TownController town = BuildTown(townRoot);
+
+			GameObject mapRoot = Root("Map");
+			MapController map = Parts(mapRoot.AddComponent<MapController>());
+
+			GameObject battleRoot = Root("Battle");
+			BattleController battle = BuildBattle(battleRoot, town);
+
+			GameObject contentRoot = Root("Content");
+			ContentController content = BuildContent(contentRoot, game, battle);
+
+			GameObject uiRoot = Root("UI");
+			UiController ui = Parts(uiRoot.AddComponent<UiController>());
+			ui._content = content;
+			ui._overlay = BuildOverlay(Add<OverlayController>(uiRoot, "Overlay"));
+			ui._headUpDisplay = BuildHeadUpDisplay(Add<HeadUpDisplayController>(uiRoot, "HeadUpDisplay"), game);
+			game.chatOverlay = Add<ChatOverlay>(uiRoot, "ChatOverlay");
+			game.feedback = ui._overlay.feedback;
+
+			BuildMap(map, ui._overlay.feedback);
+			game.town = town;
+			game.map = map;
+			game.battle = battle;
+
+			// the town is shown first; the map wakes when it is first shown
+			soundRoot.SetActive(true);
+			gameRoot.SetActive(true);
+			townRoot.SetActive(true);
+			battleRoot.SetActive(true);
+			contentRoot.SetActive(true);
+			uiRoot.SetActive(true);
+		}
+
+		private static void BuildSound(GameObject root)
+		{
+			SoundController sound = Parts(root.AddComponent<SoundController>());
+			sound.soundSources = AddEach<AudioSource>(root, NamesOf<Sound>(s => s.name));
+			sound.ambientSources = AddEach<AudioSource>(root, NamesOf<AmbientSound>(s => s.name));
+			sound.musicSources = AddEach<AudioSource>(root, NamesOf<MusicTrack>(s => s.name));
+		}
+
+		#region Town
+
+		private static TownController BuildTown(GameObject root)
+		{
+			TownController town = Parts(root.AddComponent<TownController>());
+			town.cameraController = Add<TownCamera>(root, "Camera");
+			town.cameraController.camera = town.cameraController.gameObject.AddComponent<Camera>();
+			town.decorations = Child(root, "Decorations");
+			AddEach<Transform>(town.decorations, Numbers(1, 2), active: false);
+
+			// the town touches its buildings when it wakes, before they do: their parts are set here
+			GameObject buildings = Child(root, "Buildings");
+			foreach (BuildingController building in AddEach<BuildingController>(buildings, BUILDINGS))
+			{
+				building.built = Child(building.gameObject, "Built");
+				building.ruin = Child(building.gameObject, "Ruin", active: false);
+				building.upgradingIcon = Add<Image>(building.gameObject, "UpgradingIcon", active: false);
+				building.infoText = Add<Text>(building.gameObject, "InfoText");
+				if (PRODUCTION_BUILDINGS.Contains(building.name))
+				{
+					building.waresIcon = Add<WaresIcon>(building.gameObject, "WaresIcon", active: false);
+					building.waresIcon.background = building.waresIcon.gameObject.AddComponent<Image>();
+					building.waresIcon.gauge = Child(building.waresIcon.gameObject, "Gauge").transform;
+				}
+			}
+			return town;
+		}
+
+		#endregion
+
+		#region Map
+
+		private static void BuildMap(MapController map, FeedbackController feedback)
+		{
+			GameObject root = map.gameObject;
+			map.feedback = feedback;
+			map.camera = Add<MapCamera>(root, "Camera");
+			map.camera.camera = map.camera.gameObject.AddComponent<Camera>();
+			map.camera.map = map;
+
+			map.regionContainer = Child(root, "Regions");
+			for (int sort = 0; sort < REGIONS; sort++)
+			{
+				RegionController region = Add<RegionController>(map.regionContainer, "Region" + sort);
+				region.sort = sort;
+				region.region = Mesh(region.gameObject, "Region", "region").gameObject;
+				region.sectorContainer = Sectors(region.gameObject, SECTORS, "sector");
+			}
+
+			map._groupWarRegion = Add<GroupWarRegionController>(root, "GroupWarRegion");
+			map._groupWarRegion.region = Mesh(map._groupWarRegion.gameObject, "Region", "groupWarRegion").gameObject;
+			map._groupWarRegion.sectorContainer = Sectors(map._groupWarRegion.gameObject, GROUP_WAR_SECTORS, "groupWarSector");
+
+			map._userRegion = Mesh(root, "UserRegion", "userRegion");
+
+			// transports: an icon for each trade ware (loaded, and empty on the way back), a path and its display for each outpost
+			map.transportIcons = Child(root, "TransportIcons");
+			AddEach<Transform>(map.transportIcons, TRADE_WARES.SelectMany(w => new[] { w, w + "Empty" }), active: false);
+			map.transportPaths = Child(root, "TransportPaths");
+			foreach (int outpost in OUTPOSTS)
+			{
+				Add<iTweenPath>(map.transportPaths, outpost.ToString()).pathName = outpost.ToString();
+			}
+			map.transportPathDisplays = Child(root, "TransportPathDisplays");
+			AddEach<Transform>(map.transportPathDisplays, OUTPOSTS.Select(o => o.ToString()), active: false);
+		}
+
+		private static GameObject Sectors(GameObject region, int count, string tag)
+		{
+			GameObject container = Child(region, "Sectors");
+			for (int i = 0; i < count; i++)
+			{
+				Mesh(container, "Sector" + i, tag, 2);
+			}
+			return container;
+		}
+
+		#endregion
+
+		#region Battle
+
+		private static BattleController BuildBattle(GameObject root, TownController town)
+		{
+			BattleController battle = Parts(root.AddComponent<BattleController>());
+			battle.townController = town;
+			battle.worldCamera = town.cameraController.camera;
+			battle.unitsContainer = Child(root, "Units");
+			battle.unitPrefabs = BATTLE_UNITS.Select(Prefab).ToArray();
+			battle.unitNpcPrefabs = BATTLE_UNITS.Select(u => Prefab(u + "Npc")).ToArray();
+			battle.attackerSpawnPoint = Child(root, "AttackerSpawnPoint");
+			battle.defenderSpawnPoint = Child(root, "DefenderSpawnPoint");
+
+			battle.battlePlay = Add<BattlePlayController>(root, "Play", active: false);
+
+			// the positions stand on the battle ground; the screens set them up as they open
+			battle.battleStart = Add<BattleStartController>(root, "Start", active: false);
+			battle.battleStart.positions = AddEach<StartPositionController>(Child(root, "StartPositions"), Numbers(1, BATTLE_POSITIONS));
+			battle.battleStart.opponentPositions = AddEach<PositionController>(Child(root, "OpponentPositions"), Numbers(1, DEFENSE_POSITIONS));
+
+			battle.battleDefense = Add<BattleDefenseController>(root, "Defense", active: false);
+			battle.battleDefense.positions = AddEach<DefensePositionController>(Child(root, "DefensePositions"), Numbers(1, DEFENSE_POSITIONS));
+			return battle;
+		}
+
+		#endregion
+
+		#region Content window
+
+		private static ContentController BuildContent(GameObject root, GameController game, BattleController battle)
+		{
+			ContentController content = Parts(root.AddComponent<ContentController>());
+			Window window = content.window = Parts(root.AddComponent<Window>());
+			window.title = Add<Text>(root, "Title").gameObject;
+			window.content = Add<Image>(root, "Content").gameObject;
+			window.tabs = Child(root, "Tabs");
+			window.contentPrefabs = Child(root, "Pages", active: false);
+
+			foreach (var (tag, type) in CONTENT_PAGES)
+			{
+				Page page = (Page)Add(window.contentPrefabs, type, tag, tag, false);
+				switch (page)
+				{
+					case SectorDetailsPage p: p.battleController = battle; break;
+					case PvPDetailsPage p: p.battleController = battle; break;
+					case RevengeDetailsPage p: p.battleController = battle; break;
+					case GroupWarSectorDetailsPage p: p.battleController = battle; break;
+					case BuildingUpgradePage p: p.type = "main"; break;
+					case MenuPage p: p.gameController = game; break;
+				}
+			}
+
+			foreach (var (tag, type, tabs) in PAGE_COLLECTIONS)
+			{
+				PageCollection collection = (PageCollection)Add(window.contentPrefabs, type, tag, tag, false);
+				collection.tabContainerPrefab = Prefab("tabContainer");
+				foreach (var (tabTag, tabType) in tabs)
+				{
+					TabPage page = (TabPage)Add(collection.gameObject, tabType, tabTag, tag + "." + tabTag, false);
+					page.tabPrefab = Prefab("tab");
+					switch (page)
+					{
+						case OutpostPage p: p.type = tabTag; BuildOutpostSections(p); break;
+						case ViewThreadsPage p: p.type = tabTag; break;
+						case RankingsPage p: p.rankingType = tabTag; break;
+						case HofPage p: p.rankingType = tabTag; break;
+					}
+				}
+				if (collection is BattleReportPages)
+				{
+					BuildBattleLists(collection);
+				}
+			}
+			return content;
+		}
+
+		/// <summary>The sections of an outpost page, found by their names among the children of its sections.</summary>
+		private static void BuildOutpostSections(OutpostPage page)
+		{
+			GameObject sections = Child(page.gameObject, "Sections");
+			page.sections = sections.transform;
+			Add<OutpostSectionHint>(sections, "Hint", active: false);
+			Add<OutpostSectionBuildings>(sections, "Buildings", active: false);
+			Add<OutpostSectionTransport>(sections, "Transport", active: false);
+			Add<OutpostSectionList>(sections, "List", active: false);
+			Add<OutpostSectionSell>(sections, "Sell", active: false).resources = Sprites(TRADE_WARES);
+		}
+
+		/// <summary>The battle list's rows: a template row of the page's list that points back to the page.</summary>
+		private static void BuildBattleLists(PageCollection collection)
+		{
+			BattleReportsPage reports = collection.GetComponentInChildren<BattleReportsPage>(true);
+			reports.stateSprites = Sprites(Numbers(0, 10));
+			reports.reportScroller.GetComponent<InfiniteScroll>().itemPrefab = Add<BattleEntry>(reports.gameObject, "BattleEntry", active: false).gameObject;
+
+			RevengesPage revenges = collection.GetComponentInChildren<RevengesPage>(true);
+			revenges.brp = reports;
+			RevengeEntry revenge = Add<RevengeEntry>(revenges.gameObject, "RevengeEntry", active: false);
+			revenge._page = reports;
+			revenges.revengeScroller.GetComponent<InfiniteScroll>().itemPrefab = revenge.gameObject;
+		}
+
+		#endregion
+
+		#region Overlay
+
+		private static OverlayController BuildOverlay(OverlayController overlay)
+		{
+			GameObject root = overlay.gameObject;
+
+			overlay.shop = Add<Shop>(root, "Shop", active: false);
+			overlay.shop.tabs = Child(overlay.shop.gameObject, "Tabs").transform;
+			overlay.shop.pages = Child(overlay.shop.gameObject, "Pages").transform;
+			foreach (var (tag, type) in SHOP_PAGES)
+			{
+				Add<Button>(overlay.shop.tabs.gameObject, tag, tag);
+				Add(overlay.shop.pages.gameObject, type, tag, tag, false);
+			}
+
+			overlay.build = Add<Build>(root, "Build", active: false);
+			overlay.build.tabs = Child(overlay.build.gameObject, "Tabs").transform;
+			overlay.build.pages = Child(overlay.build.gameObject, "Pages").transform;
+			foreach (string tag in new[] { BUILD_BUILDINGS, BUILD_DECORATIONS })
+			{
+				Add<Button>(overlay.build.tabs.gameObject, tag, tag);
+			}
+			// the items wake before the script that fills them in: it sits behind them
+			GameObject buildings = Child(overlay.build.pages.gameObject, BUILD_BUILDINGS, BUILD_BUILDINGS, false);
+			BuildItem[] items = AddEach<BuildItem>(Child(buildings, "Items"), BUILDINGS);
+			Add<BuildPageItems>(buildings, "BuildPageItems").buildItems = items;
+			Add<DecorationPage>(overlay.build.pages.gameObject, BUILD_DECORATIONS, BUILD_DECORATIONS, false);
+
+			overlay.fullscreenWindow = Add<FullscreenWindowController>(root, "Fullscreen", active: false);
+			foreach (var (tag, type) in FULLSCREEN_PAGES)
+			{
+				Component page = Add(overlay.fullscreenWindow.gameObject, type, tag, tag, false);
+				switch (page)
+				{
+					case SectorLiberation p: overlay.sectorLiberation = p; break;
+					case GroupWarResult p: overlay.groupWarResult = p; break;
+					case BattleReport p: overlay.battleReport = p; break;
+					case ProfilePagesController p: BuildProfile(p); break;
+					case GroupPagesController p: BuildGroup(p); break;
+					case Training p: BuildTraining(p); break;
+				}
+			}
+
+			overlay.feedback = Add<FeedbackController>(root, "Feedback");
+			overlay.paymentPopup = Add<PaymentPopup>(root, "PaymentPopup", active: false);
+			overlay.dialog = Add<Dialog>(root, "Dialog", active: false);
+			return overlay;
+		}
+
+		/// <summary>The profile's pages: one shows at a time.</summary>
+		private static void BuildProfile(ProfilePagesController profile)
+		{
+			foreach (string page in new[] { "profile", "medals", "achievements", "avatar", "showRoom", "bikeBuilder" })
+			{
+				Part<Component>(profile, page, false);
+			}
+			Part<BikePreviewController>(profile.bikeBuilder, "preview");
+			Part<AvatarChangeController>(profile.avatar, "avatarChange");
+			Part<AvatarIconHolder>(profile.avatar, "iconHolder").avatarIcons = Sprites(Numbers(1, 6));
+			Part<ItemBoxController>(profile.avatar, "itemBox");
+			Part<CartItemListController>(profile.avatar, "cartItemList");
+		}
+
+		/// <summary>The group pages: search, create, and the own group with its group wars, member editor and logo editor.</summary>
+		private static void BuildGroup(GroupPagesController group)
+		{
+			Part<SearchResultGroup>(Part<SearchPage>(group, "searchPage", false), "result", false);
+			LogoBuilder(Part<LogoBuilderPage>(Part<CreatePage>(group, "createPage", false), "logo"));
+			MyGroupPage own = Part<MyGroupPage>(group, "myGroupPage", false);
+			Part<GroupWarsPage>(own, "gwPage", false);
+			Part<MemberPage>(own, "memberEditor", false);
+			LogoBuilder(Part<LogoBuilderPage>(own, "logoEditor", false));
+		}
+
+		private static void LogoBuilder(LogoBuilderPage page)
+		{
+			string[] layers = { "background", "middle", "foreground" };
+			page._layerSelectors = AddEach<LogoLayerSelector>(page.gameObject, layers);
+			foreach (LogoLayerSelector selector in page._layerSelectors)
+			{
+				selector._layerName = selector.name;
+			}
+		}
+
+		/// <summary>Training: a tab for each unit (named after its type) and the skills of the unit picked.</summary>
+		private static void BuildTraining(Training training)
+		{
+			AddEach<TrainingUnit>(Add<Navigation>(training.gameObject, "Navigation").gameObject, BATTLE_UNITS.Concat(DEFENSE_UNITS));
+			SkillManager skills = Part<SkillManager>(training, "skillManager");
+			Part<TrainingUnit>(Part<UnitDisplay>(skills, "unitDisplay"), "unit").type = BATTLE_UNITS[0];
+		}
+
+		#endregion
+
+		#region Head-up display
+
+		private static HeadUpDisplayController BuildHeadUpDisplay(HeadUpDisplayController hud, GameController game)
+		{
+			GameObject root = hud.gameObject;
+			hud.main = Child(root, "Main");
+			Add<ResourceBar>(hud.main, "ResourceBar");
+			Add<RankBar>(hud.main, "RankBar");
+			Add<AvatarController>(hud.main, "Avatar");
+			Add<NextlistToggler>(hud.main, "NextlistToggler");
+			Add<PaymentOfferToggler>(hud.main, "PaymentOfferToggler");
+			game.pvpButton = Add<Button>(hud.main, "PvpButton", active: false);
+			game.groupWarCountdown = Add<GroupWarCountdown>(hud.main, "GroupWarCountdown", active: false).gameObject;
+			game.groupWarStandings = Add<GroupWarStandings>(hud.main, "GroupWarStandings", active: false).gameObject;
+
+			hud.buildingMenu = Add<BuildingMenu>(root, "BuildingMenu", active: false);
+			hud.battlePlay = Child(root, "BattlePlay", active: false);
+			hud.battleStart = Child(root, "BattleStart", active: false);
+			hud.battleDefence = Child(root, "BattleDefence", active: false);
+			hud.map = Child(root, "Map", active: false);
+			hud.exitTown = Child(root, "ExitTown", active: false);
+			Add<TownOwner>(hud.exitTown, "TownOwner");
+
+			TransferWaresAni transfer = Add<TransferWaresAni>(root, "TransferWaresAni");
+			transfer.gameObject.AddComponent<CanvasGroup>();
+			return hud;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,51 @@
+using System.Linq;
+using drataVio;
+using scene;
+using UnityEngine;
+using static Scenes.SceneParts;
+
+namespace Scenes
+{
+	/// <summary>
+	/// The scene Unity starts with: App (kept for the whole run), the loading screen with its error panels, and the
+	/// ResourceHolder (kept too) with the art the code looks up by the names of the game data.
+	/// </summary>
+	public static class LoadingScreenScene
+	{
+		public static void Build()
+		{
+			GameObject resourceRoot = Root("ResourceHolder");
+			ResourceHolder resources = Parts(resourceRoot.AddComponent<ResourceHolder>());
+			resources.ranks = Sprites(Numbers(1, 8));
+			resources.resources = Sprites(new[] { "money", "moneyDepot" }.Concat(TRADE_WARES));
+			resources.mapImages = Sprites(OUTPOSTS.Select(o => o.ToString()));
+			resources.buildings = Sprites(BUILDINGS);
+			resources.buildingIcons = Sprites(BUILDINGS);
+			resources.units = Sprites(BATTLE_UNITS.Concat(DEFENSE_UNITS));
+			resources.unitIcons = Sprites(BATTLE_UNITS); // the defense unit shares the icon of its attack unit
+			resources.boosterIcons = Sprites(new[] { "powerOffensive", "healthOffensive", "medEvac", "lootBonus", "powerDefensive", "healthDefensive" });
+			resources.premiumIcons = Sprites(new[] { "jobExtra", "timeUnits" });
+			resources.durationIcons = Sprites(new[] { "pvpProtection" });
+			resources.skinImages = Sprites(new[] { "default", "desert" });
+			resources.skinIcons = Sprites(new[] { "default", "desert" });
+			resources.groupMemberStatus = Sprites(Numbers(0, 3));
+			resources.bikeItems = Sprites(Numbers(1, 11));
+			resources.avatarItems = Sprites(Numbers(1, 6));
+			resources.decorationImages = Sprites(Numbers(1, 2));
+
+			GameObject appRoot = Root("App");
+			App app = Parts(appRoot.AddComponent<App>());
+
+			GameObject loadingRoot = Root("LoadingScreen");
+			LoadingScreenController loading = Parts(loadingRoot.AddComponent<LoadingScreenController>());
+			ErrorController errors = Add<ErrorController>(loadingRoot, "Errors");
+			loading.errorController = errors;
+			app.loadingScreenController = loading;
+			app.errorController = errors;
+
+			resourceRoot.SetActive(true);
+			appRoot.SetActive(true);
+			loadingRoot.SetActive(true);
+		}
+	}
+}
