@@ -95,13 +95,13 @@ namespace Scenes
 			("shop_durationItems", typeof(ShopPageDurationItems)),
 		};
 
+		private const string BATTLE_POSITION = "battlePosition";
 		private const string BUILD_BUILDINGS = "build_strategic";
 		private const string BUILD_DECORATIONS = "build_decoration";
 
 		private const int REGIONS = 29;
 		private const int SECTORS = 10;
 		private const int GROUP_WAR_SECTORS = 10;
-
 
 		public static void Build()
 		{
@@ -127,8 +127,9 @@ namespace Scenes
 			UiController ui = Parts(uiRoot.AddComponent<UiController>());
 			ui._content = content;
 			ui._overlay = BuildOverlay(Add<OverlayController>(uiRoot, "Overlay"));
-			ui._headUpDisplay = BuildHeadUpDisplay(Add<HeadUpDisplayController>(uiRoot, "HeadUpDisplay"), game);
+			ui._headUpDisplay = BuildHeadUpDisplay(Add<HeadUpDisplayController>(uiRoot, "HeadUpDisplay"), game, battle);
 			game.chatOverlay = Add<ChatOverlay>(uiRoot, "ChatOverlay");
+			town.cameraController.screenFader = Add<ScreenFader>(uiRoot, "ScreenFader", active: false); // shown while the camera moves
 			game.feedback = ui._overlay.feedback;
 
 			BuildMap(map, ui._overlay.feedback);
@@ -161,7 +162,7 @@ namespace Scenes
 			town.cameraController = Add<TownCamera>(root, "Camera");
 			town.cameraController.camera = town.cameraController.gameObject.AddComponent<Camera>();
 			town.decorations = Child(root, "Decorations");
-			AddEach<Transform>(town.decorations, Numbers(1, 2), active: false);
+			Children(town.decorations, Numbers(1, 2), false); // named after the decorations' ids
 
 			// the town touches its buildings when it wakes, before they do: their parts are set here
 			GameObject buildings = Child(root, "Buildings");
@@ -210,14 +211,14 @@ namespace Scenes
 
 			// transports: an icon for each trade ware (loaded, and empty on the way back), a path and its display for each outpost
 			map.transportIcons = Child(root, "TransportIcons");
-			AddEach<Transform>(map.transportIcons, TRADE_WARES.SelectMany(w => new[] { w, w + "Empty" }), active: false);
+			Children(map.transportIcons, TRADE_WARES.SelectMany(w => new[] { w, w + "Empty" }), false);
 			map.transportPaths = Child(root, "TransportPaths");
 			foreach (int outpost in OUTPOSTS)
 			{
 				Add<iTweenPath>(map.transportPaths, outpost.ToString()).pathName = outpost.ToString();
 			}
 			map.transportPathDisplays = Child(root, "TransportPathDisplays");
-			AddEach<Transform>(map.transportPathDisplays, OUTPOSTS.Select(o => o.ToString()), active: false);
+			Children(map.transportPathDisplays, OUTPOSTS.Select(o => o.ToString()), false);
 		}
 
 		private static GameObject Sectors(GameObject region, int count, string tag)
@@ -246,15 +247,24 @@ namespace Scenes
 			battle.defenderSpawnPoint = Child(root, "DefenderSpawnPoint");
 
 			battle.battlePlay = Add<BattlePlayController>(root, "Play", active: false);
+			battle.battlePlay.attackerStages = Stages(Child(root, "AttackerStages"), BATTLE_POSITIONS);
+			battle.battlePlay.defenderStages = Stages(Child(root, "DefenderStages"), DEFENSE_POSITIONS);
 
 			// the positions stand on the battle ground; the screens set them up as they open
 			battle.battleStart = Add<BattleStartController>(root, "Start", active: false);
-			battle.battleStart.positions = AddEach<StartPositionController>(Child(root, "StartPositions"), Numbers(1, BATTLE_POSITIONS));
+			battle.battleStart.positions = AddEach<StartPositionController>(Child(root, "StartPositions"), Numbers(1, BATTLE_POSITIONS), BATTLE_POSITION);
 			battle.battleStart.opponentPositions = AddEach<PositionController>(Child(root, "OpponentPositions"), Numbers(1, DEFENSE_POSITIONS));
 
 			battle.battleDefense = Add<BattleDefenseController>(root, "Defense", active: false);
-			battle.battleDefense.positions = AddEach<DefensePositionController>(Child(root, "DefensePositions"), Numbers(1, DEFENSE_POSITIONS));
+			battle.battleDefense.positions = AddEach<DefensePositionController>(Child(root, "DefensePositions"), Numbers(1, DEFENSE_POSITIONS), BATTLE_POSITION);
 			return battle;
+		}
+
+		/// <summary>Where the units of a side stand in each of the three stages of a battle played.</summary>
+		private static BattlePlayController.PositionStages Stages(GameObject parent, int positions)
+		{
+			PositionController[] Stage(int stage) => AddEach<PositionController>(Child(parent, "Stage" + stage), Numbers(1, positions));
+			return new BattlePlayController.PositionStages { stage0 = Stage(0), stage1 = Stage(1), stage2 = Stage(2) };
 		}
 
 		#endregion
@@ -264,11 +274,11 @@ namespace Scenes
 		private static ContentController BuildContent(GameObject root, GameController game, BattleController battle)
 		{
 			ContentController content = Parts(root.AddComponent<ContentController>());
-			Window window = content.window = Parts(root.AddComponent<Window>());
-			window.title = Add<Text>(root, "Title").gameObject;
-			window.content = Add<Image>(root, "Content").gameObject;
-			window.tabs = Child(root, "Tabs");
-			window.contentPrefabs = Child(root, "Pages", active: false);
+			Window window = content.window = Add<Window>(root, "Window"); // hides itself until a page shows
+			window.title = Add<Text>(window.gameObject, "Title").gameObject;
+			window.content = Add<Image>(window.gameObject, "Content").gameObject;
+			window.tabs = Child(window.gameObject, "Tabs");
+			window.contentPrefabs = Child(window.gameObject, "Pages", active: false);
 
 			foreach (var (tag, type) in CONTENT_PAGES)
 			{
@@ -279,7 +289,9 @@ namespace Scenes
 					case PvPDetailsPage p: p.battleController = battle; break;
 					case RevengeDetailsPage p: p.battleController = battle; break;
 					case GroupWarSectorDetailsPage p: p.battleController = battle; break;
-					case BuildingUpgradePage p: p.type = "main"; break;
+					case BuildingUpgradePage p: p.type = BUILDINGS[0]; break; // until the building menu sets the one tapped
+					case BattleStartUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, BATTLE_UNITS); break;
+					case BattleDefenseUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, DEFENSE_UNITS); break;
 					case MenuPage p: p.gameController = game; break;
 				}
 			}
@@ -287,11 +299,9 @@ namespace Scenes
 			foreach (var (tag, type, tabs) in PAGE_COLLECTIONS)
 			{
 				PageCollection collection = (PageCollection)Add(window.contentPrefabs, type, tag, tag, false);
-				collection.tabContainerPrefab = Prefab("tabContainer");
 				foreach (var (tabTag, tabType) in tabs)
 				{
 					TabPage page = (TabPage)Add(collection.gameObject, tabType, tabTag, tag + "." + tabTag, false);
-					page.tabPrefab = Prefab("tab");
 					switch (page)
 					{
 						case OutpostPage p: p.type = tabTag; BuildOutpostSections(p); break;
@@ -299,10 +309,7 @@ namespace Scenes
 						case RankingsPage p: p.rankingType = tabTag; break;
 						case HofPage p: p.rankingType = tabTag; break;
 					}
-				}
-				if (collection is BattleReportPages)
-				{
-					BuildBattleLists(collection);
+					BuildLists(page);
 				}
 			}
 			return content;
@@ -320,18 +327,27 @@ namespace Scenes
 			Add<OutpostSectionSell>(sections, "Sell", active: false).resources = Sprites(TRADE_WARES);
 		}
 
-		/// <summary>The battle list's rows: a template row of the page's list that points back to the page.</summary>
-		private static void BuildBattleLists(PageCollection collection)
+		/// <summary>The lists whose rows point to a page, or are made of several items.</summary>
+		private static void BuildLists(TabPage page)
 		{
-			BattleReportsPage reports = collection.GetComponentInChildren<BattleReportsPage>(true);
-			reports.stateSprites = Sprites(Numbers(0, 10));
-			reports.reportScroller.GetComponent<InfiniteScroll>().itemPrefab = Add<BattleEntry>(reports.gameObject, "BattleEntry", active: false).gameObject;
-
-			RevengesPage revenges = collection.GetComponentInChildren<RevengesPage>(true);
-			revenges.brp = reports;
-			RevengeEntry revenge = Add<RevengeEntry>(revenges.gameObject, "RevengeEntry", active: false);
-			revenge._page = reports;
-			revenges.revengeScroller.GetComponent<InfiniteScroll>().itemPrefab = revenge.gameObject;
+			switch (page)
+			{
+				case BattleReportsPage p:
+					p.stateSprites = Sprites(Numbers(0, 10));
+					Rows<BattleEntry>(p, p.reportScroller);
+					break;
+				case RevengesPage p:
+					p.brp = p.transform.parent.GetComponentInChildren<BattleReportsPage>(true);
+					Rows<RevengeEntry>(p, p.revengeScroller)._page = p.brp;
+					break;
+				case ViewThreadsPage p:
+					Rows<ThreadItem>(p, p.threadScroller).threadDisplay = Part<ViewThreadPage>(p, "threadDisplay", false);
+					break;
+				case FriendlistPage p:
+					FriendlistRowEntity row = Rows<FriendlistRowEntity>(p, p.friendlistScroller);
+					row.friendlistItems = AddEach<FriendlistItem>(row.gameObject, Numbers(0, 5));
+					break;
+			}
 		}
 
 		#endregion
@@ -423,7 +439,10 @@ namespace Scenes
 		/// <summary>Training: a tab for each unit (named after its type) and the skills of the unit picked.</summary>
 		private static void BuildTraining(Training training)
 		{
-			AddEach<TrainingUnit>(Add<Navigation>(training.gameObject, "Navigation").gameObject, BATTLE_UNITS.Concat(DEFENSE_UNITS));
+			foreach (TrainingUnit unit in AddEach<TrainingUnit>(Add<Navigation>(training.gameObject, "Navigation").gameObject, BATTLE_UNITS.Concat(DEFENSE_UNITS)))
+			{
+				unit.type = unit.name;
+			}
 			SkillManager skills = Part<SkillManager>(training, "skillManager");
 			Part<TrainingUnit>(Part<UnitDisplay>(skills, "unitDisplay"), "unit").type = BATTLE_UNITS[0];
 		}
@@ -432,7 +451,7 @@ namespace Scenes
 
 		#region Head-up display
 
-		private static HeadUpDisplayController BuildHeadUpDisplay(HeadUpDisplayController hud, GameController game)
+		private static HeadUpDisplayController BuildHeadUpDisplay(HeadUpDisplayController hud, GameController game, BattleController battle)
 		{
 			GameObject root = hud.gameObject;
 			hud.main = Child(root, "Main");
@@ -449,6 +468,9 @@ namespace Scenes
 			hud.battlePlay = Child(root, "BattlePlay", active: false);
 			hud.battleStart = Child(root, "BattleStart", active: false);
 			hud.battleDefence = Child(root, "BattleDefence", active: false);
+			// the battle screens show their view of the head-up display, with its booster strip, before they use it
+			battle.battleStart.booster = Boosters(hud.battleStart, ATTACK_BOOSTERS);
+			battle.battleDefense.booster = Boosters(hud.battleDefence, DEFENSE_BOOSTERS);
 			hud.map = Child(root, "Map", active: false);
 			hud.exitTown = Child(root, "ExitTown", active: false);
 			Add<TownOwner>(hud.exitTown, "TownOwner");
@@ -456,6 +478,15 @@ namespace Scenes
 			TransferWaresAni transfer = Add<TransferWaresAni>(root, "TransferWaresAni");
 			transfer.gameObject.AddComponent<CanvasGroup>();
 			return hud;
+		}
+
+		/// <summary>A booster strip: a button for each booster (named after its type), the strip behind them.</summary>
+		private static BoosterController Boosters(GameObject screen, string[] boosters)
+		{
+			BoosterButtonController[] buttons = AddEach<BoosterButtonController>(Child(screen, "BoosterButtons"), boosters);
+			BoosterController booster = Add<BoosterController>(screen, "Booster");
+			booster.boosterButtons = buttons;
+			return booster;
 		}
 
 		#endregion

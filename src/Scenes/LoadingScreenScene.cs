@@ -23,7 +23,7 @@ namespace Scenes
 			resources.buildingIcons = Sprites(BUILDINGS);
 			resources.units = Sprites(BATTLE_UNITS.Concat(DEFENSE_UNITS));
 			resources.unitIcons = Sprites(BATTLE_UNITS); // the defense unit shares the icon of its attack unit
-			resources.boosterIcons = Sprites(new[] { "powerOffensive", "healthOffensive", "medEvac", "lootBonus", "powerDefensive", "healthDefensive" });
+			resources.boosterIcons = Sprites(ATTACK_BOOSTERS.Concat(DEFENSE_BOOSTERS));
 			resources.premiumIcons = Sprites(new[] { "jobExtra", "timeUnits" });
 			resources.durationIcons = Sprites(new[] { "pvpProtection" });
 			resources.skinImages = Sprites(new[] { "default", "desert" });

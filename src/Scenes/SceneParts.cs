@@ -21,6 +21,8 @@ namespace Scenes
 		public static readonly string[] DEFENSE_UNITS = { "trooper2", "gunner", "support2", "assault2", "sniper", "response" };
 		public static readonly string[] TRADE_WARES = { "arms", "car", "cig", "tech" };
 		public static readonly int[] OUTPOSTS = { 3, 7, 12, 18 };
+		public static readonly string[] ATTACK_BOOSTERS = { "powerOffensive", "healthOffensive", "medEvac", "lootBonus" };
+		public static readonly string[] DEFENSE_BOOSTERS = { "powerDefensive", "healthDefensive" };
 		public const int BATTLE_POSITIONS = 6;
 		public const int DEFENSE_POSITIONS = 6;
 
@@ -58,10 +60,16 @@ namespace Scenes
 		/// <summary>
 		/// What a scene file holds for a component's unset serialized fields where the engine's blank placeholders won't do:
 		/// arrays and lists are empty, not null; a reference of a script type that the object belongs to (a parent page, a
-		/// controller above) points to it; a list's scroller sits in its scroll view; a layout group is a vertical one.
+		/// controller above) points to it; a container is a child that shows what the code puts in it; a prefab is an asset
+		/// outside the scene (a blank one, that adds the scripts asked of it); a list's scroller sits in its scroll view; a
+		/// layout group is a grid (the code measures its cells).
 		/// </summary>
 		public static T Parts<T>(T component) where T : Component
 		{
+			if (component.GetType().Assembly == typeof(Component).Assembly)
+			{
+				return component;
+			}
 			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -102,13 +110,23 @@ namespace Scenes
 					}
 				}
 			}
+			if (type == typeof(GameObject) && name.EndsWith("container", StringComparison.OrdinalIgnoreCase))
+			{
+				return Child(component.gameObject, name);
+			}
+			if (name.EndsWith("prefab", StringComparison.OrdinalIgnoreCase) && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+			{
+				return Resources.Load(name, type);
+			}
 			if (typeof(IInfiniteScrollSetup).IsAssignableFrom(type))
 			{
-				return Add(Add<ScrollRect>(component.gameObject, name).gameObject, type, "Content");
+				Component scroller = Add(Add<ScrollRect>(component.gameObject, name).gameObject, type, "Content");
+				Parts(scroller.GetComponent<InfiniteScroll>());
+				return scroller;
 			}
 			if (type == typeof(LayoutGroup))
 			{
-				return Add<VerticalLayoutGroup>(component.gameObject, name);
+				return Add<GridLayoutGroup>(component.gameObject, name);
 			}
 			return null;
 		}
@@ -120,6 +138,20 @@ namespace Scenes
 			T part = (T)Add(owner.gameObject, info.FieldType, field, active: active);
 			info.SetValue(owner, part);
 			return part;
+		}
+
+		/// <summary>The template row of a page's list (the list makes its rows from it): a child of the page, so that it points back to it.</summary>
+		public static T Rows<T>(Component page, Component scroller) where T : Component
+		{
+			T row = Add<T>(page.gameObject, typeof(T).Name, active: false);
+			scroller.GetComponent<InfiniteScroll>().itemPrefab = row.gameObject;
+			return row;
+		}
+
+		/// <summary>A plain child for each name, in order.</summary>
+		public static GameObject[] Children(GameObject parent, IEnumerable<string> names, bool active = true)
+		{
+			return names.Select(n => Child(parent, n, active: active)).ToArray();
 		}
 
 		/// <summary>One child with the component for each name, in order.</summary>

@@ -12,6 +12,7 @@ namespace UnityEngine
         internal bool awoken;
         internal bool running;
         internal bool started;
+        internal bool prefilled;
 
         public GameObject gameObject
         {

@@ -174,7 +174,11 @@ namespace UnityEngine
             if (!mb.awoken)
             {
                 mb.awoken = true;
-                Placeholders.Fill(mb);
+                if (!mb.prefilled)
+                {
+                    mb.prefilled = true;
+                    Placeholders.Fill(mb);
+                }
                 behaviours.Add(mb);
                 Message(mb, "Awake");
                 if (mb.isDestroyed || !mb.owner.activeInHierarchy)
@@ -235,6 +239,31 @@ namespace UnityEngine
 
         internal static void ActivateTree(GameObject go)
         {
+            PrefillTree(go);
+            ActivateTreeNow(go);
+        }
+
+        // As a scene's serialized fields exist before any Awake, the placeholders of every script of a tree that
+        // becomes active (its inactive parts too) are made before any of them wakes.
+        private static void PrefillTree(GameObject go)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && !mb.awoken && !mb.isDestroyed && !mb.prefilled)
+                {
+                    mb.prefilled = true;
+                    Placeholders.Fill(mb);
+                }
+            }
+            foreach (Transform child in go.transform.children.ToArray())
+            {
+                PrefillTree(child.owner);
+            }
+        }
+
+        private static void ActivateTreeNow(GameObject go)
+        {
             if (!go.activeInHierarchy)
             {
                 return;
@@ -251,7 +280,7 @@ namespace UnityEngine
             {
                 if (child.owner.activeSelfValue)
                 {
-                    ActivateTree(child.owner);
+                    ActivateTreeNow(child.owner);
                 }
             }
         }

@@ -58,7 +58,17 @@ namespace UnityEngine
                 foreach (FieldInfo field in SerializedFields(mb.GetType()))
                 {
                     Type type = field.FieldType;
-                    if (!typeof(Object).IsAssignableFrom(type) || field.GetValue(mb) != null)
+                    if (field.GetValue(mb) != null)
+                    {
+                        continue;
+                    }
+                    if (type.IsArray || typeof(System.Collections.IList).IsAssignableFrom(type))
+                    {
+                        // serialized arrays and lists are empty, never null
+                        field.SetValue(mb, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+                        continue;
+                    }
+                    if (!typeof(Object).IsAssignableFrom(type))
                     {
                         continue;
                     }
