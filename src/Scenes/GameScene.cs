@@ -5,6 +5,7 @@ using battle;
 using battle.defense;
 using battle.play;
 using battle.start;
+using drataVio.core;
 using drataVio.map;
 using drataVio.town;
 using prefabs;
@@ -129,6 +130,7 @@ namespace Scenes
 			ui._overlay = BuildOverlay(Add<OverlayController>(uiRoot, "Overlay"));
 			ui._headUpDisplay = BuildHeadUpDisplay(Add<HeadUpDisplayController>(uiRoot, "HeadUpDisplay"), game, battle);
 			game.chatOverlay = Add<ChatOverlay>(uiRoot, "ChatOverlay");
+			Add<LoadingIndicator>(uiRoot, "LoadingIndicator"); // shown while a request runs
 			town.cameraController.screenFader = Add<ScreenFader>(uiRoot, "ScreenFader", active: false); // shown while the camera moves
 			game.feedback = ui._overlay.feedback;
 
@@ -392,6 +394,13 @@ namespace Scenes
 					case ProfilePagesController p: BuildProfile(p); break;
 					case GroupPagesController p: BuildGroup(p); break;
 					case Training p: BuildTraining(p); break;
+				}
+				if (tag == "nameOrLogin" || tag == "userBlocked") // the fixed labels, translated
+				{
+					foreach (string key in new[] { tag + ".title", tag + ".text" })
+					{
+						Add<Text>(page.gameObject, key).gameObject.AddComponent<Translator>()._key = key;
+					}
 				}
 			}
 

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     // J1's branches that only a fresh start takes, run as a user runs them: the player, with its commands on standard input,
-    // against a second server stand-in whose user has a name, unread news and battles, and an active PIN.
+    // against a second server stand-in whose user has a name, unread news and battles, and an active PIN; then J7's quit.
     public class FirstStartTests
     {
         [Fact]
@@ -16,11 +16,12 @@ namespace Tests
         {
             var output = RunPlayer(@"{""user"": {""name"": ""Rocco"", ""numUnreadNews"": 1, ""numUnreadBattles"": 1}}",
                 @"{""result"": {""hasActivePin"": true, ""token"": ""stand-in-device-token-1001""}}",
-                "wait 4", "show NewsPage", "show EnterPin", "show FeedbackController", "call FeedbackController.OnClick", "wait 2", "quit");
+                "wait 4", "show NewsPage", "show EnterPin", "show FeedbackController", "call FeedbackController.OnClick", "wait 2", "call GameController.Quit");
 
             Assert.Contains("Welcome to Mercenary Wars", output);
             Assert.DoesNotContain("! no active EnterPin", output);
             Assert.Contains("performing markBattlesRead", output.Substring(output.IndexOf("> call FeedbackController.OnClick")));
+            Assert.Contains("Application.Quit", output.Substring(output.IndexOf("> call GameController.Quit")));
         }
 
         private static string RunPlayer(string models, string initApp, params string[] commands)
