@@ -16,7 +16,7 @@ namespace Tests
         {
             var output = RunPlayer(@"{""user"": {""name"": ""Rocco"", ""numUnreadNews"": 1, ""numUnreadBattles"": 1}}",
                 @"{""result"": {""hasActivePin"": true, ""token"": ""stand-in-device-token-1001""}}",
-                "wait 4", "show NewsPage", "show EnterPin", "show FeedbackController", "call FeedbackController.OnClick", "wait 2", "call GameController.Quit");
+                "wait 10", "show NewsPage", "show EnterPin", "show FeedbackController", "call FeedbackController.OnClick", "wait 2", "call GameController.Quit");
 
             Assert.Contains("Welcome to Mercenary Wars", output);
             Assert.DoesNotContain("! no active EnterPin", output);

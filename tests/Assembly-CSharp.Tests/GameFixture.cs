@@ -23,6 +23,8 @@ namespace Tests
         private readonly StringBuilder _console = new StringBuilder();
         private readonly TextWriter _originalOut = Console.Out;
 
+        private int _pendingRequests;
+
         public string DataDir { get; }
 
         public GameFixture()
@@ -52,6 +54,8 @@ namespace Tests
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(DataDir, "persistent"));
             Console.SetOut(new TeeWriter(_originalOut, _console));
 
+            drataVio.App.OnStartRequest += () => _pendingRequests++;
+            drataVio.App.OnEndRequest += () => _pendingRequests--;
             PlayerLoop.RegisterScene("LoadingScreen", Scenes.LoadingScreenScene.Build);
             PlayerLoop.RegisterScene("Game", Scenes.GameScene.Build);
             PlayerLoop.LoadScene("LoadingScreen");
@@ -77,11 +81,13 @@ namespace Tests
             RunUntil(() => clock.Elapsed.TotalSeconds >= seconds, seconds + 5);
         }
 
-        // A command as the player types it; frames run until the answers it asks for have arrived.
+        // A command as the player types it; frames run until the answers it asked for have arrived.
         public void Do(string command)
         {
             Commands.Execute(command, Console.Out);
             Run(0.2);
+            RunUntil(() => _pendingRequests <= 0);
+            Run(0.1);
         }
 
         public string Show(string name)
