@@ -291,7 +291,8 @@ namespace Scenes
 					case PvPDetailsPage p: p.battleController = battle; break;
 					case RevengeDetailsPage p: p.battleController = battle; break;
 					case GroupWarSectorDetailsPage p: p.battleController = battle; break;
-					case BuildingUpgradePage p: p.type = BUILDINGS[0]; break; // until the building menu sets the one tapped
+					case BuildingUpgradePage p: p.type = BUILDINGS[0]; BuildUpgradePage(p); break; // until the building menu sets the one tapped
+					case NextListPage p: p.itemPrefab._nextListIcons = Sprites(new[] { "building", "unit" }); break; // by the job's class
 					case BattleStartUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, BATTLE_UNITS); break;
 					case BattleDefenseUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, DEFENSE_UNITS); break;
 					case MenuPage p: p.gameController = game; break;
@@ -315,6 +316,17 @@ namespace Scenes
 				}
 			}
 			return content;
+		}
+
+		/// <summary>The upgrade page's costs, requirement and effects, each shown in its container.</summary>
+		private static void BuildUpgradePage(BuildingUpgradePage page)
+		{
+			Inside(page, "costsContainer", "money", "time");
+			page.money.amount = Add<Text>(page.money.gameObject, "amount"); // the page shows its costs as it wakes, before they do
+			page.time.amount = Add<Text>(page.time.gameObject, "amount");
+			Inside(page, "requirementContainer", "requirementText");
+			Inside(page, "defaultEffect", "defaultEffectIcon", "defaultEffectText");
+			Inside(page, "storageEffect", "storageEffectIcon", "storageEffectText", "storageEffectBar");
 		}
 
 		/// <summary>The sections of an outpost page, found by their names among the children of its sections.</summary>
@@ -372,6 +384,11 @@ namespace Scenes
 			overlay.build = Add<Build>(root, "Build", active: false);
 			overlay.build.tabs = Child(overlay.build.gameObject, "Tabs").transform;
 			overlay.build.pages = Child(overlay.build.gameObject, "Pages").transform;
+			overlay.build.borders = Child(overlay.build.gameObject, "Borders").transform;
+			foreach (Component part in new Component[] { overlay.build, overlay.build.tabs, overlay.build.pages, overlay.build.borders })
+			{
+				part.gameObject.AddComponent<Animator>(); // the overlay slides in and out
+			}
 			foreach (string tag in new[] { BUILD_BUILDINGS, BUILD_DECORATIONS })
 			{
 				Add<Button>(overlay.build.tabs.gameObject, tag, tag);
@@ -379,8 +396,16 @@ namespace Scenes
 			// the items wake before the script that fills them in: it sits behind them
 			GameObject buildings = Child(overlay.build.pages.gameObject, BUILD_BUILDINGS, BUILD_BUILDINGS, false);
 			BuildItem[] items = AddEach<BuildItem>(Child(buildings, "Items"), BUILDINGS);
+			foreach (BuildItem item in items)
+			{
+				Inside(item, "costsContainer", "money", "time");
+				Inside(item, "additional", "additionalInfo");
+			}
 			Add<BuildPageItems>(buildings, "BuildPageItems").buildItems = items;
-			Add<DecorationPage>(overlay.build.pages.gameObject, BUILD_DECORATIONS, BUILD_DECORATIONS, false);
+			DecorationPage decorations = Add<DecorationPage>(overlay.build.pages.gameObject, BUILD_DECORATIONS, BUILD_DECORATIONS, false);
+			decorations.container = Child(decorations.gameObject, "Items");
+			Inside(decorations.prefab, "costsContainer", "money");
+			Inside(decorations.prefab, "btnActivate", "btnActivateImage", "btnActivateText");
 
 			overlay.fullscreenWindow = Add<FullscreenWindowController>(root, "Fullscreen", active: false);
 			foreach (var (tag, type) in FULLSCREEN_PAGES)

@@ -17,7 +17,7 @@ namespace Scenes
 			GameObject resourceRoot = Root("ResourceHolder");
 			ResourceHolder resources = Parts(resourceRoot.AddComponent<ResourceHolder>());
 			resources.ranks = Sprites(Numbers(1, 8));
-			resources.resources = Sprites(new[] { "money", "moneyDepot" }.Concat(TRADE_WARES));
+			resources.resources = Sprites(new[] { "money", "moneyDepot" }.Concat(TRADE_WARES).Concat(TRADE_WARES.Select(w => w + "Depot")));
 			resources.mapImages = Sprites(OUTPOSTS.Select(o => o.ToString()));
 			resources.buildings = Sprites(BUILDINGS);
 			resources.buildingIcons = Sprites(BUILDINGS);

@@ -15,8 +15,8 @@ namespace Scenes
 	/// </summary>
 	internal static class SceneParts
 	{
-		public static readonly string[] BUILDINGS = { "main", "barracks", "defense", "gym", "energy", "moneyDepot", "bar", "church", "wall" };
-		public static readonly string[] PRODUCTION_BUILDINGS = { "bar" };
+		public static readonly string[] BUILDINGS = { "main", "barracks", "defense", "gym", "energy", "moneyDepot", "bar", "church", "wall", "tattoo", "cig" };
+		public static readonly string[] PRODUCTION_BUILDINGS = { "bar", "tattoo" };
 		public static readonly string[] BATTLE_UNITS = { "trooper", "engineer", "support", "assault", "recon", "specops" };
 		public static readonly string[] DEFENSE_UNITS = { "trooper2", "gunner", "support2", "assault2", "sniper", "response" };
 		public static readonly string[] TRADE_WARES = { "arms", "car", "cig", "tech" };
@@ -138,6 +138,19 @@ namespace Scenes
 			T part = (T)Add(owner.gameObject, info.FieldType, field, active: active);
 			info.SetValue(owner, part);
 			return part;
+		}
+
+		/// <summary>A container of the owner (a GameObject, or a component's object) with parts of the owner in it: they show and hide with it.</summary>
+		public static void Inside(Component owner, string container, params string[] parts)
+		{
+			FieldInfo info = owner.GetType().GetField(container);
+			GameObject box = Child(owner.gameObject, container);
+			info.SetValue(owner, info.FieldType == typeof(GameObject) ? (object)box : Parts(box.AddComponent(info.FieldType)));
+			foreach (string part in parts)
+			{
+				FieldInfo field = owner.GetType().GetField(part);
+				field.SetValue(owner, Add(box, field.FieldType, part));
+			}
 		}
 
 		/// <summary>The template row of a page's list (the list makes its rows from it): a child of the page, so that it points back to it.</summary>

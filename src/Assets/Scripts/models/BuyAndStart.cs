@@ -19,13 +19,15 @@ namespace drataVio.models {
 			return GetCoinsForTime(money / Math.Max(GetMoneyPerHour(), 1) * 3600);
 		}
 
+		// only what the town lacks of the cost is bought: nothing when it has enough
 		public static int GetCoinsForCost(Ware cost) {
 			var prices = Models.all.tradePrices;
-			double money = cost.money
-				+ cost.arms * prices["arms"]
-				+ cost.car * prices["car"]
-				+ cost.cig * prices["cig"]
-				+ cost.tech * prices["tech"];
+			var missing = cost - Models.town.wares;
+			double money = Math.Max(missing.money, 0)
+				+ Math.Max(missing.arms, 0) * prices["arms"]
+				+ Math.Max(missing.car, 0) * prices["car"]
+				+ Math.Max(missing.cig, 0) * prices["cig"]
+				+ Math.Max(missing.tech, 0) * prices["tech"];
 			return GetCoinsForMoney((int)Math.Ceiling(money));
 		}
 	}
