@@ -129,7 +129,7 @@ namespace Scenes
 			ui._content = content;
 			ui._overlay = BuildOverlay(Add<OverlayController>(uiRoot, "Overlay"));
 			ui._headUpDisplay = BuildHeadUpDisplay(Add<HeadUpDisplayController>(uiRoot, "HeadUpDisplay"), game, battle);
-			game.chatOverlay = Add<ChatOverlay>(uiRoot, "ChatOverlay");
+			game.chatOverlay = BuildChatOverlay(Add<ChatOverlay>(uiRoot, "ChatOverlay"));
 			Add<LoadingIndicator>(uiRoot, "LoadingIndicator"); // shown while a request runs
 			town.cameraController.screenFader = Add<ScreenFader>(uiRoot, "ScreenFader", active: false); // shown while the camera moves
 			game.feedback = ui._overlay.feedback;
@@ -355,13 +355,47 @@ namespace Scenes
 					Rows<RevengeEntry>(p, p.revengeScroller)._page = p.brp;
 					break;
 				case ViewThreadsPage p:
-					Rows<ThreadItem>(p, p.threadScroller).threadDisplay = Part<ViewThreadPage>(p, "threadDisplay", false);
+					ViewThreadPage thread = Rows<ThreadItem>(p, p.threadScroller).threadDisplay = Part<ViewThreadPage>(p, "threadDisplay", false);
+					thread.postList = Child(thread.gameObject, "postList");
+					thread.otherPostPrefab = Parts(Resources.Load<ThreadPost>("otherPostPrefab"));
+					thread.replyInput = Add<InputField>(thread.gameObject, "replyInput");
+					thread.replyInput.onValueChanged.AddListener(_ => thread.OnReplyValueChanged());
+					WakeOnce(thread);
+					break;
+				case ComposeMessagePage p:
+					p.recipientsList = Child(p.gameObject, "recipientsList");
+					p.choiceContainer = Child(p.gameObject, "choiceContainer", active: false);
+					p.message = Add<InputField>(p.gameObject, "message");
+					p.message.onValueChanged.AddListener(_ => p.OnMessageValueChanged());
 					break;
 				case FriendlistPage p:
 					FriendlistRowEntity row = Rows<FriendlistRowEntity>(p, p.friendlistScroller);
 					row.friendlistItems = AddEach<FriendlistItem>(row.gameObject, Numbers(0, 5));
+					foreach (FriendlistItem item in row.friendlistItems)
+					{
+						item._colorOnline = Color.green; // the online dot's colors
+						item._colorOffline = Color.black;
+					}
+					Part<InvitationPopup>(p, "invitationPopup", false);
+					break;
+				case PlayerSearchPage p:
+					PlayerSearchResultEntry entry = Rows<PlayerSearchResultEntry>(p, p.playerSearchScroller);
+					entry.addFriend = Add<Button>(entry.gameObject, "addFriend");
+					entry.removeFriend = Add<Button>(entry.gameObject, "removeFriend");
+					Add<Text>(entry.addFriend.gameObject, "Label").gameObject.AddComponent<drataVio.core.Translator>()._key = "profile.addFriend";
+					Add<Text>(entry.removeFriend.gameObject, "Label").gameObject.AddComponent<drataVio.core.Translator>()._key = "profile.removeFriend";
 					break;
 			}
+		}
+
+		/// <summary>A part the code fills before it first shows it: woken once on its own (its blank parts made, as a scene file holds them), then back in its place, hidden.</summary>
+		private static void WakeOnce(Component part)
+		{
+			Transform owner = part.transform.parent;
+			part.transform.SetParent(null, false);
+			part.gameObject.SetActive(true);
+			part.gameObject.SetActive(false);
+			part.transform.SetParent(owner, false);
 		}
 
 		#endregion
@@ -447,6 +481,7 @@ namespace Scenes
 			Part<AvatarIconHolder>(profile.avatar, "iconHolder").avatarIcons = Sprites(Numbers(1, 6));
 			Part<ItemBoxController>(profile.avatar, "itemBox");
 			Part<CartItemListController>(profile.avatar, "cartItemList");
+			WakeOnce(profile.profile); // filled with the user before it shows
 		}
 
 		/// <summary>The group pages: search, create, and the own group with its group wars, member editor and logo editor.</summary>
@@ -521,6 +556,23 @@ namespace Scenes
 			BoosterController booster = Add<BoosterController>(screen, "Booster");
 			booster.boosterButtons = buttons;
 			return booster;
+		}
+
+		#endregion
+
+		#region Chat overlay
+
+		/// <summary>The chat overlay: its window (closed until toggled) holds the channel buttons, the channel's messages and the input.</summary>
+		private static ChatOverlay BuildChatOverlay(ChatOverlay chat)
+		{
+			GameObject window = chat.chatWindow = Child(chat.gameObject, "ChatWindow");
+			chat.globalButton = Add<Button>(window, "GlobalButton");
+			chat.groupButton = Add<Button>(window, "GroupButton");
+			chat.channelTitle = Add<Text>(window, "ChannelTitle");
+			chat.messages = Add<Text>(window, "Messages");
+			chat.input = Add<InputField>(window, "Input");
+			chat.sendButton = Add<Button>(window, "SendButton");
+			return chat;
 		}
 
 		#endregion

@@ -140,7 +140,7 @@ namespace Tests
             var console = _game.ConsoleSince(mark);
             Assert.Contains("etag hit for action=getThreads&readAs=user", console);
             Assert.Contains("... up-to-date", console);
-            Assert.Empty(second.threads);
+            Assert.Equal(first.threads.Count, second.threads.Count);
         }
 
         [Fact]

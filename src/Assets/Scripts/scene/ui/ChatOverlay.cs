@@ -76,9 +76,10 @@ namespace scene.ui {
 				});
 		}
 		
-		// only messages of the global channel can be reported
-		public void ReportMessage(int messageID) {
-			if (!Chat.GetChannelMessages(GLOBAL).Any(m => m.messageID == messageID)) {
+		// a message shown, by its line (from 0): only messages of the global channel can be reported
+		public void ReportMessage(int line) {
+			Message msg = _channel == GLOBAL ? Chat.GetChannelMessages(GLOBAL).ElementAtOrDefault(line) : null;
+			if (msg == null) {
 				return;
 			}
 			
@@ -87,7 +88,7 @@ namespace scene.ui {
 				Models.i18n.Get("chat.report.text"),
 				Models.i18n.Get("yes"),
 				dlg => {
-					new ReportGlobalChatMessage(messageID).Run();
+					new ReportGlobalChatMessage(msg.messageID).Run();
 					dlg.SlideOut();
 				},
 				Models.i18n.Get("no"),
