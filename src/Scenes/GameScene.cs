@@ -174,7 +174,7 @@ namespace Scenes
 				building.ruin = Child(building.gameObject, "Ruin", active: false);
 				building.upgradingIcon = Add<Image>(building.gameObject, "UpgradingIcon", active: false);
 				building.infoText = Add<Text>(building.gameObject, "InfoText");
-				if (PRODUCTION_BUILDINGS.Contains(building.name))
+				if (PRODUCTION_BUILDINGS.Contains(building.name) || TRADE_WARES.Contains(building.name)) // a trade ware's depot shows its unloading transport
 				{
 					building.waresIcon = Add<WaresIcon>(building.gameObject, "WaresIcon", active: false);
 					building.waresIcon.background = building.waresIcon.gameObject.AddComponent<Image>();
@@ -336,7 +336,9 @@ namespace Scenes
 			page.sections = sections.transform;
 			Add<OutpostSectionHint>(sections, "Hint", active: false);
 			Add<OutpostSectionBuildings>(sections, "Buildings", active: false);
-			Add<OutpostSectionTransport>(sections, "Transport", active: false);
+			OutpostSectionTransport transport = Add<OutpostSectionTransport>(sections, "Transport", active: false);
+			transport.button = Add<Button>(transport.gameObject, "button");
+			transport.button.gameObject.AddComponent<Image>(); // the button shows the step in its colour
 			Add<OutpostSectionList>(sections, "List", active: false);
 			Add<OutpostSectionSell>(sections, "Sell", active: false).resources = Sprites(TRADE_WARES);
 		}

@@ -15,7 +15,7 @@ namespace Scenes
 	/// </summary>
 	internal static class SceneParts
 	{
-		public static readonly string[] BUILDINGS = { "main", "barracks", "defense", "gym", "energy", "moneyDepot", "bar", "church", "wall", "tattoo", "cig" };
+		public static readonly string[] BUILDINGS = { "main", "barracks", "defense", "gym", "energy", "moneyDepot", "bar", "church", "wall", "tattoo", "arms", "car", "cig", "tech" };
 		public static readonly string[] PRODUCTION_BUILDINGS = { "bar", "tattoo" };
 		public static readonly string[] BATTLE_UNITS = { "trooper", "engineer", "support", "assault", "recon", "specops" };
 		public static readonly string[] DEFENSE_UNITS = { "trooper2", "gunner", "support2", "assault2", "sniper", "response" };

@@ -151,9 +151,11 @@ namespace Tests
             Assert.Equal(100, BuyAndStart.GetMoneyPerHour());
 
             var wares = Models.town.wares;
+            var armsPrice = Models.all.tradePrices["arms"];
             try
             {
                 Models.town.wares = new Ware(1000, 0, 0, 0, 0);
+                Models.all.tradePrices["arms"] = 12.5;
                 Assert.Equal(0, BuyAndStart.GetCoinsForCost(new Ware(1000, 0, 0, 0, 0)));
                 Assert.Equal(12, BuyAndStart.GetCoinsForCost(new Ware(1100, 0, 0, 0, 0)));
                 Assert.Equal(12, BuyAndStart.GetCoinsForCost(new Ware(500, 8, 0, 0, 0)));
@@ -162,6 +164,7 @@ namespace Tests
             finally
             {
                 Models.town.wares = wares;
+                Models.all.tradePrices["arms"] = armsPrice;
             }
         }
 

@@ -84,7 +84,7 @@ namespace prefabs {
 			int amount = Mathf.Min(current, maximum);
             string state = Models.con.outposts[transport.outpostID].name;
 
-			if ( transport.dtEnd != null ) {
+			if ( !transport.IsLoading() ) {
 				amount = transport.amount;
 			}
 
