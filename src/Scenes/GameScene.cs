@@ -96,6 +96,12 @@ namespace Scenes
 			("shop_durationItems", typeof(ShopPageDurationItems)),
 		};
 
+		// the languages App sets its locale for (the option's value is its index)
+		private static readonly (string code, string title)[] LANGUAGES = {
+			("en", "English"), ("de", "Deutsch"), ("fr", "Français"), ("it", "Italiano"),
+			("pt", "Português"), ("ru", "Русский"), ("es", "Español"), ("tr", "Türkçe"),
+		};
+
 		private const string BATTLE_POSITION = "battlePosition";
 		private const string BUILD_BUILDINGS = "build_strategic";
 		private const string BUILD_DECORATIONS = "build_decoration";
@@ -296,6 +302,7 @@ namespace Scenes
 					case BattleStartUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, BATTLE_UNITS); break;
 					case BattleDefenseUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, DEFENSE_UNITS); break;
 					case MenuPage p: p.gameController = game; break;
+					case SettingsPage p: BuildSettings(p); break;
 				}
 			}
 
@@ -327,6 +334,30 @@ namespace Scenes
 			Inside(page, "requirementContainer", "requirementText");
 			Inside(page, "defaultEffect", "defaultEffectIcon", "defaultEffectText");
 			Inside(page, "storageEffect", "storageEffectIcon", "storageEffectText", "storageEffectBar");
+		}
+
+		/// <summary>The settings' rows: a switch for each setting (named after it), the language list, the linked accounts, delete and reset.</summary>
+		private static void BuildSettings(SettingsPage page)
+		{
+			foreach (SettingsEntity row in AddEach<SettingsEntity>(page.gameObject, new[] { "music", "sound", "buildingLevel", "chat", "chat_global" }))
+			{
+				row.settingName = row.name;
+			}
+			Add<PushSettingsEntity>(page.gameObject, "pushMessages").settingName = "pushMessages";
+			Add<SettingsEntity>(page.gameObject, "friendlist").settingName = "friendlist";
+
+			// each language's option shows its flag, named after its language code
+			ListBox languages = Part<ListBox>(Add<LanguageSettingsEntity>(page.gameObject, "language"), "languageOptions");
+			languages.titleText = Add<Text>(languages.gameObject, "Title");
+			languages.changeTitleToSelectedOption = true;
+			Sprite[] flags = Sprites(LANGUAGES.Select(l => l.code));
+			languages.options = LANGUAGES.Select((l, i) => new ListBox.Option(i, l.title, flags[i])).ToList();
+
+			Add<WebAccountSettingEntity>(page.gameObject, "webAccount");
+			Add<FacebookSettingEntity>(page.gameObject, "facebook");
+			Add<PlayAccountSettingEntity>(page.gameObject, "playAccount");
+			Add<DeleteAccountSettingEntity>(page.gameObject, "delete");
+			Add<ResetAccountSettingEntity>(page.gameObject, "reset");
 		}
 
 		/// <summary>The sections of an outpost page, found by their names among the children of its sections.</summary>
@@ -455,6 +486,13 @@ namespace Scenes
 					case ProfilePagesController p: BuildProfile(p); break;
 					case GroupPagesController p: BuildGroup(p); break;
 					case Training p: BuildTraining(p); break;
+					case NameOrLogin p:
+						Input(p, "input", p.OnUsernameValueChanged);
+						p.hintText = Add<Text>(p.hintContainer = Child(p.gameObject, "hintContainer", active: false), "hintText"); // the hint in its box
+						break;
+					case LoginWithCredentials p: Input(p, "usernameOrEmailInput", p.OnUsernameOrEmailValueChanged); break;
+					case EnterPin p: Input(p, "pinInput", p.OnPinValueChanged); break;
+					case AddCredentials p: Input(p, "emailInput", p.OnEmailInputChanged); break;
 				}
 				if (tag == "nameOrLogin" || tag == "userBlocked") // the fixed labels, translated
 				{
@@ -469,6 +507,14 @@ namespace Scenes
 			overlay.paymentPopup = Add<PaymentPopup>(root, "PaymentPopup", active: false);
 			overlay.dialog = Add<Dialog>(root, "Dialog", active: false);
 			return overlay;
+		}
+
+		/// <summary>An input field of a page, on its background image, whose typing runs the page's check of it.</summary>
+		private static void Input(Component page, string field, Action check)
+		{
+			InputField input = Part<InputField>(page, field);
+			input.gameObject.AddComponent<Image>();
+			input.onValueChanged.AddListener(text => check());
 		}
 
 		/// <summary>The profile's pages: one shows at a time.</summary>

@@ -283,8 +283,8 @@ io.on('connection', (socket) => {
     }
   });
 
-  socket.on('joinRoom', (room) => { if (typeof room === 'string') socket.join(room); });
-  socket.on('leaveRoom', (room) => { if (typeof room === 'string') socket.leave(room); });
+  socket.on('joinRoom', (room) => { if (typeof room === 'string') { socket.join(room); console.log('joinRoom ' + room); } });
+  socket.on('leaveRoom', (room) => { if (typeof room === 'string') { socket.leave(room); console.log('leaveRoom ' + room); } });
 });
 
 httpServer.listen(PORT, HOST, () => {

@@ -126,9 +126,11 @@ namespace UnityEngine
             Lifecycle.Broadcast("OnApplicationPause", paused);
         }
 
+        // As in Unity, the PlayerPrefs are written when the application quits.
         public static void ApplicationQuit()
         {
             Lifecycle.Broadcast("OnApplicationQuit", null);
+            PlayerPrefs.Save();
         }
 
         // Destroys every object and forgets the loaded scene, queues, coroutines, invokes and time, so that a test can

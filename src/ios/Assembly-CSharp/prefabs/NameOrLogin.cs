@@ -67,7 +67,7 @@ namespace prefabs {
 				return;
 			}
 
-			var modifyUser = new ModifyUser("name", input.text);
+			var modifyUser = new ModifyUser("name", newName);
 			modifyUser.Run();
 		}
 
