@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using battle;
 using battle.defense;
 using battle.play;
@@ -106,6 +107,7 @@ namespace Scenes
 		private const string BUILD_BUILDINGS = "build_strategic";
 		private const string BUILD_DECORATIONS = "build_decoration";
 
+		private const int BOOSTER_CHARGES = 10; // the most charges of a booster bought at once
 		private const int REGIONS = 29;
 		private const int SECTORS = 10;
 		private const int GROUP_WAR_SECTORS = 10;
@@ -300,7 +302,17 @@ namespace Scenes
 					case BuildingUpgradePage p: p.type = BUILDINGS[0]; BuildUpgradePage(p); break; // until the building menu sets the one tapped
 					case NextListPage p: p.itemPrefab._nextListIcons = Sprites(new[] { "building", "unit" }); break; // by the job's class
 					case BattleStartUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, BATTLE_UNITS); break;
-					case BattleDefenseUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, DEFENSE_UNITS); break;
+					case BattleDefenseUnitPage p:
+						p.buttons = AddEach<UnitSelector>(p.gameObject, DEFENSE_UNITS);
+						Array.ForEach(p.buttons, b => Wired(b));
+						Amount(p, "input", "slider", p.OnInputChange, p.OnSliderChange);
+						Wired(p);
+						break;
+					case BattleBoosterPage p:
+						Amount(p, "input", "slider", p.OnInputChange, p.OnSliderChange).maxValue = BOOSTER_CHARGES;
+						Wired(p);
+						break;
+					case RecruitUnitsPage p: Amount(p, "inputNum", "sliderNum", p.OnInputValueChanged, p.OnSliderChanged); break;
 					case MenuPage p: p.gameController = game; break;
 					case SettingsPage p: BuildSettings(p); break;
 				}
@@ -358,6 +370,44 @@ namespace Scenes
 			Add<PlayAccountSettingEntity>(page.gameObject, "playAccount");
 			Add<DeleteAccountSettingEntity>(page.gameObject, "delete");
 			Add<ResetAccountSettingEntity>(page.gameObject, "reset");
+		}
+
+		/// <summary>
+		/// A component as its prefab holds it where others touch it before it first wakes (its parent wakes first, or its
+		/// opener hands it its data first): each reference still unset is a child named after the field, wired the same way.
+		/// </summary>
+		private static T Wired<T>(T component) where T : Component
+		{
+			foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (field.GetValue(component) != null)
+				{
+					continue;
+				}
+				if (field.FieldType == typeof(GameObject) || field.FieldType == typeof(Transform))
+				{
+					GameObject child = Child(component.gameObject, field.Name);
+					field.SetValue(component, field.FieldType == typeof(Transform) ? (object)child.transform : child);
+				}
+				else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+				{
+					Component part = Add(component.gameObject, field.FieldType, field.Name);
+					field.SetValue(component, part.GetType().Assembly == typeof(Component).Assembly ? part : Wired(part));
+				}
+			}
+			return component;
+		}
+
+		/// <summary>An amount a page is given by typing or sliding: the field and the slider each run the page's handler as they change.</summary>
+		private static Slider Amount(Component page, string input, string slider, Action onInput, Action onSlider)
+		{
+			InputField field = Part<InputField>(page, input);
+			field.textComponent = Add<Text>(field.gameObject, "Text");
+			field.onValueChanged.AddListener(_ => onInput());
+			Slider amount = Part<Slider>(page, slider);
+			amount.wholeNumbers = true;
+			amount.onValueChanged.AddListener(_ => onSlider());
+			return amount;
 		}
 
 		/// <summary>The sections of an outpost page, found by their names among the children of its sections.</summary>
@@ -559,9 +609,19 @@ namespace Scenes
 			foreach (TrainingUnit unit in AddEach<TrainingUnit>(Add<Navigation>(training.gameObject, "Navigation").gameObject, BATTLE_UNITS.Concat(DEFENSE_UNITS)))
 			{
 				unit.type = unit.name;
+				TrainingUnitParts(unit);
 			}
 			SkillManager skills = Part<SkillManager>(training, "skillManager");
-			Part<TrainingUnit>(Part<UnitDisplay>(skills, "unitDisplay"), "unit").type = BATTLE_UNITS[0];
+			TrainingUnitParts(Part<TrainingUnit>(Part<UnitDisplay>(skills, "unitDisplay"), "unit")).type = BATTLE_UNITS[0];
+			Wired(skills); // the page disables it as it opens, before it wakes
+		}
+
+		/// <summary>A unit of the training page, which refreshes it as it opens, before it wakes; its unlock hint is on its lock.</summary>
+		private static TrainingUnit TrainingUnitParts(TrainingUnit unit)
+		{
+			unit.locked = Child(unit.gameObject, "locked");
+			unit.unlockHint = Add<Text>(unit.locked, "unlockHint");
+			return Wired(unit);
 		}
 
 		#endregion
