@@ -104,6 +104,7 @@ namespace Scenes
 		};
 
 		private const string BATTLE_POSITION = "battlePosition";
+		private static readonly string[] LIBERATION_REWARDS = { "money", "coin", "rankPoints" };
 		private const string BUILD_BUILDINGS = "build_strategic";
 		private const string BUILD_DECORATIONS = "build_decoration";
 
@@ -251,14 +252,21 @@ namespace Scenes
 			battle.townController = town;
 			battle.worldCamera = town.cameraController.camera;
 			battle.unitsContainer = Child(root, "Units");
-			battle.unitPrefabs = BATTLE_UNITS.Select(Prefab).ToArray();
-			battle.unitNpcPrefabs = BATTLE_UNITS.Select(u => Prefab(u + "Npc")).ToArray();
+			battle.unitPrefabs = BATTLE_UNITS.Select(u => UnitPrefab(u, u)).ToArray();
+			battle.unitNpcPrefabs = BATTLE_UNITS.Select(u => UnitPrefab(u + "Npc", u)).ToArray();
 			battle.attackerSpawnPoint = Child(root, "AttackerSpawnPoint");
 			battle.defenderSpawnPoint = Child(root, "DefenderSpawnPoint");
 
 			battle.battlePlay = Add<BattlePlayController>(root, "Play", active: false);
 			battle.battlePlay.attackerStages = Stages(Child(root, "AttackerStages"), BATTLE_POSITIONS);
 			battle.battlePlay.defenderStages = Stages(Child(root, "DefenderStages"), DEFENSE_POSITIONS);
+			// the name plates of a battle played show the boosters of their side, an icon each
+			foreach (string plate in new[] { "ownNamePlate", "opponentNamePlate" })
+			{
+				GameObject boosters = Child(battle.battlePlay.gameObject, plate + "Boosters");
+				Part<BattlePartyOverlayController>(battle.battlePlay, plate).boosterContainer = boosters.transform;
+				AddEach<Image>(boosters, ATTACK_BOOSTERS);
+			}
 
 			// the positions stand on the battle ground; the screens set them up as they open
 			battle.battleStart = Add<BattleStartController>(root, "Start", active: false);
@@ -268,6 +276,23 @@ namespace Scenes
 			battle.battleDefense = Add<BattleDefenseController>(root, "Defense", active: false);
 			battle.battleDefense.positions = AddEach<DefensePositionController>(Child(root, "DefensePositions"), Numbers(1, DEFENSE_POSITIONS), BATTLE_POSITION);
 			return battle;
+		}
+
+		/// <summary>
+		/// A unit's prefab (the n-th offense unit's serves the n-th defense unit too): the unit with its animator, whose
+		/// controller plays its clips; a shot lasts as long as the unit's shooting loop, its behaviours end the shot and the death.
+		/// </summary>
+		private static GameObject UnitPrefab(string name, string type)
+		{
+			GameObject prefab = Prefab(name);
+			UnitController unit = Parts(prefab.AddComponent<UnitController>());
+			unit.animator = prefab.AddComponent<Animator>();
+			unit.animator.runtimeAnimatorController = new RuntimeAnimatorController()
+				.AddState("dead", "dead", 1f, typeof(UnitDeadStateMachine))
+				.AddState("shooting", "shooting", UnitController.shootLoopTime[type], typeof(UnitShootStateMachine))
+				.AddState("running", "running", 1f)
+				.AddState("idle", null, 1f);
+			return prefab;
 		}
 
 		/// <summary>Where the units of a side stand in each of the three stages of a battle played.</summary>
@@ -301,7 +326,10 @@ namespace Scenes
 					case GroupWarSectorDetailsPage p: p.battleController = battle; break;
 					case BuildingUpgradePage p: p.type = BUILDINGS[0]; BuildUpgradePage(p); break; // until the building menu sets the one tapped
 					case NextListPage p: p.itemPrefab._nextListIcons = Sprites(new[] { "building", "unit" }); break; // by the job's class
-					case BattleStartUnitPage p: p.buttons = AddEach<UnitSelector>(p.gameObject, BATTLE_UNITS); break;
+					case BattleStartUnitPage p:
+						p.buttons = AddEach<UnitSelector>(p.gameObject, BATTLE_UNITS);
+						Amount(p, "input", "slider", p.OnInputChange, p.OnSliderChange);
+						break;
 					case BattleDefenseUnitPage p:
 						p.buttons = AddEach<UnitSelector>(p.gameObject, DEFENSE_UNITS);
 						Array.ForEach(p.buttons, b => Wired(b));
@@ -530,9 +558,23 @@ namespace Scenes
 				Component page = Add(overlay.fullscreenWindow.gameObject, type, tag, tag, false);
 				switch (page)
 				{
-					case SectorLiberation p: overlay.sectorLiberation = p; break;
+					case SectorLiberation p:
+						overlay.sectorLiberation = p;
+						p.rewardContainer = Child(p.gameObject, "rewardContainer").transform;
+						foreach (LiberationRewardItem reward in AddEach<LiberationRewardItem>(p.rewardContainer.gameObject, LIBERATION_REWARDS))
+						{
+							reward.type = reward.name;
+						}
+						break;
 					case GroupWarResult p: overlay.groupWarResult = p; break;
-					case BattleReport p: overlay.battleReport = p; break;
+					case BattleReport p:
+						overlay.battleReport = p;
+						// the remains of each unit of a side, in the order of its units
+						p.myRemainingUnits = Child(p.gameObject, "myRemainingUnits").transform;
+						p.opponentRemainingUnits = Child(p.gameObject, "opponentRemainingUnits").transform;
+						AddEach<RemainingUnit>(p.myRemainingUnits.gameObject, Numbers(1, BATTLE_UNITS.Length));
+						AddEach<RemainingUnit>(p.opponentRemainingUnits.gameObject, Numbers(1, DEFENSE_UNITS.Length));
+						break;
 					case ProfilePagesController p: BuildProfile(p); break;
 					case GroupPagesController p: BuildGroup(p); break;
 					case Training p: BuildTraining(p); break;

@@ -118,6 +118,7 @@ namespace UnityEngine
             RunPendingLoads();
             Lifecycle.RunStartsAndUpdates();
             CoroutineRunner.RunFrame();
+            Animator.RunFrame(deltaTime);
             ProcessDestroyQueue();
         }
 

@@ -1,4 +1,7 @@
-// Part of the Unity engine stand-in: Animator, a plain stand-in without animation clips: it keeps the state played and the parameters set; no clip runs, so no state machine behaviour or animation event is called.
+// Part of the Unity engine stand-in: Animator, a plain stand-in without animation clips: it keeps the state played and the parameters set; no clip runs, so no animation event is called.
+// An animator given a RuntimeAnimatorController (the stand-in of a controller asset: its states, each played while its bool
+// parameter is set, a loop of it lasting its length) plays those states frame by frame and calls their state machine behaviours.
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -57,8 +60,19 @@ namespace UnityEngine
         private int _stateHash;
         private int _statePathHash;
         private double _time;
+        private RuntimeAnimatorController _controller;
+        private RuntimeAnimatorController.State _state;
+        private float _stateTime;
+        private readonly Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]> _behaviours =
+            new Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]>();
 
         public float speed { get; set; } = 1f;
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return _controller; }
+            set { _controller = value; }
+        }
 
         // Unity hashes names with CRC-32.
         public static int StringToHash(string name)
@@ -122,6 +136,10 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            if (_state != null)
+            {
+                return new AnimatorStateInfo(_stateHash, _statePathHash, _stateTime / _state.length, _state.length);
+            }
             return new AnimatorStateInfo(_stateHash, _statePathHash, 0f, 0f);
         }
 
@@ -170,9 +188,99 @@ namespace UnityEngine
         {
             return _time;
         }
+
+        // Once a frame, after the scripts' Update and coroutines: the animators of active objects play their controller's states.
+        internal static void RunFrame(float deltaTime)
+        {
+            foreach (Object o in PlayerLoop.FindObjects(typeof(Animator), false))
+            {
+                Animator animator = (Animator)o;
+                if (animator._controller != null && animator.enabledValue)
+                {
+                    Lifecycle.Guard(() => animator.Advance(deltaTime * animator.speed));
+                }
+            }
+        }
+
+        // The first state whose bool is set plays (else the one without a bool); a change of state exits the old one and
+        // enters the new one, as Unity's transitions do; the state playing is updated every frame.
+        private void Advance(float deltaTime)
+        {
+            _time += deltaTime;
+            RuntimeAnimatorController.State next = null;
+            foreach (RuntimeAnimatorController.State state in _controller.states)
+            {
+                if (state.condition == null ? next == null : GetBool(state.condition))
+                {
+                    next = state;
+                    if (state.condition != null)
+                    {
+                        break;
+                    }
+                }
+            }
+            if (next != _state)
+            {
+                if (_state != null)
+                {
+                    Call(_state, (b, info) => b.OnStateExit(this, info, 0));
+                }
+                _state = next;
+                _stateTime = 0f;
+                if (_state == null)
+                {
+                    return;
+                }
+                Play(_state.name);
+                Call(_state, (b, info) => b.OnStateEnter(this, info, 0));
+                return;
+            }
+            if (_state != null)
+            {
+                _stateTime += deltaTime;
+                Call(_state, (b, info) => b.OnStateUpdate(this, info, 0));
+            }
+        }
+
+        // Each animator has its own instances of a state's behaviours, as in Unity.
+        private void Call(RuntimeAnimatorController.State state, Action<StateMachineBehaviour, AnimatorStateInfo> call)
+        {
+            StateMachineBehaviour[] behaviours;
+            if (!_behaviours.TryGetValue(state, out behaviours))
+            {
+                behaviours = Array.ConvertAll(state.behaviours, t => (StateMachineBehaviour)Activator.CreateInstance(t));
+                _behaviours[state] = behaviours;
+            }
+            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+            foreach (StateMachineBehaviour behaviour in behaviours)
+            {
+                call(behaviour, info);
+            }
+        }
     }
 
-    // Behaviours of animator states; the stand-in Animator has no states that would call them.
+    // Stand-in of an animator controller asset (built by a scene): its states in order, each with the bool parameter that
+    // plays it (null: the state played when no other is), the seconds a loop of its clip lasts and its behaviours' types.
+    public class RuntimeAnimatorController : Object
+    {
+        public sealed class State
+        {
+            public string name;
+            public string condition;
+            public float length;
+            public Type[] behaviours;
+        }
+
+        public readonly List<State> states = new List<State>();
+
+        public RuntimeAnimatorController AddState(string name, string condition, float length, params Type[] behaviours)
+        {
+            states.Add(new State { name = name, condition = condition, length = length, behaviours = behaviours });
+            return this;
+        }
+    }
+
+    // Behaviours of animator states, called by an animator playing its controller's states.
     public abstract class StateMachineBehaviour : Object
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)

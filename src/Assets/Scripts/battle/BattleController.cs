@@ -79,7 +79,7 @@ namespace battle
 
 			HideViews();
 
-            townController.cameraController.SetView(CameraController.TOWN);
+            townController.cameraController.SetView(CameraController.TOWN, false);
 			
 			townController.cameraController.SetView(CameraController.BATTLE, true, () =>
 			{
@@ -101,6 +101,8 @@ namespace battle
 
 		public void ShowBattleStart(BattleTargetModel target, BattleReturnFlag returnFlags)
 		{
+			_returnFlags = returnFlags;
+
 			HideViews();
 
             townController.cameraController.SetView(CameraController.BATTLE, true, () =>

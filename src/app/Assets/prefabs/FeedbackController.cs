@@ -61,8 +61,9 @@ public class FeedbackController : MonoBehaviour {
 	public void DiscardBattleReport(int battleID) {
 		_queue.RemoveAll(e => e.battleID == battleID);
 
+		// the battle's report shows now: what comes next waits until the battle is left (BattleController.Hide continues)
 		if (_current != null && _current.battleID == battleID)
-			Next();
+			CloseCurrent();
 	}
 
 	private bool IsQueued(TutorialStep step) {
