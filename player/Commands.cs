@@ -46,7 +46,7 @@ namespace Player
             }
         }
 
-        // call <Type>[#n].<Method> [args…]
+        // call <Type>[#n].<Method> [args…], or call <Type>[#n].<field> to press the Button that field holds
         public static object Call(params string[] words)
         {
             var target = Target(words[0], out var member);
@@ -54,6 +54,12 @@ namespace Player
             var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == member && m.GetParameters().Length >= args.Length
                     && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+            if (method == null && args.Length == 0 && target.GetType().GetField(member)?.GetValue(target) is Button button)
+            {
+                // the button that field holds, pressed: its listeners run if it is active and interactable
+                button.OnPointerClick(null);
+                return null;
+            }
             if (method == null)
             {
                 throw new ArgumentException("no public method " + member + " with " + args.Length + " arguments on " + target.GetType().Name);

@@ -323,7 +323,8 @@ namespace Scenes
 					case SectorDetailsPage p: p.battleController = battle; break;
 					case PvPDetailsPage p: p.battleController = battle; break;
 					case RevengeDetailsPage p: p.battleController = battle; break;
-					case GroupWarSectorDetailsPage p: p.battleController = battle; break;
+					case GroupWarSectorDetailsPage p: p.battleController = battle; BuildGroupWarSectorDetails(p); break;
+					case GroupWarRegistrationPage p: BuildGroupWarRegistration(p); break;
 					case BuildingUpgradePage p: p.type = BUILDINGS[0]; BuildUpgradePage(p); break; // until the building menu sets the one tapped
 					case NextListPage p: p.itemPrefab._nextListIcons = Sprites(new[] { "building", "unit" }); break; // by the job's class
 					case BattleStartUnitPage p:
@@ -436,6 +437,33 @@ namespace Scenes
 			amount.wholeNumbers = true;
 			amount.onValueChanged.AddListener(_ => onSlider());
 			return amount;
+		}
+
+		/// <summary>The registration for the next group war: who registered the group, shown in a frame of its own.</summary>
+		private static void BuildGroupWarRegistration(GroupWarRegistrationPage page)
+		{
+			GameObject registration = Child(page.gameObject, "registration");
+			page.regText = Add<Text>(registration, "regText");
+			page.logo = Add<Logo>(registration, "logo");
+		}
+
+		/// <summary>
+		/// A group-war sector: its owner with the owner's rank and group, each in a frame shown for a player only, the battle
+		/// running there with its countdown, the units it holds, and the attack button (dimmed while a battle runs there).
+		/// </summary>
+		private static void BuildGroupWarSectorDetails(GroupWarSectorDetailsPage page)
+		{
+			page.activeBattleIndicator = Child(page.gameObject, "activeBattleIndicator");
+			page.activeBattleCountdown = Add<Text>(page.activeBattleIndicator, "activeBattleCountdown");
+			page.rankContainer = Child(page.gameObject, "rankContainer");
+			page.rankIcon = Add<Image>(page.rankContainer, "rankIcon");
+			page.rankName = Add<Text>(page.rankContainer, "rankName");
+			page.groupContainer = Child(page.gameObject, "groupContainer");
+			page.groupImage = Add<Logo>(page.groupContainer, "groupImage");
+			page.groupName = Add<Text>(page.groupContainer, "groupName");
+			page.unitContainer = Child(page.gameObject, "unitContainer");
+			page.startBattle = Add<Button>(page.gameObject, "startBattle");
+			page.startBattle.gameObject.AddComponent<CanvasGroup>();
 		}
 
 		/// <summary>The sections of an outpost page, found by their names among the children of its sections.</summary>
@@ -566,7 +594,7 @@ namespace Scenes
 							reward.type = reward.name;
 						}
 						break;
-					case GroupWarResult p: overlay.groupWarResult = p; break;
+					case GroupWarResult p: overlay.groupWarResult = p; BuildGroupWarResult(p); break;
 					case BattleReport p:
 						overlay.battleReport = p;
 						// the remains of each unit of a side, in the order of its units
@@ -627,16 +655,51 @@ namespace Scenes
 		/// <summary>The group pages: search, create, and the own group with its group wars, member editor and logo editor.</summary>
 		private static void BuildGroup(GroupPagesController group)
 		{
-			Part<SearchResultGroup>(Part<SearchPage>(group, "searchPage", false), "result", false);
+			SearchResultGroup result = Part<SearchResultGroup>(Part<SearchPage>(group, "searchPage", false), "result", false);
+			result.membersContainer = Child(result.gameObject, "membersContainer");
+			result.acvContainer = Child(result.gameObject, "acvContainer");
 			LogoBuilder(Part<LogoBuilderPage>(Part<CreatePage>(group, "createPage", false), "logo"));
 			MyGroupPage own = Part<MyGroupPage>(group, "myGroupPage", false);
-			Part<GroupWarsPage>(own, "gwPage", false);
-			Part<MemberPage>(own, "memberEditor", false);
+			own.membersContainer = Child(own.gameObject, "membersContainer");
+			own.acvContainer = Child(own.gameObject, "acvContainer");
+			GroupWarsPage wars = Part<GroupWarsPage>(own, "gwPage", false);
+			GroupWarListEntry war = Rows<GroupWarListEntry>(wars, wars.listScroller);
+			war.result = Add<Button>(war.gameObject, "result");
+			war.result.gameObject.AddComponent<Image>(); // coloured by the war's result
+			MemberEditor(Part<MemberPage>(own, "memberEditor", false));
 			LogoBuilder(Part<LogoBuilderPage>(own, "logoEditor", false));
+		}
+
+		/// <summary>The member editor: a toggle for each group rank (one on at a time, as in a toggle group), the badge's colours.</summary>
+		private static void MemberEditor(MemberPage page)
+		{
+			foreach (RankToggle rank in page.rankToggles = AddEach<RankToggle>(page.gameObject, Numbers(1, 3)).ToList())
+			{
+				rank.rank = int.Parse(rank.name);
+				rank.toggle = Add<Toggle>(rank.gameObject, "toggle");
+				rank.toggle.onValueChanged.AddListener(on =>
+				{
+					page.rankToggles.Where(other => on && other != rank).ToList().ForEach(other => other.isOn = false);
+					page.OnToggleSelect();
+				});
+			}
+			page.memberBadge = Add<GroupMemberBadge>(page.gameObject, "memberBadge");
+			page.memberBadge.colors = Enumerable.Range(1, 8).Select(i => new Color(i / 8f, i / 8f, i / 8f)).ToArray(); // a logo layer's colours
+		}
+
+		/// <summary>A group war's result: the overview, and the details with a list of member scores for each side.</summary>
+		private static void BuildGroupWarResult(GroupWarResult result)
+		{
+			Part<GroupWarOverview>(result, "overview", false);
+			GroupWarDetails details = Part<GroupWarDetails>(result, "details", false);
+			details.myMemberStatsContainer = Child(details.gameObject, "myMemberStatsContainer");
+			details.opponentMemberStatsContainer = Child(details.gameObject, "opponentMemberStatsContainer");
 		}
 
 		private static void LogoBuilder(LogoBuilderPage page)
 		{
+			page._previewLayer = Child(page.gameObject, "previewLayer");
+			page._selectorContainer = Child(page.gameObject, "selectorContainer");
 			string[] layers = { "background", "middle", "foreground" };
 			page._layerSelectors = AddEach<LogoLayerSelector>(page.gameObject, layers);
 			foreach (LogoLayerSelector selector in page._layerSelectors)

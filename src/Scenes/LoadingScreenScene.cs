@@ -32,6 +32,13 @@ namespace Scenes
 			resources.bikeItems = Sprites(Numbers(1, 11));
 			resources.avatarItems = Sprites(Numbers(1, 6));
 			resources.decorationImages = Sprites(Numbers(1, 2));
+			resources.logoGroupBackground = Sprites(Numbers(1, 20)); // a group's image: "background.middle.foreground"
+			resources.logoGroupMiddle = Sprites(Numbers(1, 8));
+			resources.logoGroupForeground = Sprites(Numbers(1, 8));
+			resources.logoGroupColor = Sprites(Numbers(1, 8));
+			resources.logoAdminBackground = Sprites(Numbers(1, 1));
+			resources.logoAdminMiddle = Sprites(Numbers(1, 1));
+			resources.logoAdminForeground = Sprites(Numbers(1, 1));
 
 			GameObject appRoot = Root("App");
 			App app = Parts(appRoot.AddComponent<App>());

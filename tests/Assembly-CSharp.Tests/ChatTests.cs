@@ -17,6 +17,11 @@ namespace Tests
         public ChatTests(GameFixture game)
         {
             _game = game;
+            if (drataVio.models.Models.user.hasGroup)
+            {
+                new LeaveGroup().Run(); // another test's group: these tests start without one
+                game.RunUntil(() => !drataVio.models.Models.user.hasGroup);
+            }
             foreach (Settings setting in new[] { Settings.CHAT_OVERLAY, Settings.CHAT_GLOBAL })
             {
                 if (!setting.IsEnabled())
@@ -33,6 +38,7 @@ namespace Tests
             {
                 chat.ToggleChat();
             }
+            chat.ShowGlobal();
             return chat;
         }
 

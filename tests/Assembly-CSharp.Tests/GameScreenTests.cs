@@ -1,5 +1,6 @@
 using System;
 using drataVio.models;
+using drataVio.models.types;
 using drataVio.tutorial;
 using prefabs;
 using scene;
@@ -65,10 +66,16 @@ namespace Tests
         [Fact]
         public void PushedEventShowsItsFeedbackAndATutorialStepCompletesOnce()
         {
-            for (var i = 0; i < 20 && UiController.overlay.feedback.panel.activeSelf; i++)
+            if (!Settings.CHAT_GLOBAL.IsEnabled())
             {
-                _game.Do("call FeedbackController.Next");
+                Settings.CHAT_GLOBAL.SetValue(true); // the stand-in pushes to the global room
             }
+            UiController.overlay.feedback.Continue(); // a battle left by another test may have held the feedback back
+            for (var i = 0; i < 30; i++) // what other tests left queued: messages, tutorial steps, result pages
+            {
+                UiController.overlay.feedback.Next();
+            }
+            _game.Run(0.2);
             new drataVio.core.actions.CheckNameExists("Pushing").Run();
             _game.RunUntil(() => _game.Show("FeedbackController").Contains(Models.i18n.Get("feedback.rankUp", "rank", Models.i18n.Get("rank_2"))));
             _game.Do("call FeedbackController.Next");

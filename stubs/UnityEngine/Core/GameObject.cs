@@ -136,7 +136,13 @@ namespace UnityEngine
             }
             if (isPrefabStandIn && !isDestroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
-                return AddComponent(type);
+                // a prefab's script has its parts whether or not it is awake yet
+                Component added = AddComponent(type);
+                if (added is MonoBehaviour && !added.awoken)
+                {
+                    Placeholders.Fill((MonoBehaviour)added);
+                }
+                return added;
             }
             return null;
         }

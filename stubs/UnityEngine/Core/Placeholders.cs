@@ -109,7 +109,13 @@ namespace UnityEngine
                 }
                 GameObject holder = new GameObject(fieldName, false);
                 holder.transform.SetParent(mb.transform, false);
-                return holder.AddComponent(type);
+                Component part = holder.AddComponent(type);
+                if (part is MonoBehaviour && !part.awoken)
+                {
+                    // not awake (its owner is inactive): it has its own parts already, as a part of a prefab has
+                    Fill((MonoBehaviour)part);
+                }
+                return part;
             }
             return CreateBlankAsset(type, fieldName);
         }

@@ -202,6 +202,14 @@ namespace UnityEngine
                 if (sceneBuilders.TryGetValue(load.Key, out build) && build != null)
                 {
                     Lifecycle.Guard(build);
+                    // a scene file holds the parts of its inactive objects too, before they wake
+                    foreach (Object found in FindObjects(typeof(MonoBehaviour), true))
+                    {
+                        if (!((MonoBehaviour)found).awoken)
+                        {
+                            Placeholders.Fill((MonoBehaviour)found);
+                        }
+                    }
                 }
                 load.Value.done = true;
             }

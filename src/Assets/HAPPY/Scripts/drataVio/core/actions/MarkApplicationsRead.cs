@@ -5,7 +5,7 @@ namespace drataVio.core.actions
 	class MarkApplicationsRead : AbstractUpdate<DefaultResult>
 	{
 		public MarkApplicationsRead()
-			: base("markAchievementsRead")
+			: base("markApplicationsRead")
 		{
 		}
 	}
