@@ -548,6 +548,11 @@ namespace Scenes
 			overlay.shop = Add<Shop>(root, "Shop", active: false);
 			overlay.shop.tabs = Child(overlay.shop.gameObject, "Tabs").transform;
 			overlay.shop.pages = Child(overlay.shop.gameObject, "Pages").transform;
+			overlay.shop.borders = Child(overlay.shop.gameObject, "Borders").transform;
+			foreach (Component part in new Component[] { overlay.shop, overlay.shop.tabs, overlay.shop.pages, overlay.shop.borders })
+			{
+				part.gameObject.AddComponent<Animator>(); // the shop slides in and out
+			}
 			foreach (var (tag, type) in SHOP_PAGES)
 			{
 				Add<Button>(overlay.shop.tabs.gameObject, tag, tag);
@@ -625,6 +630,7 @@ namespace Scenes
 
 			overlay.feedback = Add<FeedbackController>(root, "Feedback");
 			overlay.paymentPopup = Add<PaymentPopup>(root, "PaymentPopup", active: false);
+			Add<PaymentPopupPage>(overlay.paymentPopup.gameObject, "PaymentPopupPage"); // the offer's products
 			overlay.dialog = Add<Dialog>(root, "Dialog", active: false);
 			return overlay;
 		}
