@@ -174,6 +174,7 @@ namespace Scenes
 			town.cameraController.camera = town.cameraController.gameObject.AddComponent<Camera>();
 			town.decorations = Child(root, "Decorations");
 			Children(town.decorations, Numbers(1, 2), false); // named after the decorations' ids
+			Add<SpecialEventsController>(root, "SpecialEvents"); // the Christmas decoration and its "reward ready" sign
 
 			// the town touches its buildings when it wakes, before they do: their parts are set here
 			GameObject buildings = Child(root, "Buildings");
@@ -344,6 +345,9 @@ namespace Scenes
 					case RecruitUnitsPage p: Amount(p, "inputNum", "sliderNum", p.OnInputValueChanged, p.OnSliderChanged); break;
 					case MenuPage p: p.gameController = game; break;
 					case SettingsPage p: BuildSettings(p); break;
+					case QuestsPage p: Part<Slider>(Rows<QuestEntity>(p, p.questScroller), "_progress").maxValue = 100; break; // progress in percent
+					case SupportPage p: Part<Dropdown>(p, "_categoryDropdown").onValueChanged.AddListener(value => p.OnCategoryChange()); break; // the caption's style
+					case RanksPage p: p.leftCol = Child(p.gameObject, "LeftCol"); p.rightCol = Child(p.gameObject, "RightCol"); break;
 				}
 			}
 
@@ -523,6 +527,20 @@ namespace Scenes
 					entry.removeFriend = Add<Button>(entry.gameObject, "removeFriend");
 					Add<Text>(entry.addFriend.gameObject, "Label").gameObject.AddComponent<drataVio.core.Translator>()._key = "profile.addFriend";
 					Add<Text>(entry.removeFriend.gameObject, "Label").gameObject.AddComponent<drataVio.core.Translator>()._key = "profile.removeFriend";
+					break;
+				case RankingsPage p: // a ranking entry shows the medal of the first three places, or the plain one
+					Part<RankingEntry>(p, "_myRank")._positionSprites = Sprites(Numbers(1, 4));
+					Rows<RankingEntry>(p, p.rankingScroller)._positionSprites = Sprites(Numbers(1, 4));
+					break;
+				case HofPage p:
+					Part<RankingEntry>(p, "myRank")._positionSprites = Sprites(Numbers(1, 4));
+					Part<RankingEntry>(p, "myRankToggle")._positionSprites = Sprites(Numbers(1, 4));
+					Rows<RankingEntry>(p, p.rankingScroller)._positionSprites = Sprites(Numbers(1, 4));
+					p.leaders = AddEach<HofLeader>(p.gameObject, Numbers(1, 3)).ToList();
+					Part<ListBox>(p, "_ddlMonth").changeTitleToSelectedOption = true; // shows the month picked
+					// the month's whole ranking shows when asked for
+					p.currentRanking = Child(p.gameObject, "CurrentRanking", active: false);
+					p.rankingScroller.transform.parent.SetParent(p.currentRanking.transform, false);
 					break;
 			}
 		}

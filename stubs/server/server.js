@@ -12,6 +12,7 @@
 //   Every socket is in the rooms "global" (the client assumes it starts there) and "group"; `joinRoom`/`leaveRoom`
 //   with a room name change that. The server pushes `serverEvents` with ONE array of events {"$type": <name>, ...}.
 // - HTTP POST /api/unity.php (the payment host, form userID and gameID) answers data/offer.json.
+// - HTTP GET /images/<file> answers data/images/<file> (pictures the data links to, e.g. in the news).
 //
 // Data (DATA_DIR, default the folder data/ beside this file):
 // - models.json: the starting state {i18n, con, all, user, town, map, group, wares}, each with its `version`.
@@ -24,10 +25,11 @@
 // - offer.json: the payment host's answer.
 // Templates in any string of the data: "{{name}}" is the request field `name` (in offer.json the form field);
 // "{{$now}}" the time now, "{{$now+3600}}" / "{{$now-60}}" seconds from now (ISO 8601 UTC); "{{$seq}}" a number that
-// counts up; "{{$user.name}}" a value of the state (any model, any path). A string that is one template alone takes
-// the value's JSON type (a field is a string); "|int", "|number", "|bool", "|json", "|string" after the name convert it
-// ("{{value|bool}}": "1"/"true" is true). Templates inside a longer string are replaced by their text.
-// In models.json only the $ templates mean something; they are filled in when the server starts.
+// counts up; "{{$url}}" the server's own URL (http://127.0.0.1:<port>/); "{{$user.name}}" a value of the state (any
+// model, any path). A string that is one template alone takes the value's JSON type (a field is a string); "|int",
+// "|number", "|bool", "|json", "|string" after the name convert it ("{{value|bool}}": "1"/"true" is true).
+// Templates inside a longer string are replaced by their text. In models.json only the $ templates mean something;
+// they are filled in when the server starts.
 //
 // Settings: PORT (default 3000; 0 picks a free port), DATA_DIR. Listens on 127.0.0.1 and prints one line
 // "server stand-in listening on http://127.0.0.1:<port>/".
@@ -95,6 +97,7 @@ function lookup(name, ctx) {
       return new Date(ctx.now + offset * 1000).toISOString().replace(/\.\d{3}Z$/, 'Z');
     }
     if (name === '$seq') return ++seq;
+    if (name === '$url') return 'http://' + HOST + ':' + httpServer.address().port + '/';
     const value = getPath(ctx.state, name.slice(1).split('.'));
     return value === undefined ? null : value;
   }
@@ -261,6 +264,12 @@ const httpServer = http.createServer((req, res) => {
   const url = new URL(req.url, 'http://' + HOST);
   if (req.method === 'POST' && url.pathname === '/api/unity.php') {
     handlePayment(req, res);
+    return;
+  }
+  const image = url.pathname.match(/^\/images\/([A-Za-z0-9_.-]+)$/);
+  if (req.method === 'GET' && image && fs.existsSync(path.join(DATA_DIR, 'images', image[1]))) {
+    res.writeHead(200, { 'content-type': 'image/' + path.extname(image[1]).slice(1) });
+    res.end(fs.readFileSync(path.join(DATA_DIR, 'images', image[1])));
     return;
   }
   res.writeHead(404, { 'content-type': 'text/plain' });
