@@ -24,7 +24,9 @@ namespace Tests
             Assert.Contains("Application.Quit", output.Substring(output.IndexOf("> call GameController.Quit")));
         }
 
-        private static string RunPlayer(string models, string initApp, params string[] commands)
+        // The player run as a process against its own server stand-in, whose data is the stand-in's with these models merged in
+        // (and, when given, this initApp answer); gives what the player printed.
+        internal static string RunPlayer(string models, string initApp, params string[] commands)
         {
             var root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "MercenaryWars.sln")))
@@ -41,7 +43,10 @@ namespace Tests
             var state = JObject.Parse(File.ReadAllText(Path.Combine(data, "models.json")));
             state.Merge(JObject.Parse(models));
             File.WriteAllText(Path.Combine(data, "models.json"), state.ToString());
-            File.WriteAllText(Path.Combine(data, "actions", "initApp.json"), initApp);
+            if (initApp != null)
+            {
+                File.WriteAllText(Path.Combine(data, "actions", "initApp.json"), initApp);
+            }
 
             using var server = Process.Start(new ProcessStartInfo("node", Path.Combine(root, "stubs", "server", "server.js"))
             {

@@ -1,8 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
@@ -24,7 +20,7 @@ namespace Tests
         [Fact]
         public void GroupMemberReadsGroupMailAndChatsInTheGroupChannel()
         {
-            var output = RunPlayer("wait 6", "call ContentController.ShowWindow messages.group", "wait 2", "show ViewThreadsPage",
+            var output = FirstStartTests.RunPlayer(GROUP, null, "wait 6", "call ContentController.ShowWindow messages.group", "wait 2", "show ViewThreadsPage",
                 "call ThreadItem#0.ShowThread", "wait 2", "set ViewThreadPage.replyInput I am in.", "call ViewThreadPage.SendReply", "wait 2",
                 "show ViewThreadPage", "call ChatOverlay.ToggleChat", "call ChatOverlay.ShowGroup", "set ChatOverlay.input Gather at sector 3.",
                 "call ChatOverlay.OnSendClicked", "wait 2", "show ChatOverlay", "call ChatOverlay.ShowGlobal", "show ChatOverlay", "quit");
@@ -40,55 +36,6 @@ namespace Tests
             var global = output.Substring(output.LastIndexOf("> show ChatOverlay", StringComparison.Ordinal));
             Assert.Contains("ChannelTitle: Global chat", global);
             Assert.DoesNotContain("Gather at sector 3.", global);
-        }
-
-        private static string RunPlayer(params string[] commands)
-        {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "MercenaryWars.sln")))
-            {
-                root = Path.GetDirectoryName(root);
-            }
-            var standIn = Path.Combine(root, "stubs", "server", "data");
-            var data = Path.Combine(Path.GetTempPath(), "mw-group-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in Directory.GetFiles(standIn, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(data, Path.GetRelativePath(standIn, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-            var state = JObject.Parse(File.ReadAllText(Path.Combine(data, "models.json")));
-            state.Merge(JObject.Parse(GROUP));
-            File.WriteAllText(Path.Combine(data, "models.json"), state.ToString());
-
-            using var server = Process.Start(new ProcessStartInfo("node", Path.Combine(root, "stubs", "server", "server.js"))
-            {
-                RedirectStandardOutput = true,
-                Environment = { ["PORT"] = "0", ["DATA_DIR"] = data }
-            });
-            try
-            {
-                var url = Regex.Match(server.StandardOutput.ReadLine() ?? "", @"http://127\.0\.0\.1:\d+/").Value;
-                using var player = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "player.dll"))
-                {
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    Environment =
-                    {
-                        ["GAME_SERVER_URL"] = url, ["PAYMENT_URL"] = url,
-                        ["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(data, "persistent")
-                    }
-                });
-                player.StandardInput.Write(string.Join("\n", commands) + "\n");
-                player.StandardInput.Close();
-                var output = player.StandardOutput.ReadToEnd();
-                Assert.True(player.WaitForExit(60000));
-                return output;
-            }
-            finally
-            {
-                server.Kill();
-            }
         }
     }
 }
