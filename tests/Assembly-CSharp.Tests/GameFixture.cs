@@ -97,6 +97,16 @@ namespace Tests
             return writer.ToString();
         }
 
+        // Closes the dialog shown, giving its text.
+        public static string CloseDialog()
+        {
+            var dialog = Dialog.GetInstance();
+            Assert.True(dialog.gameObject.activeSelf);
+            var text = dialog.text.text;
+            dialog.SlideOut();
+            return text;
+        }
+
         // What the console showed since the mark.
         public int Mark()
         {

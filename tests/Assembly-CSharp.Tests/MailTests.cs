@@ -31,15 +31,6 @@ namespace Tests
             return Object.FindObjectOfType<ViewThreadPage>().postList.GetComponentsInChildren<ThreadPost>().Select(p => p.message.text).ToArray();
         }
 
-        private static string CloseDialog()
-        {
-            var dialog = Dialog.GetInstance();
-            Assert.True(dialog.gameObject.activeSelf);
-            var text = dialog.text.text;
-            dialog.SlideOut();
-            return text;
-        }
-
         [Fact]
         public void ThreadIsReadAnsweredAndClosed()
         {
@@ -70,7 +61,7 @@ namespace Tests
             Window.Hide(false);
             _game.Do("call ContentController.ShowWindow messages.composeMessage");
             _game.Do("call ComposeMessagePage.Send");
-            Assert.Equal("Please choose a recipient.", CloseDialog());
+            Assert.Equal("Please choose a recipient.", GameFixture.CloseDialog());
 
             _game.Do("set ComposeMessagePage.searchInput Va");
             _game.Do("call ComposeMessagePage.StartGetSuggestions");
@@ -86,7 +77,7 @@ namespace Tests
             Assert.False(page.submitButton.interactable);
 
             _game.Do("call ComposeMessagePage.Send");
-            Assert.Equal("Please write a message.", CloseDialog());
+            Assert.Equal("Please write a message.", GameFixture.CloseDialog());
             _game.Do("set ComposeMessagePage.message Meet at the harbor tonight.");
             Assert.True(page.submitButton.interactable);
             var mark = _game.Mark();
@@ -119,7 +110,7 @@ namespace Tests
             Assert.Equal("Mira", profile.usernameText.text);
             _game.Do("call ProfilePageController.ShowSendMailBox");
             _game.Do("call ProfilePageController.SendMail");
-            Assert.Equal("Please write a message.", CloseDialog());
+            Assert.Equal("Please write a message.", GameFixture.CloseDialog());
             _game.Do("set ProfilePageController.sendMailInput Good game yesterday!");
             mark = _game.Mark();
             _game.Do("call ProfilePageController.SendMail");

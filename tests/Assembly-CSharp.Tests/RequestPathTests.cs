@@ -40,15 +40,6 @@ namespace Tests
             return _game.ConsoleSince(mark);
         }
 
-        private static string CloseDialog()
-        {
-            var dialog = Dialog.GetInstance();
-            Assert.True(dialog.gameObject.activeSelf);
-            var text = dialog.text.text;
-            dialog.SlideOut();
-            return text;
-        }
-
         [Fact]
         public void SuccessHandsTheResultOn()
         {
@@ -64,7 +55,7 @@ namespace Tests
             Run("Refused", out var success, out var error);
             Assert.Null(success);
             Assert.Equal("Name refused by the server", error.msg);
-            Assert.Equal("Name refused by the server", CloseDialog());
+            Assert.Equal("Name refused by the server", GameFixture.CloseDialog());
         }
 
         [Fact]
@@ -82,7 +73,7 @@ namespace Tests
             var console = Run("Conflict", out var success, out _);
             Assert.Contains("http error - status = 409", console);
             Assert.Null(success);
-            Assert.Equal(Models.i18n.Get("requestConflict"), CloseDialog());
+            Assert.Equal(Models.i18n.Get("requestConflict"), GameFixture.CloseDialog());
         }
 
         [Fact]
