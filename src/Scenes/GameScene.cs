@@ -348,6 +348,7 @@ namespace Scenes
 					case QuestsPage p: Part<Slider>(Rows<QuestEntity>(p, p.questScroller), "_progress").maxValue = 100; break; // progress in percent
 					case SupportPage p: Part<Dropdown>(p, "_categoryDropdown").onValueChanged.AddListener(value => p.OnCategoryChange()); break; // the caption's style
 					case RanksPage p: p.leftCol = Child(p.gameObject, "LeftCol"); p.rightCol = Child(p.gameObject, "RightCol"); break;
+					case AchievementsPage p: AchievementRows(p, p.acvScroller); break;
 				}
 			}
 
@@ -668,12 +669,58 @@ namespace Scenes
 			{
 				Part<Component>(profile, page, false);
 			}
+			// the profile's boxes and buttons hold their own texts and fields
+			ProfilePageController own = profile.profile;
+			own.usernameBox = Child(own.gameObject, "usernameBox");
+			own.usernameText = Add<Text>(own.usernameBox, "usernameText");
+			own.editUsernameButton = Add<Button>(own.usernameBox, "editUsernameButton");
+			own.editUsernameBox = Child(own.gameObject, "editUsernameBox", active: false);
+			own.usernameInput = Add<InputField>(own.editUsernameBox, "usernameInput");
+			own.addFriend = Add<Button>(own.gameObject, "addFriend");
+			own.addFriendText = Add<Text>(own.addFriend.gameObject, "addFriendText");
+			own.removeFriend = Add<Button>(own.gameObject, "removeFriend");
+			own.removeFriendText = Add<Text>(own.removeFriend.gameObject, "removeFriendText");
+			own.sendMailBox = Child(own.gameObject, "sendMailBox", active: false);
+			own.sendMailInput = Add<InputField>(own.sendMailBox, "sendMailInput");
+			AchievementRows(profile.achievements, profile.achievements.acvScroller);
 			Part<BikePreviewController>(profile.bikeBuilder, "preview");
+			profile.bikeBuilder.priceBox = Child(profile.bikeBuilder.gameObject, "priceBox");
+			profile.bikeBuilder.itemPrice = Add<Text>(profile.bikeBuilder.priceBox, "itemPrice");
+			profile.avatar.itemDetailBox = Child(profile.avatar.gameObject, "itemDetailBox");
+			profile.avatar.itemTitle = Add<Text>(profile.avatar.itemDetailBox, "itemTitle");
+			profile.avatar.priceBox = Child(profile.avatar.itemDetailBox, "priceBox");
+			profile.avatar.itemPrice = Add<Text>(profile.avatar.priceBox, "itemPrice");
 			Part<AvatarChangeController>(profile.avatar, "avatarChange");
-			Part<AvatarIconHolder>(profile.avatar, "iconHolder").avatarIcons = Sprites(Numbers(1, 6));
+			Part<AvatarIconHolder>(profile.avatar, "iconHolder").avatarIcons = Sprites(Numbers(1, 12));
 			Part<ItemBoxController>(profile.avatar, "itemBox");
-			Part<CartItemListController>(profile.avatar, "cartItemList");
+			CartItemListController cart = Part<CartItemListController>(profile.avatar, "cartItemList");
+			cart.cartItemPrefab = Add<CartItemController>(cart.gameObject, "cartItem", active: false); // a cart item shows once it holds an item
 			WakeOnce(profile.profile); // filled with the user before it shows
+		}
+
+		/// <summary>
+		/// An achievements page's bars in percent (the content page finds a bar's label in it) and its rows of two
+		/// achievements, each with its bar, shown faded or not by its canvas group.
+		/// </summary>
+		private static void AchievementRows(Component page, AchievementScroller scroller)
+		{
+			foreach (string bar in new[] { "progressAcv", "progressStages", "progressScore" })
+			{
+				Slider slider = Part<Slider>(page, bar);
+				slider.maxValue = 100;
+				if (page is AchievementsPage)
+				{
+					Add<Text>(slider.gameObject, "label");
+				}
+			}
+			AchievementRowEntity row = Rows<AchievementRowEntity>(page, scroller);
+			row.left = Add<AchievementEntity>(row.gameObject, "left");
+			row.right = Add<AchievementEntity>(row.gameObject, "right");
+			foreach (AchievementEntity entity in new[] { row.left, row.right })
+			{
+				entity.gameObject.AddComponent<CanvasGroup>();
+				Part<Slider>(entity, "_progress").maxValue = 100;
+			}
 		}
 
 		/// <summary>The group pages: search, create, and the own group with its group wars, member editor and logo editor.</summary>

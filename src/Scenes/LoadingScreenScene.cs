@@ -18,7 +18,7 @@ namespace Scenes
 			ResourceHolder resources = Parts(resourceRoot.AddComponent<ResourceHolder>());
 			resources.ranks = Sprites(Numbers(1, 8));
 			resources.resources = Sprites(new[] { "money", "moneyDepot" }.Concat(TRADE_WARES).Concat(TRADE_WARES.Select(w => w + "Depot")));
-			resources.mapImages = Sprites(OUTPOSTS.Select(o => o.ToString()));
+			resources.mapImages = Sprites(Numbers(0, 30)); // a region's image, also its medal's and its outpost's
 			resources.buildings = Sprites(BUILDINGS);
 			resources.buildingIcons = Sprites(BUILDINGS);
 			resources.units = Sprites(BATTLE_UNITS.Concat(DEFENSE_UNITS));
@@ -29,8 +29,9 @@ namespace Scenes
 			resources.skinImages = Sprites(new[] { "default", "desert" });
 			resources.skinIcons = Sprites(new[] { "default", "desert" });
 			resources.groupMemberStatus = Sprites(Numbers(0, 3));
-			resources.bikeItems = Sprites(Numbers(1, 11));
-			resources.avatarItems = Sprites(Numbers(1, 6));
+			resources.bikeItems = Sprites(Numbers(1, 16));
+			resources.avatarItems = Sprites(Numbers(1, 12));
+			resources.achievements = Sprites(Numbers(1, 6));
 			resources.decorationImages = Sprites(Numbers(1, 2));
 			resources.logoGroupBackground = Sprites(Numbers(1, 20)); // a group's image: "background.middle.foreground"
 			resources.logoGroupMiddle = Sprites(Numbers(1, 8));

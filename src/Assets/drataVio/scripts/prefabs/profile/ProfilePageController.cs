@@ -375,8 +375,9 @@ namespace prefabs.profile
             }
             else if (_parent.user.group != null)
             {
+                var group = _parent.user.group; // hiding the window clears its user
                 UiController.overlay.HideFullscreen();
-                GroupHelpers.DisplayProfile(_parent.user.group);
+                GroupHelpers.DisplayProfile(group);
             }
         }
 
