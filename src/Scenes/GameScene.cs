@@ -560,18 +560,23 @@ namespace Scenes
 
 		#region Overlay
 
+		/// <summary>The tabs, pages and borders of an overlay panel (the shop, the build overlay), all sliding in and out with it.</summary>
+		private static (Transform tabs, Transform pages, Transform borders) SlidingPanel(Component panel)
+		{
+			Transform[] parts = new[] { "Tabs", "Pages", "Borders" }.Select(name => Child(panel.gameObject, name).transform).ToArray();
+			foreach (Transform part in parts.Prepend(panel.transform))
+			{
+				part.gameObject.AddComponent<Animator>();
+			}
+			return (parts[0], parts[1], parts[2]);
+		}
+
 		private static OverlayController BuildOverlay(OverlayController overlay)
 		{
 			GameObject root = overlay.gameObject;
 
 			overlay.shop = Add<Shop>(root, "Shop", active: false);
-			overlay.shop.tabs = Child(overlay.shop.gameObject, "Tabs").transform;
-			overlay.shop.pages = Child(overlay.shop.gameObject, "Pages").transform;
-			overlay.shop.borders = Child(overlay.shop.gameObject, "Borders").transform;
-			foreach (Component part in new Component[] { overlay.shop, overlay.shop.tabs, overlay.shop.pages, overlay.shop.borders })
-			{
-				part.gameObject.AddComponent<Animator>(); // the shop slides in and out
-			}
+			(overlay.shop.tabs, overlay.shop.pages, overlay.shop.borders) = SlidingPanel(overlay.shop);
 			foreach (var (tag, type) in SHOP_PAGES)
 			{
 				Add<Button>(overlay.shop.tabs.gameObject, tag, tag);
@@ -579,13 +584,7 @@ namespace Scenes
 			}
 
 			overlay.build = Add<Build>(root, "Build", active: false);
-			overlay.build.tabs = Child(overlay.build.gameObject, "Tabs").transform;
-			overlay.build.pages = Child(overlay.build.gameObject, "Pages").transform;
-			overlay.build.borders = Child(overlay.build.gameObject, "Borders").transform;
-			foreach (Component part in new Component[] { overlay.build, overlay.build.tabs, overlay.build.pages, overlay.build.borders })
-			{
-				part.gameObject.AddComponent<Animator>(); // the overlay slides in and out
-			}
+			(overlay.build.tabs, overlay.build.pages, overlay.build.borders) = SlidingPanel(overlay.build);
 			foreach (string tag in new[] { BUILD_BUILDINGS, BUILD_DECORATIONS })
 			{
 				Add<Button>(overlay.build.tabs.gameObject, tag, tag);
