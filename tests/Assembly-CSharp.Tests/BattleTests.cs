@@ -10,6 +10,7 @@ using prefabs;
 using scene;
 using scene.ui;
 using Xunit;
+using static Tests.GameFixture;
 using Object = UnityEngine.Object;
 
 namespace Tests
@@ -24,11 +25,6 @@ namespace Tests
         public BattleTests(GameFixture game)
         {
             _game = game;
-        }
-
-        private static T Active<T>() where T : Object
-        {
-            return Object.FindObjectOfType<T>();
         }
 
         private static bool OnMap => GameController.instance.map.gameObject.activeSelf;
@@ -71,18 +67,6 @@ namespace Tests
         {
             _game.Do(command);
             _game.RunUntil(() => Active<BattleStartController>() != null && Active<ScreenFader>() == null);
-        }
-
-        // a user without a name gets the name screen over everything, a battle's report too: the player chooses one first
-        private void Named()
-        {
-            if (string.IsNullOrEmpty(Models.user.name))
-            {
-                UiController.overlay.ShowFullscreen("nameOrLogin");
-                _game.Do("set NameOrLogin.input Rocco");
-                _game.Do("call NameOrLogin.OnUsernameContinueClicked");
-                _game.RunUntil(() => !string.IsNullOrEmpty(Models.user.name));
-            }
         }
 
         private void LeaveBattle(string command, Func<bool> arrived)
@@ -178,7 +162,7 @@ namespace Tests
         [Fact]
         public void AttackNeedsAUnitThenItsLiveBattleIsPlayedToItsResult()
         {
-            Named();
+            _game.Named(); // the name screen would cover a battle's report too
             var fullscreen = HideFullscreen();
             OpenSector(1);
             StartScreenFor("call SectorDetailsPage.OnStartBattle");

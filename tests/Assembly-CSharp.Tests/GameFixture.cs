@@ -97,6 +97,24 @@ namespace Tests
             return writer.ToString();
         }
 
+        // A user without a name gets the name screen over everything: the player chooses one first.
+        public void Named()
+        {
+            if (string.IsNullOrEmpty(drataVio.models.Models.user.name))
+            {
+                scene.ui.UiController.overlay.ShowFullscreen("nameOrLogin");
+                Do("set NameOrLogin.input Rocco");
+                Do("call NameOrLogin.OnUsernameContinueClicked");
+                RunUntil(() => !string.IsNullOrEmpty(drataVio.models.Models.user.name));
+            }
+        }
+
+        // The first active object of that type, null when none is.
+        public static T Active<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
         // Closes the dialog shown, giving its text.
         public static string CloseDialog()
         {

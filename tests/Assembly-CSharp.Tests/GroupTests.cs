@@ -11,6 +11,7 @@ using scene;
 using scene.ui;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameFixture;
 using Object = UnityEngine.Object;
 
 namespace Tests
@@ -37,11 +38,6 @@ namespace Tests
             }
         }
 
-        private static T Active<T>() where T : Object
-        {
-            return Object.FindObjectOfType<T>();
-        }
-
         private static void Press(Button button)
         {
             button.OnPointerClick(null);
@@ -50,13 +46,7 @@ namespace Tests
         // The church's button: the group pages, the own group's when the user has one.
         private void OpenGroups()
         {
-            if (string.IsNullOrEmpty(Models.user.name))
-            {
-                UiController.overlay.ShowFullscreen("nameOrLogin");
-                _game.Do("set NameOrLogin.input Rocco");
-                _game.Do("call NameOrLogin.OnUsernameContinueClicked");
-                _game.RunUntil(() => !string.IsNullOrEmpty(Models.user.name));
-            }
+            _game.Named();
             _game.Do("call OverlayController.ShowFullscreen group");
         }
 

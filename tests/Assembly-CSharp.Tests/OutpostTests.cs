@@ -12,6 +12,7 @@ using scene;
 using scene.ui;
 using UnityEngine;
 using Xunit;
+using static Tests.GameFixture;
 using Object = UnityEngine.Object;
 
 namespace Tests
@@ -27,11 +28,6 @@ namespace Tests
         public OutpostTests(GameFixture game)
         {
             _game = game;
-        }
-
-        private static T Shown<T>() where T : Object
-        {
-            return Object.FindObjectOfType<T>();
         }
 
         // A model pushed with version 0 stands until the next answer brings the server's: the start's last answer must be in.
@@ -59,8 +55,8 @@ namespace Tests
             {
                 _game.Do("call GameController.ShowMap");
                 _game.Do("touch Map/Regions/Region2/Region");
-                Assert.Equal("cig", Shown<OutpostPage>().type);
-                var transport = Shown<OutpostSectionTransport>();
+                Assert.Equal("cig", Active<OutpostPage>().type);
+                var transport = Active<OutpostSectionTransport>();
                 Assert.Equal("Start transport", transport.buttonCaption.text);
 
                 _game.Do("call OutpostSectionTransport.OnButtonClick");
@@ -80,11 +76,11 @@ namespace Tests
                 _game.Do("call OutpostSectionTransport.OnButtonClick");
                 _game.RunUntil(() => Models.map.transports["cig"].IsLoading());
                 Assert.Equal(35, Models.town.wares.cig);
-                Assert.NotNull(Shown<OutpostSectionSell>());
+                Assert.NotNull(Active<OutpostSectionSell>());
 
                 _game.Do("call OutpostPage.Refresh list");
-                _game.RunUntil(() => !Shown<OutpostSectionList>().loadingHint.activeSelf);
-                var rows = Shown<OutpostSectionList>().GetComponentsInChildren<TransportEntry>();
+                _game.RunUntil(() => !Active<OutpostSectionList>().loadingHint.activeSelf);
+                var rows = Active<OutpostSectionList>().GetComponentsInChildren<TransportEntry>();
                 Assert.Equal(5, rows.Length);
                 Assert.Equal(new[] { "Lost in a raid", "-3" }, new[] { rows[2].resultText.text, rows[2].amount.text });
             }
@@ -104,15 +100,15 @@ namespace Tests
             try
             {
                 _game.Do("call ResourceBar.OnWareClicked cig");
-                var sell = Shown<OutpostSectionSell>();
+                var sell = Active<OutpostSectionSell>();
                 Assert.Equal("35", sell.stored.text);
                 Assert.Equal("158", sell.total.text);
 
                 _game.Do("call OutpostSectionSell.OnSellButtonClick");
                 _game.RunUntil(() => Models.town.wares.cig == 0);
                 Assert.Equal(1658, Models.town.wares.money);
-                Assert.Equal("0", Shown<ResourceBar>().cig.text);
-                Assert.NotNull(Shown<OutpostSectionTransport>()); // the warehouse holds the next load
+                Assert.Equal("0", Active<ResourceBar>().cig.text);
+                Assert.NotNull(Active<OutpostSectionTransport>()); // the warehouse holds the next load
             }
             finally
             {
@@ -128,19 +124,19 @@ namespace Tests
                 _game.Do("call OverlayController.ShowBuild build_strategic");
                 Object.FindObjectsOfType<BuildItem>().Single(item => item.name == "car").OnLockPaneClick(); // its outpost is not taken
                 _game.Run(0.2);
-                var hint = Shown<OutpostSectionHint>();
+                var hint = Active<OutpostSectionHint>();
                 Assert.Equal("You can take over an outpost now.", hint.hintText.text);
                 Assert.True(hint.btnStart.interactable);
 
                 _game.Do("call OutpostSectionHint.OnStartButtonClick");
                 _game.RunUntil(() => Models.map.transports.ContainsKey("car"));
                 Assert.Equal(12, Models.map.transports["car"].outpostID);
-                Assert.Equal("Car workshop", Shown<OutpostSectionBuildings>().production.titleText.text);
+                Assert.Equal("Car workshop", Active<OutpostSectionBuildings>().production.titleText.text);
 
                 _game.Do("call HeadUpDisplayController.ShowBuildingMenu tech");
                 _game.Do("call BuildingMenu.OnUpgradeClicked");
                 _game.Do("call BuildingUpgradePage.OnUnlockHintClick");
-                hint = Shown<OutpostSectionHint>();
+                hint = Active<OutpostSectionHint>();
                 Assert.Equal("Liberate more regions to get an outpost (<color=#01ADEF>border</color>).", hint.hintText.text);
                 Assert.False(hint.btnStart.interactable);
             }
@@ -170,7 +166,7 @@ namespace Tests
                 Push(new ModelsEvent { map = map });
                 _game.Do("call ResourceBar.OnWareClicked cig");
                 _game.Do("call OutpostPage.Refresh transport");
-                var transport = Shown<OutpostSectionTransport>();
+                var transport = Active<OutpostSectionTransport>();
                 Assert.StartsWith(message, transport.transportMessage.text);
                 Assert.StartsWith(progress, transport.progressText.text);
                 Assert.Equal(caption, transport.buttonCaption.text);
@@ -203,7 +199,7 @@ namespace Tests
             {
                 Push(new ModelsEvent { all = all, town = town });
                 _game.Do("call ResourceBar.OnWareClicked " + ware);
-                var sell = Shown<OutpostSectionSell>();
+                var sell = Active<OutpostSectionSell>();
                 Assert.Equal(amount.ToString(), sell.stored.text);
                 Assert.Equal(price.ToString("N2"), sell.price.text);
                 Assert.Equal(ratio != 0, sell.ratio.gameObject.activeSelf);

@@ -25,13 +25,7 @@ namespace Tests
         public ProfileTests(GameFixture game)
         {
             _game = game;
-            if (string.IsNullOrEmpty(Models.user.name)) // a user without a name is asked for one first
-            {
-                UiController.overlay.ShowFullscreen("nameOrLogin");
-                _game.Do("set NameOrLogin.input Rocco");
-                _game.Do("call NameOrLogin.OnUsernameContinueClicked");
-                _game.RunUntil(() => !string.IsNullOrEmpty(Models.user.name));
-            }
+            _game.Named();
         }
 
         private static ProfilePagesController Pages => UiController.overlay.fullscreenWindow.GetComponentInChildren<ProfilePagesController>(true);
