@@ -173,6 +173,7 @@ namespace Tests
             _game.Do("call Dialog.OnOkClicked");
             _game.Do("touch Battle/StartPositions/1");
             _game.RunUntil(() => Active<BattleStartUnitPage>() != null);
+            Assert.Contains("Title: Position: 1", _game.Show("Window")); // positions are numbered from 0
             _game.Do("set BattleStartUnitPage.input 6");
             _game.Do("call BattleStartUnitPage.OnSubmit");
             Assert.Contains("ownNamePlate/losses: 6", _game.Show("BattleStartController"));

@@ -153,7 +153,7 @@ namespace Tests
             _game.Do("call Dialog.OnOkClicked");
 
             _game.Do("call BattleDefenseController.OnSaveButtonClicked");
-            _game.RunUntil(() => Models.town.defensePositions["gunner"] == 4);
+            _game.RunUntil(() => Models.town.defensePositions["gunner"] == 3);
             Assert.Equal(new[] { "powerDefensive" }, Models.town.defenseBoosters);
             Assert.True(battle.battleDefense.saveStateImage.activeSelf);
             FeedbackUntil(Models.i18n.Get("feedback.hasBeenAttacked"));
