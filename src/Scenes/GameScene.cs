@@ -109,6 +109,7 @@ namespace Scenes
 		private const string BUILD_DECORATIONS = "build_decoration";
 
 		private const int BOOSTER_CHARGES = 10; // the most charges of a booster bought at once
+		private const int NEWS_WIDTH = 600; // the news page's width for its pictures
 		private const int REGIONS = 29;
 		private const int SECTORS = 10;
 		private const int GROUP_WAR_SECTORS = 10;
@@ -347,7 +348,12 @@ namespace Scenes
 					case SettingsPage p: BuildSettings(p); break;
 					case QuestsPage p: Part<Slider>(Rows<QuestEntity>(p, p.questScroller), "_progress").maxValue = 100; break; // progress in percent
 					case SupportPage p: Part<Dropdown>(p, "_categoryDropdown").onValueChanged.AddListener(value => p.OnCategoryChange()); break; // the caption's style
-					case RanksPage p: p.leftCol = Child(p.gameObject, "LeftCol"); p.rightCol = Child(p.gameObject, "RightCol"); break;
+					case RanksPage p: p.leftCol = Child(p.gameObject, "LeftCol"); p.rightCol = Child(p.gameObject, "RightCol"); Part<Slider>(p, "progress").maxValue = 100; break; // progress in percent
+					case NewsPage p: // the text and the picture are prefabs, not shown; a picture fits the page's width
+						p.textElement = Parts(Resources.Load<Text>("textElement"));
+						p.imageElement = Parts(Resources.Load<NewsImage>("imageElement"));
+						p.imageElement.GetComponent<RectTransform>().sizeDelta = new Vector2(NEWS_WIDTH, 0);
+						break;
 					case AchievementsPage p: AchievementRows(p, p.acvScroller); break;
 				}
 			}
@@ -580,7 +586,10 @@ namespace Scenes
 			foreach (var (tag, type) in SHOP_PAGES)
 			{
 				Add<Button>(overlay.shop.tabs.gameObject, tag, tag);
-				Add(overlay.shop.pages.gameObject, type, tag, tag, false);
+				if (Add(overlay.shop.pages.gameObject, type, tag, tag, false) is ShopPageItems itemsPage) // a bought item hides its price
+				{
+					Inside(itemsPage.itemPrefab.AddComponent<ShopItemDefault>(), "priceContainer", "price");
+				}
 			}
 
 			overlay.build = Add<Build>(root, "Build", active: false);
@@ -647,6 +656,7 @@ namespace Scenes
 			}
 
 			overlay.feedback = Add<FeedbackController>(root, "Feedback");
+			Inside(overlay.feedback, "panel", "titleText", "messageText"); // the texts show and hide with their panel
 			overlay.paymentPopup = Add<PaymentPopup>(root, "PaymentPopup", active: false);
 			Add<PaymentPopupPage>(overlay.paymentPopup.gameObject, "PaymentPopupPage"); // the offer's products
 			overlay.dialog = Add<Dialog>(root, "Dialog", active: false);
@@ -808,7 +818,7 @@ namespace Scenes
 			GameObject root = hud.gameObject;
 			hud.main = Child(root, "Main");
 			Add<ResourceBar>(hud.main, "ResourceBar");
-			Add<RankBar>(hud.main, "RankBar");
+			Part<Slider>(Add<RankBar>(hud.main, "RankBar"), "slider").maxValue = 100; // the rank's progress in percent
 			Add<AvatarController>(hud.main, "Avatar");
 			Add<NextlistToggler>(hud.main, "NextlistToggler");
 			Add<PaymentOfferToggler>(hud.main, "PaymentOfferToggler");

@@ -77,8 +77,10 @@ namespace Tests
             }
             _game.Run(0.2);
             new drataVio.core.actions.CheckNameExists("Pushing").Run();
-            _game.RunUntil(() => _game.Show("FeedbackController").Contains(Models.i18n.Get("feedback.rankUp", "rank", Models.i18n.Get("rank_2"))));
+            var rankUp = Models.i18n.Get("feedback.rankUp", "rank", Models.i18n.Get("rank_2"));
+            _game.RunUntil(() => _game.Show("FeedbackController").Contains(rankUp));
             _game.Do("call FeedbackController.Next");
+            Assert.DoesNotContain(rankUp, _game.Show("FeedbackController")); // closed, its texts hide with its panel
 
             var step = Tutorial.ShopStep();
             var wasCompleted = step.IsCompleted();

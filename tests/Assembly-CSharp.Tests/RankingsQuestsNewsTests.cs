@@ -128,10 +128,12 @@ namespace Tests
             var page = _game.Show("NewsPage");
             Assert.Contains("_textHeadline: Welcome to Mercenary Wars", page);
             Assert.Contains("recruit your mercenaries and <b>liberate the map</b>.", page);
+            Assert.DoesNotContain("textElement:", page); // the template is not shown, only its copies
 
             var image = UnityEngine.Object.FindObjectOfType<NewsImage>();
             _game.RunUntil(() => image.img.sprite != null && image.img.sprite.texture != null);
             Assert.Equal(240, image.img.sprite.texture.width);
+            Assert.Equal(200, image.GetComponent<LayoutElement>().preferredWidth); // as wide as the news asks, within the page
             image.GetComponent<Button>().onClick.Invoke();
             Assert.Contains("Application.OpenURL: http://www.game.example", _game.ConsoleSince(mark));
             Window.Hide(false);
@@ -153,8 +155,8 @@ namespace Tests
             var elements = page.contentContainer.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
             Assert.Equal(3, elements.Count);
             Assert.Equal("\nOne <i>two</i>\n", elements[0].GetComponent<Text>().text);
-            Assert.NotNull(elements[1].GetComponent<NewsImage>());
-            Assert.Null(elements[1].GetComponent<Button>()); // an image outside a link
+            Assert.Single(elements[1].GetComponents<NewsImage>());
+            Assert.Empty(elements[1].GetComponents<Button>()); // an image outside a link
             Assert.Equal("\n  - first\n<color=red><size=25>  - second</color></size>\n", elements[2].GetComponent<Text>().text);
             Window.Hide(false);
         }
@@ -167,6 +169,7 @@ namespace Tests
             Assert.Equal(0, Models.user.xmasEvent.stars);
             Assert.Equal(10, Models.user.xmasEvent.starsNeeded);
             Assert.Equal(2, Models.user.rank);
+            Assert.Equal(25, UnityEngine.Object.FindObjectOfType<RankBar>().slider.value); // 150 points: a quarter from 100 to 300
             Assert.Contains("progressText: 0 / 10", _game.Show("XmasEventPage"));
             Assert.False(UnityEngine.Object.FindObjectOfType<XmasEventPage>().claimReward.interactable);
             var events = UnityEngine.Object.FindObjectOfType<SpecialEventsController>();
@@ -177,6 +180,9 @@ namespace Tests
             FeedbackShows("Christmas reward: 150 rank points");
             FeedbackShows("You rose to the rank Private!");
             _game.Do("call FeedbackController.Next");
+            _game.Do("call ContentController.ShowWindow ranks");
+            Assert.Equal(25, UnityEngine.Object.FindObjectOfType<RanksPage>().progress.value);
+            Window.Hide(false);
         }
 
         [Fact]

@@ -84,6 +84,13 @@ namespace Tests
             // a premium item costs more than is left: the coin shop opens instead
             _game.Do("call OverlayController.ShowShop shop_items");
             Assert.Equal("Second builder", Text("ShopPageItems", "itemContainer/itemPrefab(Clone)/itemName"));
+            const string PRICE = "itemContainer/itemPrefab(Clone)/priceContainer/price";
+            Assert.Equal("200", Text("ShopPageItems", PRICE));
+            Models.user.premiumItems["jobExtra"] = true; // an item owned hides its price with its container
+            Object.FindObjectOfType<ShopPageItems>().UpdateItems(Models.user);
+            Assert.Equal("150", Text("ShopPageItems", PRICE));
+            Models.user.premiumItems.Remove("jobExtra");
+            Object.FindObjectOfType<ShopPageItems>().UpdateItems(Models.user);
             mark = _game.Mark();
             _game.Do("call ShopItemDefault.OnClick");
             Assert.Equal("Buy this for 200 coins?", Dialog.GetInstance().text.text);
