@@ -117,6 +117,30 @@ namespace Tests
         }
 
         [Fact]
+        public void WareLossesShowOnTheirOwnMarkers()
+        {
+            var saved = Models.town;
+            Town Stored(int arms, int car)
+            {
+                var town = JsonConvert.DeserializeObject<Town>(JsonConvert.SerializeObject(saved));
+                town.version = 0;
+                town.wares = new Ware(saved.wares.money, arms, car, saved.wares.cig, saved.wares.tech);
+                return town;
+            }
+            try
+            {
+                Push(new ModelsEvent { town = Stored(37, 50) });
+                Push(new ModelsEvent { town = Stored(20, 30) });
+                var bar = Active<ResourceBar>();
+                Assert.Equal(new[] { "-17", "-20" }, new[] { bar.armsFlyer.flyerText.text, bar.carFlyer.flyerText.text });
+            }
+            finally
+            {
+                new ModelsEvent { town = saved }.Fire();
+            }
+        }
+
+        [Fact]
         public void HintOffersAnOutpostOnlyOnceItsRegionIsLiberated()
         {
             try

@@ -83,8 +83,10 @@ namespace prefabs {
                 AnimateResourceFlyer(this.cigFlyer, ware.cig);
             if (ware.tech <= 0)
                 AnimateResourceFlyer(this.techFlyer, ware.tech);
+            if (ware.arms <= 0)
+                AnimateResourceFlyer(this.armsFlyer, ware.arms);
             if (ware.car <= 0)
-                AnimateResourceFlyer(this.armsFlyer, ware.car);
+                AnimateResourceFlyer(this.carFlyer, ware.car);
         }
 
         private void AnimateResourceFlyer(ResourceFlyer flyer, int value) {
