@@ -175,7 +175,7 @@ namespace Tests
         [Theory]
         [InlineData("loading", null, 0, "Loading <color=#01ADEF>40</color> cigarettes", "Takes 01h 00m", "Start transport")]
         [InlineData("active", 2950, 40, "<color=#01ADEF>40</color> cigarettes on the way", "Arrives in", "Complete for 10 coins")]
-        [InlineData("unloading", null, 35, "<color=#01ADEF>35</color> cigarettes arrived", "35 cigarettes", "Unload")]
+        [InlineData("unloading", 0, 35, "<color=#01ADEF>35</color> cigarettes arrived", "35 cigarettes", "Unload")]
         [InlineData("return", 2950, 0, "The transport is coming back.", "Arrives in", "Complete for 10 coins")]
         public void TransportSectionShowsEachStatus(string status, int? remaining, int amount, string message, string progress, string caption)
         {

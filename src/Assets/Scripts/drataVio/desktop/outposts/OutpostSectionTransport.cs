@@ -84,7 +84,7 @@ namespace prefabs {
 			int amount = Mathf.Min(current, maximum);
             string state = Models.con.outposts[transport.outpostID].name;
 
-			if ( !transport.IsLoading() ) {
+			if ( transport.dtEnd != null ) {
 				amount = transport.amount;
 			}
 
