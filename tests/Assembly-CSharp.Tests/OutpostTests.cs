@@ -37,6 +37,15 @@ namespace Tests
             models.Fire();
         }
 
+        // The town as the server would push it, holding these wares.
+        private static Town TownWith(Ware wares)
+        {
+            var town = JsonConvert.DeserializeObject<Town>(JsonConvert.SerializeObject(Models.town));
+            town.version = 0;
+            town.wares = wares;
+            return town;
+        }
+
         private static void Close()
         {
             Window.Hide(false);
@@ -120,17 +129,10 @@ namespace Tests
         public void WareLossesShowOnTheirOwnMarkers()
         {
             var saved = Models.town;
-            Town Stored(int arms, int car)
-            {
-                var town = JsonConvert.DeserializeObject<Town>(JsonConvert.SerializeObject(saved));
-                town.version = 0;
-                town.wares = new Ware(saved.wares.money, arms, car, saved.wares.cig, saved.wares.tech);
-                return town;
-            }
             try
             {
-                Push(new ModelsEvent { town = Stored(37, 50) });
-                Push(new ModelsEvent { town = Stored(20, 30) });
+                Push(new ModelsEvent { town = TownWith(new Ware(saved.wares.money, 37, 50, saved.wares.cig, saved.wares.tech)) });
+                Push(new ModelsEvent { town = TownWith(new Ware(saved.wares.money, 20, 30, saved.wares.cig, saved.wares.tech)) });
                 var bar = Active<ResourceBar>();
                 Assert.Equal(new[] { "-17", "-20" }, new[] { bar.armsFlyer.flyerText.text, bar.carFlyer.flyerText.text });
             }
@@ -215,9 +217,7 @@ namespace Tests
             var savedAll = Models.all;
             var savedTown = Models.town;
             var all = new All { version = 0, nextGroupWar = savedAll.nextGroupWar, tradePrices = new Dictionary<string, double>(savedAll.tradePrices) { [ware] = price } };
-            var town = JsonConvert.DeserializeObject<Town>(JsonConvert.SerializeObject(savedTown));
-            town.version = 0;
-            town.wares = new Ware(money, ware == "arms" ? amount : 0, 0, ware == "cig" ? amount : 0, 0);
+            var town = TownWith(new Ware(money, ware == "arms" ? amount : 0, 0, ware == "cig" ? amount : 0, 0));
             town.maxWares = new Ware(5000, 200, 200, 200, 200); // the starting storage, whatever other tests built
             try
             {
