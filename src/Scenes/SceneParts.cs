@@ -181,7 +181,7 @@ namespace Scenes
 		/// <summary>Blank art, named as the code looks it up.</summary>
 		public static Sprite[] Sprites(IEnumerable<string> names)
 		{
-			return names.Select(n => new Sprite { name = n }).ToArray();
+			return names.Select(n => Sprite.Create(new Texture2D { name = n }, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f))).ToArray();
 		}
 
 		/// <summary>A prefab asset the code instantiates (a blank one: it adds the script the code asks of it).</summary>

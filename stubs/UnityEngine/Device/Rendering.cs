@@ -269,7 +269,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Sprite()
+        private Sprite()
         {
         }
 
