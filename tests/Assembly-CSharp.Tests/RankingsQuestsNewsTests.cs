@@ -186,6 +186,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheRankBarIsFullAtTheTopRank()
+        {
+            var points = Models.user.rankPoints;
+            try
+            {
+                Models.user.rankPoints = Models.con.ranks.Last();
+                User.MaybeFireChanged(null, Models.user);
+                Assert.Equal(100, UnityEngine.Object.FindObjectOfType<RankBar>().slider.value);
+            }
+            finally
+            {
+                Models.user.rankPoints = points;
+                User.MaybeFireChanged(null, Models.user);
+            }
+        }
+
+        [Fact]
         public void MoneyOverviewShowsProductionStorageAndEachMoneyBuilding()
         {
             _game.Do("call ContentController.ShowWindow money");

@@ -105,7 +105,7 @@ namespace drataVio.models {
                 var ranks = Models.con.ranks;
                 for (int i = ranks.Count - 1; i >= 0; --i) {
                     if (rankPoints >= ranks[i]) {
-                        return (int) Math.Floor((rankPoints - ranks[i]) / (double)(ranks[i+1] - ranks[i]) * 100);
+                        return i + 1 < ranks.Count ? (int) Math.Floor((rankPoints - ranks[i]) / (double)(ranks[i+1] - ranks[i]) * 100) : 100;
                     }
                 }
                 return 100;
