@@ -423,9 +423,13 @@ namespace drataVio
                         }
                         else
                         {
-                            Monitoring.SetActionSuccess(action.GetFields()["action"]);
+                            Monitoring.SetActionFailed(action.GetFields()["action"], new MonitoringMessage(statusResult.code, value));
                             Debug.LogWarning("performing " + action.GetFields()["action"] + " failed: " + value, prefabs.DebugCanvasController.instance);
                         }
+                    }
+                    else
+                    {
+                        Monitoring.SetActionSuccess(action.GetFields()["action"]);
                     }
 
                     #endregion
