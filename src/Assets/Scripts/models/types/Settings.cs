@@ -78,7 +78,7 @@ namespace drataVio.models.types {
                     return value;
                 }
                 
-                return false;
+                return defaultValue;
             }
 
             public override void SetValue(bool value)
