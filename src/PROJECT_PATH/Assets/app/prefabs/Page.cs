@@ -290,13 +290,16 @@ namespace prefabs
             gameObject.SetActive(false);
             if (_current)
             {
-                HideCurrent();
+                HideCurrent(false);
             }
         }
 
-        private void HideCurrent()
+        private void HideCurrent(bool withSound = true)
         {
-            Sound.WINDOW_CLOSE.Play();
+            if (withSound)
+            {
+                Sound.WINDOW_CLOSE.Play();
+            }
             _current.Hide();
             _current = null;
         }
