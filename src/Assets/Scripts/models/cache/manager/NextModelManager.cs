@@ -74,6 +74,10 @@ namespace drataVio.models.manager
 
             public void UpdateModel(Town.NextEntry model)
             {
+                if (model.dtEnd != this.model.dtEnd || model.num != this.model.num) {
+                    Deregister();
+                    _unitTimer = TimerController.RegisterTimer(model.dtEnd, OnUnitFinish, (int)(model.dtEnd.Subtract(model.dtStart).TotalSeconds / model.num));
+                }
                 this.model = model;
                 AdjustModelByPassedTime();
             }
