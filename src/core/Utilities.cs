@@ -88,7 +88,7 @@ namespace drataVio.core
                 return (signed ? num > 0 ? "+" : string.Empty : string.Empty) + num.ToString("N0");
             }
 
-            double x = num;
+            double x = abs;
             string suffix;
             if (abs < 1000000)
             {
@@ -120,7 +120,7 @@ namespace drataVio.core
                 numStr = string.Format("{0:F0}{1}", Math.Floor(x), suffix);
             }
 
-            return signed ? (num > 0 ? "+" : string.Empty) + numStr : numStr;
+            return (num < 0 ? "-" : signed ? "+" : string.Empty) + numStr;
         }
 
         public static float UpdateScrollableHeight<T>(this LayoutGroup scrollable, ICollection<T> items)
