@@ -387,7 +387,7 @@ namespace drataVio.models
         string text = Models.i18n.TryGet(key, new object[] { "stageNum", stageNum });
         if (text != null) return text;
 
-        key = String.Format("acv_{0}_{1}_{2}_{3}_{4}_text", this.clazz, this.category, this.type, this.subtype, stage);
+        key = String.Format("acv_{0}_{1}_{2}_{3}_text", this.clazz, this.category, this.type, this.subtype);
         return Models.i18n.Get(key, new object[] { "stageNum", stageNum });
       }
 
