@@ -58,6 +58,7 @@ namespace scene.ui {
 		}
 		
 		void OnDestroy() {
+			ChangeEventSource<User>.Changed -= OnUserChanged;
 			if (_initialized != null) {
 				foreach (InitializedDelegate invoker in _initialized.GetInvocationList()) {
 					_initialized -= invoker;
