@@ -173,6 +173,25 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void NoOutpostIsOfferedOnceAllAreTaken()
+        {
+            var saved = Models.map;
+            var wares = new[] { "cig", "arms", "car", "tech" };
+            var ids = Models.con.outposts.Keys.OrderBy(id => id).ToArray();
+            var map = new Map { version = 0, sectors = saved.sectors, activeBattles = saved.activeBattles,
+                transports = Enumerable.Range(0, 4).ToDictionary(i => wares[i], i => new Map.Transport { outpostID = ids[i], wareType = wares[i], status = "loading" }) };
+            try
+            {
+                Push(new ModelsEvent { map = map });
+                Assert.False(Models.map.hasUnassignedOutpost);
+            }
+            finally
+            {
+                new ModelsEvent { map = saved }.Fire();
+            }
+        }
+
         // what the transport section shows of the cigarette transport in each status (the map as the server would push it)
         [Theory]
         [InlineData("loading", null, 0, "Loading <color=#01ADEF>40</color> cigarettes", "Takes 01h 00m", "Start transport")]
