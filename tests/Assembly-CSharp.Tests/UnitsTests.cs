@@ -201,6 +201,8 @@ namespace Tests
             }
             Assert.Equal("+" + (free - 10) + "%", skills.powerDisplay.text); // no points left
             Assert.Equal(0, Free());
+            Town.MaybeFireChanged(null, Models.town); // a town update keeps the points spent and not yet saved
+            Assert.Equal(0, Free());
             skills.OnClickRevertUnit();
             Assert.Equal(free, Free());
             Find<TrainingUnit>("trooper").OnClick();

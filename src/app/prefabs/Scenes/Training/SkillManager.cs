@@ -84,6 +84,11 @@ namespace prefabs
 				PrepareTempTraining();
 			}
 
+			foreach (KeyValuePair<string, UnitTraining> kvp in args.Now.training)
+			{
+				_freePoints -= _training[kvp.Key].total - kvp.Value.total;
+			}
+
 			RefreshFreePoints();
 			RefreshResetTexts();
 			RefreshDirtyDependentButtons();
@@ -404,6 +409,7 @@ namespace prefabs
 		private void OnResetAllReturn(DefaultResult result)
 		{
 			PrepareTempTraining();
+			_freePoints = Models.town.trainingPointsFree;
 			RefreshDisplay();
 			Navigation.Refresh();
 		}
@@ -423,6 +429,7 @@ namespace prefabs
 
 		private void OnResetUnitReturn(DefaultResult result)
 		{
+			_freePoints += _training[_currentUnitType].total - Models.town.training[_currentUnitType].total;
 			_training[_currentUnitType] = Models.town.training[_currentUnitType].Clone();
 			RefreshDisplay();
 		}
