@@ -195,6 +195,22 @@ namespace Tests
         }
 
         [Fact]
+        public void CameraIsReadyOnlyOnceTheLastViewChangeEnds()
+        {
+            void Frames(int n) { for (var i = 0; i < n; i++) PlayerLoop.RunFrame(1f / 30); }
+            var camera = GameController.instance.town.cameraController;
+            var ready = 0;
+            camera.SetView(CameraController.BATTLE); // an animation of a second
+            Frames(15);
+            camera.SetView(CameraController.TOWN);
+            camera.OnCameraReady += c => ready++;
+            Frames(20);
+            Assert.Equal(0, ready);
+            Frames(15);
+            Assert.Equal(1, ready);
+        }
+
+        [Fact]
         public void UpgradeResourceShowsAnAmountTheTownLacksInTheWarningColor()
         {
             var resource = new GameObject("resource").AddComponent<UpgradeResource>();

@@ -59,6 +59,7 @@ namespace drataVio.town
         private Vector2 _zoomCenter;
         private bool _zoomed;
         private bool _animationRunning;
+        private Coroutine _animation;
 
         // Used when moving
         private Vector3 _startMovePosition;
@@ -77,14 +78,17 @@ namespace drataVio.town
                 return;
             }
 
-            StopAllCoroutines();
+            if (_animation != null)
+            {
+                GameController.instance.StopCoroutine(_animation);
+            }
             _animationRunning = false;
             _currentState = state;
 
             if (animated)
             {
                 screenFader.StartAnimation(blackFinishedDelegate, skipBlackFade);
-                GameController.instance.StartCoroutine(AnimateStateChange());
+                _animation = GameController.instance.StartCoroutine(AnimateStateChange());
             }
             else
             {
