@@ -35,10 +35,13 @@ namespace drataVio.town
         {
             add
             {
-                _onCameraReady += value;
                 if (!_animationRunning)
                 {
                     value(this);
+                }
+                else
+                {
+                    _onCameraReady += value;
                 }
             }
             remove
