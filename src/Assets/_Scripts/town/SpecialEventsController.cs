@@ -13,6 +13,11 @@ namespace scene
             User.Changed += OnUserChanged;
         }
 
+        void OnDestroy()
+        {
+            User.Changed -= OnUserChanged;
+        }
+
         void OnUserChanged(object sender, ChangedArgs<User> args)
         {
             SetXmas(args.Now.xmasEvent);
