@@ -131,6 +131,10 @@ namespace drataVio.map
 					_moved = _zoomed = false;
 				}
             }
+			else if (0 == Input.touchCount)
+			{
+				_moved = _zoomed = false;
+			}
         }
 
         private void ProcessFocussing ()
@@ -142,7 +146,7 @@ namespace drataVio.map
                 _focusTargetFieldOfView = camera.fieldOfView;
 
             _focusProgress += Time.deltaTime * 2.5f;
-            camera.fieldOfView = _focusStartFieldOfView + (_focusTargetFieldOfView - _focusStartFieldOfView) * _focusProgress;
+            camera.fieldOfView = Mathf.Lerp(_focusStartFieldOfView, _focusTargetFieldOfView, _focusProgress);
             SetPositionClamped (Vector3.Lerp (_focusStartPosition, _focusTargetPosition, _focusProgress));
 
             if (_focusProgress >= 1) {
