@@ -53,6 +53,11 @@ namespace prefabs {
         void OnDisable()
         {
             ChangeEventSource<Map>.Changed -= OnMapChanged;
+            if (_timer != null)
+            {
+                TimerController.DeregisterTimer(_timer);
+                _timer = null;
+            }
         }
 
         private void OnMapChanged(object sender, ChangedArgs<Map> args)
@@ -160,7 +165,7 @@ namespace prefabs {
 		}
 
 		private void AdjustStatus(Map.Transport transport) {
-			truck.transform.rotation = new Quaternion (0, 0, 0, 0);
+			truck.transform.rotation = Quaternion.identity;
 
 			if ( transport.IsLoading() ) {
 				SetActiveWare (_type);

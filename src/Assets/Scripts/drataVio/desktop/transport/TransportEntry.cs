@@ -58,7 +58,7 @@ namespace prefabs {
 				resultIcon.sprite = razziaIcon;
 			}
 
-			resultIcon.transform.rotation = (_data.result == "arrival" || _data.result == "return" ? new Quaternion (0, 180, 0, 0) : new Quaternion (0, 0, 0, 0));
+			resultIcon.transform.rotation = (_data.result == "arrival" || _data.result == "return" ? new Quaternion (0, 180, 0, 0) : Quaternion.identity);
 		}
 
 		private void SetAmount() {
