@@ -113,6 +113,10 @@ namespace prefabs
                     {
                         image.material = this.greyscaler;
                     }
+                    else
+                    {
+                        image.material = null;
+                    }
                 });
             }
             this.SetSkin(Models.user.currentSkin);
