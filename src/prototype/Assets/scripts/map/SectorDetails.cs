@@ -47,6 +47,10 @@ public class SectorDetails : MonoBehaviour
 		}
 		else
 		{
+			if(_timer != null)
+			{
+				TimerController.DeregisterTimer(_timer);
+			}
 			_timer = TimerController.RegisterTimer(dtLiberation.Value, OnSecondTick, 1, OnCountdownEnded);
 			_txtCountdown.gameObject.SetActive(true);
 		}
