@@ -200,22 +200,26 @@ namespace Tests
         }
 
         [Fact]
-        public void SupportTicketNeedsAMessageAndIsSentWithIt()
+        public void SupportTicketNeedsAMessageAndASubjectAndIsSentWithThem()
         {
             _game.Do("call ContentController.ShowWindow support");
             var support = UnityEngine.Object.FindObjectOfType<SupportPage>();
-            Assert.Equal("<b>GAME</b>", support._categoryDropdown.options[0].text); // a heading, bold
-            Assert.Equal("  Buildings", support._categoryDropdown.options[1].text);
+            Assert.Equal("<b>GAME</b>", support._categoryDropdown.options[1].text); // a heading, bold, after "Please choose"
+            Assert.Equal("  Buildings", support._categoryDropdown.options[2].text);
 
             _game.Do("set SupportPage._inputMail rocco@example.com");
-            _game.Do("set SupportPage._categoryDropdown 1");
-            Assert.Equal(FontStyle.Normal, support._categoryDropdown.captionText.fontStyle);
             var mark = _game.Mark();
             _game.Do("call SupportPage.SendTicket");
             Assert.Contains("text: Please enter a message.", _game.Show("Dialog"));
             _game.Do("call Dialog.OnOkClicked");
 
             _game.Do("set SupportPage._inputMessage My bar produces nothing");
+            _game.Do("call SupportPage.SendTicket");
+            Assert.Contains("text: Please choose a subject.", _game.Show("Dialog"));
+            _game.Do("call Dialog.OnOkClicked");
+
+            _game.Do("set SupportPage._categoryDropdown 2");
+            Assert.Equal(FontStyle.Normal, support._categoryDropdown.captionText.fontStyle);
             _game.Do("call SupportPage.SendTicket");
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(_game.ConsoleSince(mark), "performing requestSupport"));
             Assert.Contains("text: Your message has been sent.", _game.Show("Dialog"));

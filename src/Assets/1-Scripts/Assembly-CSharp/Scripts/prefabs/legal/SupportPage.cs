@@ -79,6 +79,7 @@ namespace prefabs
         private void SetCategories()
         {
             _categories.Clear();
+            _categories.Add(new Category("0", Models.i18n.Get("pleaseChoose")));
             _categories.Add(new Category("49_9", Models.i18n.Get("49").ToUpper()));
             _categories.Add(new Category("49_10", "  " + Models.i18n.Get("10")));
             _categories.Add(new Category("49_11", "  " + Models.i18n.Get("11")));
