@@ -87,7 +87,7 @@ namespace prefabs {
 			this.maxMembers.text = Group.MAX_MEMBERS.ToString ();
 			if (string.IsNullOrEmpty (Models.group.profileText)) {
 				this.profileText.text = StringExtensions.Italic (Models.i18n.Get ("group.noProfileText"));
-				this.profileEdit.text = StringExtensions.Italic (Models.i18n.Get ("group.noProfileText"));
+				this.profileEdit.text = string.Empty;
 				this.profileText.alignment = TextAnchor.MiddleCenter;
 			} else {
 				this.profileText.text = Models.group.profileText;

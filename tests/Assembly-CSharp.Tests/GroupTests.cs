@@ -231,6 +231,9 @@ namespace Tests
             Create("Midnight Riders", "MR");
             _game.RunUntil(() => Models.group.numUnreadApplications == 0);
             Assert.Contains("performing markApplicationsRead", _game.ConsoleSince(mark));
+            _game.Do("call MyGroupPage.ShowProfileEdit");
+            _game.Do("call MyGroupPage.SaveProfileText"); // untouched: still no profile text
+            Assert.Empty(Models.group.profileText);
 
             _game.Do("call MyGroupPage.ShowNameEdit");
             _game.Do("set MyGroupPage.nameEdit Dawn Riders");
@@ -311,9 +314,19 @@ namespace Tests
             Assert.Contains("0/resultText: Active", wars);
             Assert.Contains("1/opponentName: Desert Foxes", wars);
             Assert.Contains("1/resultText: Victory", wars);
+            _game.Do("call GroupWarListEntry#0.OnClick"); // the active war opens on its members: Tomas, without points, greyed
+            _game.RunUntil(() => Active<GroupWarDetails>() != null);
+            Assert.Equal(new[] { "Tomas" }, Object.FindObjectsOfType<GroupWarInfoMemberStatsEntry>().Where(e => e.shadow.activeSelf).Select(e => e.memberName.text));
+            Close();
+            OpenGroups();
+            _game.Do("call MyGroupPage.ShowGroupWarsPage");
+            _game.RunUntil(() => Object.FindObjectsOfType<GroupWarListEntry>().Length == 2);
             _game.Do("call GroupWarListEntry#1.OnClick");
             _game.RunUntil(() => Active<GroupWarOverview>() != null);
             Assert.Equal(("1,000", "640", "Desert Foxes"), (Active<GroupWarOverview>().myScore.text, Active<GroupWarOverview>().opponentScore.text, Active<GroupWarOverview>().opponentName.text));
+            _game.Do("call GroupWarResult.ShowDetails"); // Kemal on the row that was Tomas's
+            Assert.Equal(3, Object.FindObjectsOfType<GroupWarInfoMemberStatsEntry>().Length);
+            Assert.DoesNotContain(Object.FindObjectsOfType<GroupWarInfoMemberStatsEntry>(), e => e.shadow.activeSelf);
             Close();
 
             _game.Do("call GameController.ShowMap");

@@ -21,6 +21,9 @@ namespace prefabs {
 			this.rankIcon.sprite = Models.con.GetRankSprite (stats.profile.rank);
 			this.rankName.text = Models.i18n.Get ("rank_" + stats.profile.rank);
 			if (stats.points > 0) {
+				this.shadow.SetActive (false);
+				this.memberName.color = this.normalColor;
+				this.rankName.color = this.lightGrey;
 				this.score.text = stats.points.ToString ("N0");
 			} else {
 				this.GreyOut ();
