@@ -44,12 +44,16 @@ namespace Tests
             _game.Do("call ContentController.ShowWindow friends.friendlist");
             Assert.Equal(Color.green, Friend("Vasco")._imgOnline.color);
             Assert.Equal(Color.black, Friend("Mira")._imgOnline.color);
-            Assert.True(Object.FindObjectOfType<FriendlistRowEntity>().addFriendButton.activeSelf);
+            var row = Object.FindObjectOfType<FriendlistRowEntity>();
+            Assert.True(row.addFriendButton.activeSelf);
+            // the first row scrolled on to the second of six friends, as the list recycles it
+            row.SetData(Models.user.friendList.Concat(Models.user.friendList).ToList(), 4, 6);
+            Assert.False(row.addFriendButton.activeSelf);
 
             var mark = _game.Mark();
             _game.Do("call FriendlistPage.ShowInvitationPopup");
             _game.Do("call InvitationPopup.SendMailInvitation");
-            Assert.Contains("Application.OpenURL: mailto:?subject=Join+me+in+Mercenary+Wars&body=", _game.ConsoleSince(mark));
+            Assert.Contains("Application.OpenURL: mailto:?subject=Join%20me%20in%20Mercenary%20Wars&body=", _game.ConsoleSince(mark));
             Assert.Contains("https%3a%2f%2fapps.example%2fmercenary-wars", _game.ConsoleSince(mark));
 
             Assert.Empty(Search("Nobody"));

@@ -18,6 +18,10 @@ namespace prefabs
                 addFriendButton.SetActive(true);
                 startIndex++;
             }
+            else
+            {
+                addFriendButton.SetActive(false);
+            }
 
             int j = 0;
             for (int i = startIndex; i < endIndex; i++, j++)

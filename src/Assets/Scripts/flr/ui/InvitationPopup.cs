@@ -45,8 +45,8 @@ public class InvitationPopup : MonoBehaviour
 
     public void SendMailInvitation()
     {
-        string subject = WWW.EscapeURL(Models.i18n.Get("friends.inviteMailTitle"));
-        string body = WWW.EscapeURL(Models.i18n.Get("friends.inviteMailText", "name", Models.user.name, "storeUrl", Models.con.game.storeUrl));
+        string subject = WWW.EscapeURL(Models.i18n.Get("friends.inviteMailTitle")).Replace("+", "%20");
+        string body = WWW.EscapeURL(Models.i18n.Get("friends.inviteMailText", "name", Models.user.name, "storeUrl", Models.con.game.storeUrl)).Replace("+", "%20");
 
         Application.OpenURL("mailto:?subject=" + subject + "&body=" + body);
     }
