@@ -68,6 +68,7 @@ namespace prefabs {
     }
 
     void SetParticipants(IProfile[] participants) {
+      participantList.text = string.Empty;
       if (participants.Length == 0) {
         writerName.text = profileNameSelector
           .Select(_thread.writer)

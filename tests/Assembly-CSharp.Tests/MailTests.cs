@@ -1,4 +1,5 @@
 using System.Linq;
+using drataVio.core.actions;
 using drataVio.models;
 using prefabs;
 using prefabs.profile;
@@ -37,6 +38,13 @@ namespace Tests
             var threads = OpenThreads();
             Assert.Equal(new[] { "Vasco", "Mira", "<i>Game team</i>", "Tarek" }, threads.Select(t => t.writerName.text));
             Assert.Equal(" and 1 others", threads[3].participantCount.text);
+            Assert.Equal("<b>Tarek</b>, Mira", threads[3].participantList.text);
+            // the item scrolled on to a thread of one, as the list recycles it
+            GetThreads.Result got = null;
+            new GetThreads("user").Run((GetThreads.Result r) => got = r);
+            _game.RunUntil(() => got != null);
+            threads[3].Init(got.threads[0], "user");
+            Assert.Empty(threads[3].participantList.text);
 
             _game.Do("call ThreadItem#1.ShowThread");
             _game.RunUntil(() => Object.FindObjectOfType<ViewThreadPage>() != null);
