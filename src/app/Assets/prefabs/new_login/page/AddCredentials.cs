@@ -38,6 +38,8 @@ public class AddCredentials : FullscreenWindow {
 	public void OnEmailInputChanged() {
 		if (emailInput.text.Length <= 4 || emailInput.text.Length > 64) {
 			emailInput.GetComponent<Image>().color = Color.red;
+		} else {
+			emailInput.GetComponent<Image>().color = Color.green;
 		}
 	}
 

@@ -22,6 +22,8 @@ public class LoginWithCredentials : FullscreenWindow {
 	public void OnUsernameOrEmailValueChanged() {
 		if (usernameOrEmailInput.text.Length < MIN_LENGTH) {
 			usernameOrEmailInput.GetComponent<Image>().color = Color.red;
+		} else {
+			usernameOrEmailInput.GetComponent<Image>().color = Color.green;
 		}
 	}
 
