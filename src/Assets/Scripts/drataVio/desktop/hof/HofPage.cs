@@ -123,7 +123,9 @@ namespace prefabs {
 				result.player.Accept(this.myRank);
 				result.player.Accept (myRankToggle);
 
-				SetTimer ();
+				if (gameObject.activeInHierarchy) {
+					SetTimer ();
+				}
 			});
 		}
 
