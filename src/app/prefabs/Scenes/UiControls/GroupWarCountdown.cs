@@ -37,6 +37,7 @@ namespace prefabs
 				_timer = null;
 			}
 			Group.Changed -= OnGroupChanged;
+			All.Changed -= OnAllChanged;
 		}
 
 		void OnTick(double remaining)
@@ -107,7 +108,7 @@ namespace prefabs
 
 			_timer = TimerController.RegisterTimer(nextWar, OnTick, 1, delegate
 			{
-				TimerController.RegisterTimer(App.ServerNow.Add(TimeSpan.FromSeconds(10)), OnAssignTick, 1, OnAssignDone);
+				_timer = TimerController.RegisterTimer(App.ServerNow.Add(TimeSpan.FromSeconds(10)), OnAssignTick, 1, OnAssignDone);
 			});
 
 			logo.gameObject.SetActive(Models.group.groupWarRegistration != null);
