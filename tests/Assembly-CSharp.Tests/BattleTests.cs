@@ -228,6 +228,18 @@ namespace Tests
         }
 
         [Fact]
+        public void RaidByAnNpcIsPlayed()
+        {
+            var fullscreen = HideFullscreen();
+            ShowMap(false);
+            GameController.instance.GetBattleController().ShowBattlePlay(6003, BattleReturnFlag.None);
+            _game.RunUntil(() => Active<BattlePlayController>() != null && Active<ScreenFader>() == null);
+            Assert.Contains("opponentNamePlate/start: 6", _game.Show("BattlePlayController"));
+            LeaveBattle("call BattlePlayController.OnCloseClick", () => !OnMap);
+            ShowFullscreen(fullscreen);
+        }
+
+        [Fact]
         public void LeavingABattleGoesWhereItsCallerSaid()
         {
             var battle = GameController.instance.GetBattleController();

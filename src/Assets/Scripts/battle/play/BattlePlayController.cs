@@ -354,7 +354,7 @@ namespace battle.play {
 
         public void SetData(GetBattleInfo.Result battle) {
             _battle = battle;
-            _isAttacker = (_battle.attacker as IUserProfile).userID == Models.user.userID;
+            _isAttacker = _battle.attacker is IUserProfile && (_battle.attacker as IUserProfile).userID == Models.user.userID;
             _isLiveBattle = _battle.winner == "none" || _battle.dtEnd > App.ServerNow;
 
             StopAllCoroutines();
