@@ -228,6 +228,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ReplayedRaidShowsEachShotsLossesWithinItsTurn()
+        {
+            var fullscreen = HideFullscreen();
+            ShowMap(false);
+            GameController.instance.GetBattleController().ShowBattlePlay(6002, BattleReturnFlag.None);
+            _game.RunUntil(() => Object.FindObjectsOfType<UnitController>().Any(u => u.model?.type == "engineer" && u.shooting), 20);
+            var start = UnityEngine.Time.time;
+            _game.RunUntil(() => UnityEngine.Time.time >= start + 2.5f); // a shot's sub-turn
+            Assert.Contains("opponentNamePlate/current: 2", _game.Show("BattlePlayController")); // the first turn's 2 + 1 kills
+            _game.RunUntil(() => UiController.overlay.fullscreenWindow.activeTag == "battleReport", 30);
+            Assert.Contains("ownNamePlate/losses: 2", _game.Show("BattlePlayController")); // the defender's 2 shots, the last as it falls
+            CloseReport();
+            Left(() => !OnMap);
+            ShowFullscreen(fullscreen);
+        }
+
+        [Fact]
         public void RaidByAnNpcIsPlayed()
         {
             var fullscreen = HideFullscreen();

@@ -224,7 +224,7 @@ namespace battle
 			string battleType = shootLoopTime.ContainsKey(model.type) ? model.type : Models.con.defenseUnit2battleUnit[model.type];
 			float loopTime = shootLoopTime[battleType];
 			float lastShoot = lastShootTime[battleType];
-			_endShootTime = Mathf.Floor(shootTime / loopTime) * shootTime - (loopTime - lastShoot);
+			_endShootTime = Mathf.Floor(shootTime / loopTime) * loopTime - (loopTime - lastShoot);
 			shooting = true;
 			UpdateAnimator();
 		}

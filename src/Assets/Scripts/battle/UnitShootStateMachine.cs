@@ -17,6 +17,7 @@ namespace battle
 		override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 			_loopCount = 0;
+			_isAnimationEndTriggered = false;
 			_animationPlaybackTime = 0.0F;
 			_lastUpdateAnimationTime = 0.0F;
 			_animationEndTime = animator.GetComponent<UnitController> ().GetEndShootingTime();
