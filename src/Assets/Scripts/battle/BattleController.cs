@@ -47,7 +47,7 @@ namespace battle
 		{
 			new GetBattleInfo(battleID).Run(result =>
 			{
-				ShowBattlePlay(result, returnFlags, blackFinishedDelegate);
+				ShowBattlePlay(result, returnFlags, blackFinishedDelegate, skipBlackFade);
 
 			});
 		}

@@ -94,9 +94,17 @@ namespace battle
 			};
 
 			_animationSound = drataVio.models.types.Settings.SOUND.IsEnabled();
-			Settings.SOUND.Changed += delegate(bool isEnabled) {
-				_animationSound = isEnabled;
-			};
+			Settings.SOUND.Changed += OnSoundChanged;
+		}
+
+		private void OnSoundChanged(bool isEnabled)
+		{
+			_animationSound = isEnabled;
+		}
+
+		private void OnDestroy()
+		{
+			Settings.SOUND.Changed -= OnSoundChanged;
 		}
 		
 		public void ChangePosition(PositionController position, bool runToNewPosition = true)

@@ -75,7 +75,7 @@ namespace battle {
 
             foreach (var o in damageContainer.Children().ToList()) {
                 if (o.GetComponent<CanvasGroup>().alpha == 0) {
-                    Destroy(o);
+                    DestroyImmediate(o);
                 }
             }
 

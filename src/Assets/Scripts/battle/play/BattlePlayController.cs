@@ -134,7 +134,7 @@ namespace battle.play {
                     yield return new WaitForSeconds(_current.GetTurnSec());
 
                     if (_currentIndex < _battleTurns.Count && controller.attackerStages.currentStageIndex < 2 &&
-                        controller.attackerStages.currentStageIndex * _battleTurns.Count / 3 < _currentIndex) {
+                        (controller.attackerStages.currentStageIndex + 1) * _battleTurns.Count / 3 <= _currentIndex) {
                         var nextStageIndex = controller.attackerStages.currentStageIndex + 1;
                         controller.defenderStages.Switch(nextStageIndex);
                         yield return new WaitForSeconds(0.5f);
