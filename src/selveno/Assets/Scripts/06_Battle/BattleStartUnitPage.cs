@@ -52,6 +52,7 @@ namespace prefabs
                         continue;
                     }
                     ChangeUnit(button.name);
+                    break;
                 }
             }
             else

@@ -97,6 +97,7 @@ namespace prefabs
                     }
 
                     ChangeUnit(button.name);
+                    break;
                 }
             }
             else
@@ -228,7 +229,7 @@ namespace prefabs
         {
             if (ratio < 1)
             {
-                unitIcon.color = Color.Lerp(Color.red, Color.yellow, ratio - min);
+                unitIcon.color = Color.Lerp(Color.red, Color.yellow, (ratio - min) / (1 - min));
                 ratioText.text = $"1 : {Math.Round(1 / ratio, 1)}";
             }
             else if (ratio > 1)
