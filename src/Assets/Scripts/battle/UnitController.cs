@@ -94,9 +94,17 @@ namespace battle
 			};
 
 			_animationSound = drataVio.models.types.Settings.SOUND.IsEnabled();
-			Settings.SOUND.Changed += delegate(bool isEnabled) {
-				_animationSound = isEnabled;
-			};
+			Settings.SOUND.Changed += OnSoundChanged;
+		}
+
+		private void OnSoundChanged(bool isEnabled)
+		{
+			_animationSound = isEnabled;
+		}
+
+		private void OnDestroy()
+		{
+			Settings.SOUND.Changed -= OnSoundChanged;
 		}
 		
 		public void ChangePosition(PositionController position, bool runToNewPosition = true)
@@ -224,7 +232,7 @@ namespace battle
 			string battleType = shootLoopTime.ContainsKey(model.type) ? model.type : Models.con.defenseUnit2battleUnit[model.type];
 			float loopTime = shootLoopTime[battleType];
 			float lastShoot = lastShootTime[battleType];
-			_endShootTime = Mathf.Floor(shootTime / loopTime) * shootTime - (loopTime - lastShoot);
+			_endShootTime = Mathf.Floor(shootTime / loopTime) * loopTime - (loopTime - lastShoot);
 			shooting = true;
 			UpdateAnimator();
 		}

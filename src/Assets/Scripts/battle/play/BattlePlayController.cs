@@ -134,7 +134,7 @@ namespace battle.play {
                     yield return new WaitForSeconds(_current.GetTurnSec());
 
                     if (_currentIndex < _battleTurns.Count && controller.attackerStages.currentStageIndex < 2 &&
-                        controller.attackerStages.currentStageIndex * _battleTurns.Count / 3 < _currentIndex) {
+                        (controller.attackerStages.currentStageIndex + 1) * _battleTurns.Count / 3 <= _currentIndex) {
                         var nextStageIndex = controller.attackerStages.currentStageIndex + 1;
                         controller.defenderStages.Switch(nextStageIndex);
                         yield return new WaitForSeconds(0.5f);
@@ -354,7 +354,7 @@ namespace battle.play {
 
         public void SetData(GetBattleInfo.Result battle) {
             _battle = battle;
-            _isAttacker = (_battle.attacker as IUserProfile).userID == Models.user.userID;
+            _isAttacker = _battle.attacker is IUserProfile && (_battle.attacker as IUserProfile).userID == Models.user.userID;
             _isLiveBattle = _battle.winner == "none" || _battle.dtEnd > App.ServerNow;
 
             StopAllCoroutines();
