@@ -252,7 +252,10 @@ namespace Tests
             GameController.instance.GetBattleController().ShowBattlePlay(6003, BattleReturnFlag.None);
             _game.RunUntil(() => Active<BattlePlayController>() != null && Active<ScreenFader>() == null);
             Assert.Contains("opponentNamePlate/start: 6", _game.Show("BattlePlayController"));
-            LeaveBattle("call BattlePlayController.OnCloseClick", () => !OnMap);
+            _game.RunUntil(() => UiController.overlay.fullscreenWindow.activeTag == "battleReport", 30);
+            Assert.Contains("myRemainingUnits/1/unitNumbers: 5/6", _game.Show("BattleReport")); // the report of a raid by no user
+            CloseReport();
+            Left(() => !OnMap);
             ShowFullscreen(fullscreen);
         }
 

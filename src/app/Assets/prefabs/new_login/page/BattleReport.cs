@@ -106,7 +106,7 @@ public class BattleReport : FullscreenWindow, IProfileView {
 		//initialize the battle
 		_battle = battle;
 		User me = Models.user;
-		bool isAttacker = ((UserProfile)_battle.attacker).userID == me.userID;
+		bool isAttacker = _battle.attacker is UserProfile && ((UserProfile)_battle.attacker).userID == me.userID;
 		bool won = (isAttacker && _battle.winner=="attacker") || (!isAttacker && _battle.winner=="defender");
 		bool isDuel = _battle.sectorID == Assets.scripts.models.Duel.SECTOR_ID;
 		// HeaderCenter
