@@ -107,6 +107,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AnotherUsersProfileShownOverTheOwnStaysWhenTheOwnUserChanges()
+        {
+            ShowProfileOf(VITO);
+            var vito = Pages.user;
+            ShowOwnProfile();
+            Pages.ShowProfile(vito); // the window stays open
+            ChangeEventSource<User>.MaybeFireChanged(null, Models.user); // the own user changes, as an answer brings it
+            Assert.Contains("usernameBox/usernameText: Vito", _game.Show("ProfilePagesController"));
+            Close();
+        }
+
+        [Fact]
         public void J34_AvatarItemsChosenBoughtAndSaved()
         {
             ShowOwnProfile();

@@ -26,7 +26,7 @@ namespace prefabs.profile {
 		}
 		
 		public void SetUser(IUserProfileable user) {
-			if (user != null && user.IsMyUser()) {
+			if (this.user != null && this.user.IsMyUser()) {
 				ChangeEventSource<User>.Changed -= OnUserChanged;
 				ChangeEventSource<Group>.Changed -= OnGroupChanged;
 			}
