@@ -308,6 +308,15 @@ namespace Tests
             Assert.Equal(("Send 10 messages.", "0 / 10", 0f), (locked._textDescription.text, locked._textProgress.text, locked._progress.value));
             Assert.Equal("3", locked._textRewardVal.text);
 
+            // a hidden row object past the achievements' rows, as a recycling list keeps one when there are few
+            var scroller = Pages.achievements.acvScroller;
+            var spare = Object.Instantiate(scroller.transform.GetChild(0).gameObject, scroller.transform);
+            spare.name = "3";
+            spare.SetActive(false);
+            scroller.Refresh();
+            Object.Destroy(spare);
+            Assert.Equal("Headquarters", scroller.transform.GetChild(0).GetComponent<AchievementRowEntity>().left._textTitle.text);
+
             // the profile shows the latest achievements with a stage reached, newest first
             _game.Do("call AchievementsPageController.BackToProfile");
             var latest = Pages.profile.acvContainer.GetComponentsInChildren<ProfileAchievement>().Select(a => a.GetComponent<Image>().sprite.name);

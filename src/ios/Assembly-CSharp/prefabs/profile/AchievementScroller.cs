@@ -26,6 +26,9 @@ namespace prefabs.profile {
                 int idx;
 				int.TryParse(child.name, out idx);
 
+                if (idx >= _max)
+                    continue;
+
                 idx *= 2;
 
                 var acvLeft = _data[idx];
