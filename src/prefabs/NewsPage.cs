@@ -38,6 +38,7 @@ namespace prefabs {
     int _parsingSized = -1;
     int _parsingListEntry = -1;
     bool _parsedListIsNumbered;
+    bool _listEntryMarked;
 
     DateTime? _lastParse;
 
@@ -137,8 +138,8 @@ namespace prefabs {
       }
 
       var url = attributes["src"];
-      var width = attributes.ContainsKey("width") ? int.Parse(attributes["width"]) : -1;
-      var height = attributes.ContainsKey("height") ? int.Parse(attributes["height"]) : -1;
+      var width = attributes.ContainsKey("width") && int.TryParse(attributes["width"].Replace("px", string.Empty), out var w) ? w : -1;
+      var height = attributes.ContainsKey("height") && int.TryParse(attributes["height"].Replace("px", string.Empty), out var h) ? h : -1;
 
       CreateImage(url, width, height);
     }
@@ -165,6 +166,7 @@ namespace prefabs {
             _parsedListIsNumbered = tag == "ol";
           } else if (tag == "li") {
             _parsingListEntry++;
+            _listEntryMarked = false;
           } else if (tag == "span") {
             _spanCount++;
             var attributes = GetAttributes(chunk);
@@ -173,9 +175,9 @@ namespace prefabs {
               var style = attributes["style"];
 
               // texts are colored inside <color=name> tags in unity
-              if (style.Contains("color")) {
-                var color = Regex.Match(style, @"color: ([^;]*);").Result("$1");
-                result += "<color=" + color + ">";
+              var color = Regex.Match(style, @"(^|;)\s*color\s*:\s*([^;]*)");
+              if (color.Success) {
+                result += "<color=" + color.Groups[2].Value.Trim() + ">";
 
                 _parsingColored = _spanCount;
               }
@@ -183,9 +185,12 @@ namespace prefabs {
               // font sizes exist but with specific sizes
               // --> size="<RENDER_PIXELS>
               if (style.Contains("font-size")) {
-                string size = Regex.Match(style, @"font-size: ([^;]*);").Result("$1");
-                result += "<size=" + FONT_SIZES[size] + ">";
-                _parsingSized = _spanCount;
+                string size = Regex.Match(style, @"font-size\s*:\s*([^;]*)").Groups[1].Value.Trim();
+                int pixels;
+                if (FONT_SIZES.TryGetValue(size, out pixels) || int.TryParse(size.Replace("px", string.Empty), out pixels)) {
+                  result += "<size=" + pixels + ">";
+                  _parsingSized = _spanCount;
+                }
               }
             }
           }
@@ -221,8 +226,9 @@ namespace prefabs {
           if (parser.bCompressWhiteSpaceBeforeTag && chunk.oHTML.Trim().Length == 0) {
             break;
           }
-          if (_parsingListEntry > 0) {
+          if (_parsingListEntry > 0 && !_listEntryMarked) {
             result += "  " + (_parsedListIsNumbered ? _parsingListEntry + ". " : "- ");
+            _listEntryMarked = true;
           }
           result += chunk.oHTML;
           break;

@@ -158,6 +158,18 @@ namespace Tests
             Assert.Single(elements[1].GetComponents<NewsImage>());
             Assert.Empty(elements[1].GetComponents<Button>()); // an image outside a link
             Assert.Equal("\n  - first\n<color=red><size=25>  - second</color></size>\n", elements[2].GetComponent<Text>().text);
+
+            // a background colour and a size in pixels, a style written tight, a list entry with inline formatting
+            page.UpdateData(new GetNews.News
+            {
+                title = "Styles",
+                dt = DateTime.UtcNow,
+                message = "<p><span style=\"background-color: yellow; font-size: 12px\">one</span><span style=\"font-size:large;color:red\">two</span></p>"
+                    + "<ol><li>three <em>four</em></li></ol>"
+            });
+            _game.Run(0.2);
+            Assert.Equal("\n<size=12>one</size><color=red><size=35>two</color></size>\n  1. three <i>four</i>\n",
+                page.contentContainer.GetComponentInChildren<Text>().text);
             Window.Hide(false);
         }
 
