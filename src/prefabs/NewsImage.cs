@@ -34,10 +34,14 @@ public class NewsImage : MonoBehaviour {
   IEnumerator download(string url, float requestedWidth = -1f, float requestedHeight = -1f) {
     var texture = new Texture2D(1, 1);
 
-    var www = new WWW(url);
-    yield return www;
+    using (var www = new WWW(url)) {
+      yield return www;
 
-    www.LoadImageIntoTexture(texture);
+      if (!string.IsNullOrEmpty(www.error)) {
+        yield break;
+      }
+      www.LoadImageIntoTexture(texture);
+    }
     var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
     img.sprite = sprite;
 

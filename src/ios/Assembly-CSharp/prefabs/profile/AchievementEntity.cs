@@ -72,7 +72,7 @@ namespace prefabs.profile {
 				this._rewardContainer.gameObject.SetActive(false);
 			}
 
-			this.SetDisplayMode(AchievementEntity.ACV_UNLOCKED);
+			this.SetDisplayMode(userAcv != null ? AchievementEntity.ACV_UNLOCKED : AchievementEntity.ACV_LOCKED);
 		}
 		
 		public void SetActive(bool active) {

@@ -192,7 +192,7 @@ namespace prefabs.profile
 
             _medalPool.Mark();
 
-            int max = Math.Min(_parent.user.iteration - 1, NUM_MEDALS);
+            int max = Math.Min(_parent.user.iteration - 1, NUM_MEDALS - 1);
             for (int i = max; i >= 0; i--)
             {
                 _medalPool
