@@ -107,6 +107,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AnotherUsersProfileShownOverTheOwnStaysWhenTheOwnUserChanges()
+        {
+            ShowProfileOf(VITO);
+            var vito = Pages.user;
+            ShowOwnProfile();
+            Pages.ShowProfile(vito); // the window stays open
+            ChangeEventSource<User>.MaybeFireChanged(null, Models.user); // the own user changes, as an answer brings it
+            Assert.Contains("usernameBox/usernameText: Vito", _game.Show("ProfilePagesController"));
+            Close();
+        }
+
+        [Fact]
         public void J34_AvatarItemsChosenBoughtAndSaved()
         {
             ShowOwnProfile();
@@ -295,6 +307,15 @@ namespace Tests
             var locked = entities.Single(e => e._textTitle.text == "Pen pal");
             Assert.Equal(("Send 10 messages.", "0 / 10", 0f), (locked._textDescription.text, locked._textProgress.text, locked._progress.value));
             Assert.Equal("3", locked._textRewardVal.text);
+
+            // a hidden row object past the achievements' rows, as a recycling list keeps one when there are few
+            var scroller = Pages.achievements.acvScroller;
+            var spare = Object.Instantiate(scroller.transform.GetChild(0).gameObject, scroller.transform);
+            spare.name = "3";
+            spare.SetActive(false);
+            scroller.Refresh();
+            Object.Destroy(spare);
+            Assert.Equal("Headquarters", scroller.transform.GetChild(0).GetComponent<AchievementRowEntity>().left._textTitle.text);
 
             // the profile shows the latest achievements with a stage reached, newest first
             _game.Do("call AchievementsPageController.BackToProfile");
