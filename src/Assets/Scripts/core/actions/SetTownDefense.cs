@@ -7,10 +7,10 @@ namespace drataVio.core.actions
 {
     public class SetTownDefense : AbstractUpdate<GetBattleInfo.Result>
     {
-        public SetTownDefense(Dictionary<string, Int32> _units, Dictionary<string, Int32> _positions, List<string> _boosters)
+        public SetTownDefense(Dictionary<string, Int32> units, Dictionary<string, Int32> positions, List<string> boosters)
             : base("setTownDefense")
         {
-            AddField("params", JsonConvert.SerializeObject(new { units = _units, positions = _positions, boosters = _boosters }));
+            AddField("params", JsonConvert.SerializeObject(new { units, positions, boosters }));
         }
     }
 }

@@ -9,10 +9,10 @@ namespace drataVio.core.actions
 {
 	public sealed class StartBattle : AbstractUpdate<GetBattleInfo.Result>
 	{
-		public StartBattle(Int32 _sectorID, Dictionary<string, Int32> _units, Dictionary<string, Int32> _positions, List<string> _boosters, Int32 _defenderUserID, Int32 _originalBattleID)
+		public StartBattle(Int32 sectorID, Dictionary<string, Int32> units, Dictionary<string, Int32> positions, List<string> boosters, Int32 defenderUserID, Int32 originalBattleID)
 			: base("startBattle")
 		{
-			AddField("params", JsonConvert.SerializeObject(new { sectorID = _sectorID, units = _units, positions = _positions, boosters = _boosters, defenderUserID = _defenderUserID, originalBattleID = _originalBattleID }));
+			AddField("params", JsonConvert.SerializeObject(new { sectorID, units, positions, boosters, defenderUserID, originalBattleID }));
 		}
 	}
 }
