@@ -4,10 +4,10 @@ namespace drataVio.core.actions
 {
 	public sealed class ModifyGroup : AbstractUpdate<DefaultResult>
 	{
-		public ModifyGroup(String param, String value)
+		public ModifyGroup(String field, String value)
 			: base("modifyGroup")
 		{
-			AddField("field", param);
+			AddField("field", field);
 			AddField("value", value);
 		}
 	}

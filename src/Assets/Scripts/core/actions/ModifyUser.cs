@@ -4,10 +4,10 @@ namespace drataVio.core.actions
 {
 	public sealed class ModifyUser : AbstractUpdate<DefaultResult>
 	{
-		public ModifyUser(String param, String value)
+		public ModifyUser(String field, String value)
 			: base("modifyUser")
 		{
-			AddField("field", param);
+			AddField("field", field);
 			AddField("value", value);
 		}
 	}
