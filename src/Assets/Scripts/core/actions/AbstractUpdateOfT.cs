@@ -23,7 +23,7 @@ namespace drataVio.core.actions {
 		private Button _button;
 		private UpgradeButton2 _upgradeButton2;
 		private HttpMethod _httpMethod;
-		private string identifier;
+		private string _identifier;
 		private static readonly AbstractErrorHandler<T> errorHandler = new LogErrorHandler<T>();
 		
 		protected AbstractUpdate(string name, HttpMethod httpMethod, Dictionary<string, Type> additionalMappings = null) {
@@ -64,7 +64,7 @@ namespace drataVio.core.actions {
 		}
 
 		public string GetIdentifier() {
-			if (identifier == null) {
+			if (_identifier == null) {
 				if (_httpMethod == HttpMethod.Post || _fields.Count == 0) {
 					return String.Empty;
 				}
@@ -73,9 +73,9 @@ namespace drataVio.core.actions {
 				foreach (var entry in _fields) {
 					query.Append(entry.Key).Append("=").Append(entry.Value).Append("&");
 				}
-				identifier = query.ToString(0, query.Length - 1);
+				_identifier = query.ToString(0, query.Length - 1);
 			}
-			return identifier;
+			return _identifier;
 		}
 
 		public HttpMethod GetHttpMethod() {
