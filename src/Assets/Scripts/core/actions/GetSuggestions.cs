@@ -34,7 +34,7 @@ namespace drataVio.core.actions
 
 		public class Result : DefaultResult
 		{
-			public new List<IProfile> suggestions;
+			public List<IProfile> suggestions;
 		}
 	}
 }
