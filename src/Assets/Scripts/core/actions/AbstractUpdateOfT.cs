@@ -229,8 +229,7 @@ namespace drataVio.core.actions {
 			DateTime serverIn = EPOCH.AddSeconds(response.result.serverIn);
 			DateTime serverOut = EPOCH.AddSeconds(response.result.serverOut);
 			double latency = (clientIn-_clientOut - (serverOut-serverIn)).TotalMilliseconds * 0.5;
-			TimeSpan serverTimeDelta = serverOut.AddMilliseconds(latency) - clientIn ;
-			App.serverTimeDelta = serverTimeDelta;
+			App.serverTimeDelta = serverOut.AddMilliseconds(latency) - clientIn;
 
 			// first figure out what models are to be altered
 			UpdateModels(response);

@@ -12,9 +12,8 @@ namespace drataVio.core.actions
 	{
 		public GetSuggestions(String searchTerm, IEnumerable<Recipient> excludedParticipants) : base("getSuggestions", HttpMethod.Get, null)
 		{
-			var exclude = new Exclude(excludedParticipants);
 			AddField("name", searchTerm);
-			AddField("excluded", JsonConvert.SerializeObject(exclude));
+			AddField("excluded", JsonConvert.SerializeObject(new Exclude(excludedParticipants)));
 		}
 
 		private class Exclude
