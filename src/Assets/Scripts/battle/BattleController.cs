@@ -62,7 +62,7 @@ namespace battle
 			townController.cameraController.SetView(CameraController.BATTLE);
 			
 			// Ignore everything we DON'T want to see during a battle (hide augmented menus/images/units)
-			townController.cameraController.IgnoreLayer("ignoreDuringVisit");
+			townController.cameraController.IgnoreLayer(CameraController.IGNORE_DURING_VISIT_LAYER);
 
 			
 			// Shows the Town Health Bars...
@@ -131,7 +131,7 @@ namespace battle
 					battleDefense.gameObject.SetActive(true);
 
 					// Ignore invisible level 1, just defending town sector
-					townController.cameraController.IgnoreLayer("ignoreDuringVisit");
+					townController.cameraController.IgnoreLayer(CameraController.IGNORE_DURING_VISIT_LAYER);
 			});
 		}
 

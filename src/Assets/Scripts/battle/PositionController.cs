@@ -19,15 +19,15 @@ namespace battle
 			_position = position;
 		}
 		
-		public virtual UnitController SetUnit(BattleController.UnitPrefabType type, BattleUnitModel _unitModel, bool runToPosition = true)
+		public virtual UnitController SetUnit(BattleController.UnitPrefabType type, BattleUnitModel newUnitModel, bool runToPosition = true)
 		{
 			if(unitModel != null) {
 				RemoveUnit();
 			}
 			
-			unitModel = _unitModel;
-			UnitController unit = _battleController.AddUnit(type, _unitModel);
-			unit.SetData(this, _unitModel);
+			unitModel = newUnitModel;
+			UnitController unit = _battleController.AddUnit(type, newUnitModel);
+			unit.SetData(this, newUnitModel);
 			
 			if(runToPosition) {
 				unit.RunToPosition(transform.position);

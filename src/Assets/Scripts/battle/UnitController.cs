@@ -93,7 +93,7 @@ namespace battle
 				}
 			};
 
-			_animationSound = drataVio.models.types.Settings.SOUND.IsEnabled();
+			_animationSound = Settings.SOUND.IsEnabled();
 			Settings.SOUND.Changed += OnSoundChanged;
 		}
 
@@ -242,11 +242,11 @@ namespace battle
 			while(rotating) yield return 0;
 			rotating = true;
 			
-			float _rotationProgress = 0.0F;
-			while(_rotationProgress < 1.0F)
+			float rotationProgress = 0.0F;
+			while(rotationProgress < 1.0F)
 			{
-				_rotationProgress += ROTATION_SPEED * Time.deltaTime;
-				transform.rotation = Quaternion.Slerp(transform.rotation, rotation, Math.Min(1.0F, _rotationProgress));
+				rotationProgress += ROTATION_SPEED * Time.deltaTime;
+				transform.rotation = Quaternion.Slerp(transform.rotation, rotation, Math.Min(1.0F, rotationProgress));
 				UpdateUiRotation();
 				yield return 0;
 			}

@@ -5,7 +5,6 @@ using drataVio.core;
 using drataVio.models;
 using static drataVio.models.Constants;
 using scene;
-using scene;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using drataVio.models;
 using static drataVio.models.Constants;
 using drataVio.models.profiles;
 using prefabs;
-using scene.ui;
 using drataVio.town;
 using drataVio.tutorial;
 using scene;
@@ -80,24 +79,24 @@ namespace battle.defense {
         }
 
         private bool UnitsDirty() {
-            var ti = Models.town.GetUnits();
-            var mrh = Models.town.defensePositions.ToDictionary(e => e.Value, e => e.Key);
+            var townUnits = Models.town.GetUnits();
+            var typeByPosition = Models.town.defensePositions.ToDictionary(e => e.Value, e => e.Key);
             for (int i = 0, l = positions.Length; i < l; i++) {
-                var cp = GetPosition(i);
-                var ut  = mrh[cp.con.position];
-                var ua = ti[ut];
-                var occu = cp.unitModel != null && cp.unitModel.amount > 0;
-                var tversta = ua > 0;
-                if (!occu && !tversta) {
+                var position = GetPosition(i);
+                var unitType  = typeByPosition[position.con.position];
+                var unitAmount = townUnits[unitType];
+                var occupied = position.unitModel != null && position.unitModel.amount > 0;
+                var stationed = unitAmount > 0;
+                if (!occupied && !stationed) {
                     continue;
                 }
-                if (occu && !tversta) {
+                if (occupied && !stationed) {
                     return true;
                 }
-                if (!occu && tversta) {
+                if (!occupied && stationed) {
                     return true;
                 }
-                if (cp.unitModel.type != ut || cp.unitModel.amount != ua) {
+                if (position.unitModel.type != unitType || position.unitModel.amount != unitAmount) {
                     return true;
                 }
             }
@@ -105,23 +104,23 @@ namespace battle.defense {
         }
 
         private DefensePositionController GetPosition(int index) {
-            var cp = positions[index];
-            if (cp.con == null) {
-                cp.SetData(this, BattlePartyType.OWN, Models.con.defensePositions[index]);
+            var position = positions[index];
+            if (position.con == null) {
+                position.SetData(this, BattlePartyType.OWN, Models.con.defensePositions[index]);
             }
-            return cp;
+            return position;
         }
 
         private void InitPositions() {
             ownNamePlate.SetData(Models.user, 0);
 
-            var ti = Models.town.GetUnits();
-            var mrh = Models.town.defensePositions.ToDictionary(e => e.Value, e => e.Key);
+            var townUnits = Models.town.GetUnits();
+            var typeByPosition = Models.town.defensePositions.ToDictionary(e => e.Value, e => e.Key);
             for (int i = 0, l = positions.Length; i < l; i++) {
-                var cp = GetPosition(i);
-                var ut  = mrh[cp.con.position];
-                var ua = ti[ut];
-                SetUnitToPosition(cp, ut, ua);
+                var position = GetPosition(i);
+                var unitType  = typeByPosition[position.con.position];
+                var unitAmount = townUnits[unitType];
+                SetUnitToPosition(position, unitType, unitAmount);
             }
         }
 
@@ -132,15 +131,15 @@ namespace battle.defense {
         }
 
         private void UpdateUiComponents() {
-            var loss = positions.Sum(e => e.unitModel == null ? 0 : e.unitModel.amount);
+            var assigned = positions.Sum(e => e.unitModel == null ? 0 : e.unitModel.amount);
             
             var max = UnitClass.DEFENSE.GetUnitCount();
             
             ownNamePlate.start.text = max.ToString();
-            ownNamePlate.losses.text = loss.ToString();
-            ownNamePlate.current.text = (max - loss).ToString();
+            ownNamePlate.losses.text = assigned.ToString();
+            ownNamePlate.current.text = (max - assigned).ToString();
 
-            saveButton.SetActive(loss > 0);
+            saveButton.SetActive(assigned > 0);
         }
 
         public void OpenBattleDefenceUnitPage(DefensePositionController position) {

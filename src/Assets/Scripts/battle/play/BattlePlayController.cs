@@ -513,8 +513,8 @@ namespace battle.play {
                     UnitController shooter = _attackerUnits[attacker.attackerID];
                     var battleRoundAtomicPlays = new List<BattleRoundAtomicPlay>();
                     foreach (MyTarget target in attacker.targets) {
-                        UnitController taget = _defenderUnits[target.defenderID];
-                        battleRoundAtomicPlays.Add(new BattleRoundAtomicPlay(shooter, taget, target.kills));
+                        UnitController targetUnit = _defenderUnits[target.defenderID];
+                        battleRoundAtomicPlays.Add(new BattleRoundAtomicPlay(shooter, targetUnit, target.kills));
                     }
 
                     battleTurn.AddAttackerPlay(battleRoundAtomicPlays);
@@ -524,8 +524,8 @@ namespace battle.play {
                     UnitController shooter = _defenderUnits[attacker.attackerID];
                     var battleRoundAtomicPlays = new List<BattleRoundAtomicPlay>();
                     foreach (MyTarget target in attacker.targets) {
-                        UnitController taget = _attackerUnits[target.defenderID];
-                        battleRoundAtomicPlays.Add(new BattleRoundAtomicPlay(shooter, taget, target.kills));
+                        UnitController targetUnit = _attackerUnits[target.defenderID];
+                        battleRoundAtomicPlays.Add(new BattleRoundAtomicPlay(shooter, targetUnit, target.kills));
                     }
 
                     battleTurn.AddDefenderPlay(battleRoundAtomicPlays);

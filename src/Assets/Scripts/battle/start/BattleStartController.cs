@@ -73,11 +73,11 @@ namespace battle.start {
         }
 
         private StartPositionController GetPosition(int index) {
-            var cp = positions[index];
-            if (cp.con == null) {
-                cp.SetData(this, BattlePartyType.OWN, Models.con.battlePositions[index]);
+            var position = positions[index];
+            if (position.con == null) {
+                position.SetData(this, BattlePartyType.OWN, Models.con.battlePositions[index]);
             }
-            return cp;
+            return position;
         }
 
         private void InitPositions() {
