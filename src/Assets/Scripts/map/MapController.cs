@@ -47,7 +47,7 @@ namespace drataVio.map
 			scene.ui.UiController.InitializedEvent += delegate
 			{
 				ResetViewport();
-				camera.FocusPoint(transform.TransformPoint(new Vector3(0, 10, 0)), 38);
+				camera.FocusPoint(transform.TransformPoint(new Vector3(0, 10, 0)), CameraController.MAX_FIELD_OF_VIEW);
 			};
 			models.Map.Changed += OnMapChanged;
 			models.Group.Changed += OnGroupChanged;
@@ -192,7 +192,7 @@ namespace drataVio.map
 						if (models.Models.group.groupWar != null)
 						{
 							var regionRenderer = hit.transform.GetComponent<Renderer>();
-							camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), 12);
+							camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), CameraController.MIN_FIELD_OF_VIEW);
 							ShowRegionDetails(groupWarRegion);
 						}
 						else
@@ -227,7 +227,7 @@ namespace drataVio.map
 					if (region.isCurrentIteration)
 					{
 						var regionRenderer = hit.transform.GetComponent<Renderer>();
-						camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), 12);
+						camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), CameraController.MIN_FIELD_OF_VIEW);
 
 						prefabs.Window.Hide(true);
 
@@ -339,7 +339,7 @@ namespace drataVio.map
 		{
 			var region = zoomRegion is RegionController ? (zoomRegion as RegionController).region : (zoomRegion as GroupWarRegionController).region;
 			var regionRenderer = region.transform.GetComponent<Renderer>();
-			camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), 12);
+			camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), CameraController.MIN_FIELD_OF_VIEW);
 
 			ShowRegionDetails(zoomRegion);
 		}

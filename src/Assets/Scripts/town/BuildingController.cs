@@ -120,9 +120,9 @@ namespace drataVio.town {
 				throw new InvalidOperationException("OnSecondTick(" + remaining + ") w/ _nextBuilding = " + _nextBuilding + ", _timer = " + _timer);
 			}
 			
-			var tLeft = (_nextBuilding.dtEnd - _nextBuilding.dtStart).TotalSeconds;
-			var percentLeft = 1 - (remaining / tLeft);
-			var newText = percentLeft.ToString("P0");
+			var totalSeconds = (_nextBuilding.dtEnd - _nextBuilding.dtStart).TotalSeconds;
+			var progress = 1 - (remaining / totalSeconds);
+			var newText = progress.ToString("P0");
 			
 			if (newText != infoText.text) {
 				infoText.text = newText;

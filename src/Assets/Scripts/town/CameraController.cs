@@ -235,31 +235,31 @@ namespace drataVio.town
             var target = _groundPlane.GetIntersection(ray);
 
             var box = boundingBox.bounds;
-            bool afterChanges = false;
+            bool outOfBounds = false;
             if (leftTop.z < box.min.z)
             {
                 target.z -= leftTop.z - box.min.z;
-                afterChanges = true;
+                outOfBounds = true;
             }
 
             if (rightTop.x < box.min.x)
             {
                 target.x -= rightTop.x - box.min.x;
-                afterChanges = true;
+                outOfBounds = true;
             }
 
             if (rightBottom.z > box.max.z)
             {
                 target.z -= rightBottom.z - box.max.z;
-                afterChanges = true;
+                outOfBounds = true;
             }
             if (leftBottom.x > box.max.x)
             {
                 target.x -= leftBottom.x - box.max.x;
-                afterChanges = true;
+                outOfBounds = true;
             }
 
-            if (!afterChanges)
+            if (!outOfBounds)
             {
                 transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, 0);
                 return;
