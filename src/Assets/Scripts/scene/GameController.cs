@@ -202,8 +202,8 @@ namespace scene
 					}
 					else
 					{
-                                            Window.Show<PvPDetailsPage>("pvpDetails", delegate(PvPDetailsPage wc) {
-							wc.UpdateData(result.duel);
+                                            Window.Show<PvPDetailsPage>("pvpDetails", delegate(PvPDetailsPage page) {
+							page.UpdateData(result.duel);
 						});
 					}
 				});

@@ -256,9 +256,9 @@ namespace scene
 		{
 			target = new Dictionary<int, Texture2D>(origin.Length);
 
-			foreach (Texture2D sp in origin)
+			foreach (Texture2D texture in origin)
 			{
-				target.Add(int.Parse(sp.name), sp);
+				target.Add(int.Parse(texture.name), texture);
 			}
 		}
 	}

@@ -1,5 +1,3 @@
-using scene.audio;
-
 namespace scene.audio {
     public class Sound : IPlayableAudio
     {
