@@ -72,9 +72,9 @@ namespace battle {
         private void OnDamageEvent(Unit origin, int damage) {
             UpdateAmountValue();
 
-            foreach (var o in damageContainer.Children().ToList()) {
-                if (o.GetComponent<CanvasGroup>().alpha == 0) {
-                    DestroyImmediate(o);
+            foreach (var child in damageContainer.Children().ToList()) {
+                if (child.GetComponent<CanvasGroup>().alpha == 0) {
+                    DestroyImmediate(child);
                 }
             }
 

@@ -135,7 +135,7 @@ namespace drataVio.map
 
 		private void UpdateIterationCount()
 		{
-			int iterationIndex = (models.Models.user.iteration - 1) % 29;
+			int iterationIndex = (models.Models.user.iteration - 1) % models.Map.ITERATIONS_PER_MAP;
 
 			foreach (RegionController region in _regions)
 			{
@@ -289,7 +289,7 @@ namespace drataVio.map
 				}
 				else
 				{
-					prefabs.Window.Show<prefabs.GroupWarSectorDetailsPage>("groupWarSectorDetails", sdp => sdp.SetData(sectorIndex));
+					prefabs.Window.Show<prefabs.GroupWarSectorDetailsPage>("groupWarSectorDetails", page => page.SetData(sectorIndex));
 				}
 			});
 		}
@@ -309,7 +309,7 @@ namespace drataVio.map
 			}
 			else
 			{
-				prefabs.Window.Show<prefabs.SectorDetailsPage>("sectorDetails", sdp => sdp.SetData(sectorID));
+				prefabs.Window.Show<prefabs.SectorDetailsPage>("sectorDetails", page => page.SetData(sectorID));
 			}
 		}
 

@@ -208,13 +208,13 @@ namespace battle.play {
 
             public int GetActionCount() {
                 var attackMax = 0;
-                foreach (List<BattleRoundAtomicPlay> enumerable in _attackerPlays) {
-                    attackMax = Math.Max(attackMax, enumerable.Count());
+                foreach (List<BattleRoundAtomicPlay> plays in _attackerPlays) {
+                    attackMax = Math.Max(attackMax, plays.Count());
                 }
 
                 var defenseMax = 0;
-                foreach (List<BattleRoundAtomicPlay> enumerable in _defenderPlays) {
-                    defenseMax = Math.Max(defenseMax, enumerable.Count());
+                foreach (List<BattleRoundAtomicPlay> plays in _defenderPlays) {
+                    defenseMax = Math.Max(defenseMax, plays.Count());
                 }
 
                 return Math.Max(attackMax, defenseMax);
