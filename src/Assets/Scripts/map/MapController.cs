@@ -47,7 +47,7 @@ namespace drataVio.map
 			scene.ui.UiController.InitializedEvent += delegate
 			{
 				ResetViewport();
-				camera.FocusPoint(transform.TransformPoint(new Vector3(0, 10, 0)), 38);
+				camera.FocusPoint(transform.TransformPoint(new Vector3(0, 10, 0)), CameraController.MAX_FIELD_OF_VIEW);
 			};
 			models.Map.Changed += OnMapChanged;
 			models.Group.Changed += OnGroupChanged;
@@ -135,7 +135,7 @@ namespace drataVio.map
 
 		private void UpdateIterationCount()
 		{
-			int iterationIndex = (models.Models.user.iteration - 1) % 29;
+			int iterationIndex = (models.Models.user.iteration - 1) % models.Map.ITERATIONS_PER_MAP;
 
 			foreach (RegionController region in _regions)
 			{
@@ -192,7 +192,7 @@ namespace drataVio.map
 						if (models.Models.group.groupWar != null)
 						{
 							var regionRenderer = hit.transform.GetComponent<Renderer>();
-							camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), 12);
+							camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), CameraController.MIN_FIELD_OF_VIEW);
 							ShowRegionDetails(groupWarRegion);
 						}
 						else
@@ -227,7 +227,7 @@ namespace drataVio.map
 					if (region.isCurrentIteration)
 					{
 						var regionRenderer = hit.transform.GetComponent<Renderer>();
-						camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), 12);
+						camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), CameraController.MIN_FIELD_OF_VIEW);
 
 						prefabs.Window.Hide(true);
 
@@ -289,7 +289,7 @@ namespace drataVio.map
 				}
 				else
 				{
-					prefabs.Window.Show<prefabs.GroupWarSectorDetailsPage>("groupWarSectorDetails", sdp => sdp.SetData(sectorIndex));
+					prefabs.Window.Show<prefabs.GroupWarSectorDetailsPage>("groupWarSectorDetails", page => page.SetData(sectorIndex));
 				}
 			});
 		}
@@ -309,7 +309,7 @@ namespace drataVio.map
 			}
 			else
 			{
-				prefabs.Window.Show<prefabs.SectorDetailsPage>("sectorDetails", sdp => sdp.SetData(sectorID));
+				prefabs.Window.Show<prefabs.SectorDetailsPage>("sectorDetails", page => page.SetData(sectorID));
 			}
 		}
 
@@ -339,7 +339,7 @@ namespace drataVio.map
 		{
 			var region = zoomRegion is RegionController ? (zoomRegion as RegionController).region : (zoomRegion as GroupWarRegionController).region;
 			var regionRenderer = region.transform.GetComponent<Renderer>();
-			camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), 12);
+			camera.FocusPoint(new Vector3(regionRenderer.bounds.center.x, 10, regionRenderer.bounds.center.z), CameraController.MIN_FIELD_OF_VIEW);
 
 			ShowRegionDetails(zoomRegion);
 		}
