@@ -79,14 +79,14 @@ namespace drataVio.core
 
 		public static GameObject AddInstance(this GameObject parent, GameObject prefab)
 		{
-			GameObject child = UnityEngine.Object.Instantiate(prefab) as GameObject;
+			GameObject child = UnityEngine.Object.Instantiate(prefab);
 			child.transform.SetParent(parent.transform, !(child.transform is RectTransform));
 			return child;
 		}
 
 		public static T AddInstance<T>(this GameObject parent, GameObject prefab, bool? overrideWorldPositionStays = null) where T : MonoBehaviour
 		{
-			GameObject child = UnityEngine.Object.Instantiate(prefab) as GameObject;
+			GameObject child = UnityEngine.Object.Instantiate(prefab);
 			T script = child.GetComponent<T>();
 			if (!script) {
 				throw new ArgumentException(string.Format("prefab {0} doesn't have a script of type {1}", prefab.name, typeof(T)));
@@ -103,7 +103,7 @@ namespace drataVio.core
 
 		public static T AddInstance<T>(this GameObject parent, T prefab, bool? overrideWorldPositionStays = null) where T : MonoBehaviour
 		{
-			T child = UnityEngine.Object.Instantiate(prefab) as T;
+			T child = UnityEngine.Object.Instantiate(prefab);
 			var worldPositionStays = overrideWorldPositionStays.HasValue ? overrideWorldPositionStays.Value : !(child.transform is RectTransform);
 			child.transform.SetParent(parent.transform, worldPositionStays);
 			return child;

@@ -51,7 +51,7 @@ namespace drataVio.models {
         }
 
         public drataVio.models.profiles.IGroupProfile group {
-            get { return hasGroup ? Models.group : (drataVio.models.profiles.IGroupProfile)null; }
+            get { return hasGroup ? Models.group : null; }
             set { throw new NotImplementedException(); }
         }
         public int groupRank { get { return hasGroup ? Models.group.members[userID].groupRank : 0; } set { throw new NotImplementedException (); } }
