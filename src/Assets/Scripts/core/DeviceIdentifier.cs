@@ -77,8 +77,7 @@ namespace drataVio.core
 
 		private static DeviceIdentifier GenerateAndroidDeviceUniqueIdentifier()
 		{
-			DeviceIdentifier result = null;
-			result = GetAndroidDeviceIdentifier();
+			DeviceIdentifier result = GetAndroidDeviceIdentifier();
 			if (result != null)
 			{
 				return result;
@@ -98,67 +97,67 @@ namespace drataVio.core
 
 		private static DeviceIdentifier GetAndroidDeviceIdentifier()
 		{
-			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("android.content.Context");
-			string staticStringField = androidJavaClass2.GetStatic<string>("TELEPHONY_SERVICE");
-			AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getSystemService", new object[1]
+			AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+			AndroidJavaClass contextClass = new AndroidJavaClass("android.content.Context");
+			string telephonyService = contextClass.GetStatic<string>("TELEPHONY_SERVICE");
+			AndroidJavaObject telephonyManager = activity.Call<AndroidJavaObject>("getSystemService", new object[1]
 			{
-				staticStringField
+				telephonyService
 			});
-			string text = string.Empty;
+			string deviceId = string.Empty;
 			try
 			{
-				text = androidJavaObject2.Call<string>("getDeviceId");
+				deviceId = telephonyManager.Call<string>("getDeviceId");
 			}
 			catch (Exception)
 			{
 				return null;
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(deviceId))
 			{
 				return null;
 			}
-			return new DeviceIdentifier(UdidType.OWN_DEVICE_ID, GetMd5Hash(text));
+			return new DeviceIdentifier(UdidType.OWN_DEVICE_ID, GetMd5Hash(deviceId));
 		}
 
 		private static DeviceIdentifier GetAndroidIdentifier()
 		{
-			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("android.provider.Settings$Secure");
-			string staticStringField = androidJavaClass2.GetStatic<string>("ANDROID_ID");
-			AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getContentResolver", new object[0]);
-			string text = androidJavaClass2.CallStatic<string>("getString", new object[2]
+			AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+			AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
+			string androidIdName = secure.GetStatic<string>("ANDROID_ID");
+			AndroidJavaObject contentResolver = activity.Call<AndroidJavaObject>("getContentResolver", new object[0]);
+			string androidId = secure.CallStatic<string>("getString", new object[2]
 			{
-				androidJavaObject2,
-				staticStringField
+				contentResolver,
+				androidIdName
 			});
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(androidId))
 			{
 				return null;
 			}
-			return new DeviceIdentifier(UdidType.OWN_ANDROID_ID, GetMd5Hash(text));
+			return new DeviceIdentifier(UdidType.OWN_ANDROID_ID, GetMd5Hash(androidId));
 		}
 
 		private static DeviceIdentifier GetAndroidMacAddressIdentifier()
 		{
-			string text = string.Empty;
+			string macAddress = string.Empty;
 			try
 			{
-				StreamReader streamReader = new StreamReader("/sys/class/net/wlan0/address");
-				text = streamReader.ReadLine();
-				streamReader.Close();
+				StreamReader reader = new StreamReader("/sys/class/net/wlan0/address");
+				macAddress = reader.ReadLine();
+				reader.Close();
 			}
 			catch (Exception)
 			{
 				return null;
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(macAddress))
 			{
 				return null;
 			}
-			return new DeviceIdentifier(UdidType.OWN_MAC, GetMd5Hash(text.Replace(":", string.Empty)));
+			return new DeviceIdentifier(UdidType.OWN_MAC, GetMd5Hash(macAddress.Replace(":", string.Empty)));
 		}
 
 		private static DeviceIdentifier RandomIdentifier(int length)
@@ -173,12 +172,12 @@ namespace drataVio.core
 			{
 				throw new ArgumentException("input string is empty");
 			}
-			MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-			byte[] array = mD5CryptoServiceProvider.ComputeHash(Encoding.Default.GetBytes(input));
+			MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+			byte[] hash = md5.ComputeHash(Encoding.Default.GetBytes(input));
 			StringBuilder stringBuilder = new StringBuilder();
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < hash.Length; i++)
 			{
-				stringBuilder.Append(array[i].ToString("x2"));
+				stringBuilder.Append(hash[i].ToString("x2"));
 			}
 			return stringBuilder.ToString();
 		}
