@@ -76,14 +76,14 @@ namespace drataVio.models
 
     public static Constants TryReadFromFile()
     {
-      Constants co = new FileSerializer<Constants>().Load(SERIALIZATION_FILE);
-      if (co == null)
+      Constants constants = new FileSerializer<Constants>().Load(SERIALIZATION_FILE);
+      if (constants == null)
       {
         return new Constants();
       }
 
-      Debug.Log("loaded constants at version " + co.version);
-      return co;
+      Debug.Log("loaded constants at version " + constants.version);
+      return constants;
     }
 
     public void SaveToFile()
@@ -180,10 +180,10 @@ namespace drataVio.models
         foreach (Constants.PremiumItem item in this.premiumItems.Values)
         {
           if (!resources.premiumIconsNamed.ContainsKey(item.type)) { continue; }
-          Sprite outValue;
-          if (resources.premiumIconsNamed.TryGetValue(item.type, out outValue))
+          Sprite sprite;
+          if (resources.premiumIconsNamed.TryGetValue(item.type, out sprite))
           {
-            item.icon = outValue;
+            item.icon = sprite;
           }
         }
 
@@ -192,10 +192,10 @@ namespace drataVio.models
           foreach (Constants.DurationItem item in this.durationItems.Values)
           {
             if (!resources.durationIconsNamed.ContainsKey(item.type)) { continue; }
-            Sprite outValue;
-            if (resources.durationIconsNamed.TryGetValue(item.type, out outValue))
+            Sprite sprite;
+            if (resources.durationIconsNamed.TryGetValue(item.type, out sprite))
             {
-              item.icon = outValue;
+              item.icon = sprite;
             }
           }
         }
@@ -203,15 +203,15 @@ namespace drataVio.models
         foreach (Constants.SkinItem item in this.skinItems.Values)
         {
           if (!resources.skinImagesNamed.ContainsKey(item.type)) { continue; }
-          Sprite outValue;
-          if (resources.skinImagesNamed.TryGetValue(item.type, out outValue))
+          Sprite sprite;
+          if (resources.skinImagesNamed.TryGetValue(item.type, out sprite))
           {
-            item.image = outValue;
+            item.image = sprite;
           }
           // icon can be null
-          if (resources.skinIconsNamed.TryGetValue(item.type, out outValue))
+          if (resources.skinIconsNamed.TryGetValue(item.type, out sprite))
           {
-            item.icon = outValue;
+            item.icon = sprite;
           }
         }
 
@@ -333,10 +333,10 @@ namespace drataVio.models
       {
         ResourceHolder.LoadResourceEvent += (ResourceHolder resources) =>
         {
-          Sprite outValue;
-          if (resources.unitsNamed.TryGetValue(this.type, out outValue))
+          Sprite sprite;
+          if (resources.unitsNamed.TryGetValue(this.type, out sprite))
           {
-            spriteHelperDelegate(outValue);
+            spriteHelperDelegate(sprite);
           }
         };
       }
@@ -393,30 +393,28 @@ namespace drataVio.models
 
       public int GetReward(int stage)
       {
-        int reward = (coinRewards.Count == 1) ? coinRewards[0] : coinRewards[stage];
-        return reward;
+        return (coinRewards.Count == 1) ? coinRewards[0] : coinRewards[stage];
       }
 
       public int GetScore(int stage)
       {
-        int reward = (scores.Count == 1) ? scores[0] : scores[stage];
-        return reward;
+        return (scores.Count == 1) ? scores[0] : scores[stage];
       }
 
       public string GetScoreText(int stage)
       {
-        int reward = (scores.Count == 1) ? scores[0] : scores[stage];
-        return string.Format("{0} {1}", reward, (reward == 1) ? Models.i18n.Get("acv.points.sg") : Models.i18n.Get("acv.points.pl"));
+        int score = (scores.Count == 1) ? scores[0] : scores[stage];
+        return string.Format("{0} {1}", score, (score == 1) ? Models.i18n.Get("acv.points.sg") : Models.i18n.Get("acv.points.pl"));
       }
 
       public void GetIcon(ResourceHolder.SpriteHelperDelegate spriteHelperDelegate)
       {
         ResourceHolder.LoadResourceEvent += (ResourceHolder resources) =>
         {
-          Sprite outValue;
-          if (resources.achievementsNamed.TryGetValue(acvID, out outValue))
+          Sprite sprite;
+          if (resources.achievementsNamed.TryGetValue(acvID, out sprite))
           {
-            spriteHelperDelegate(outValue);
+            spriteHelperDelegate(sprite);
           }
         };
       }
@@ -464,10 +462,10 @@ namespace drataVio.models
       {
         ResourceHolder.LoadResourceEvent += (ResourceHolder resources) =>
         {
-          Sprite outValue;
-          if (resources.questsNamed.TryGetValue(this.questID, out outValue))
+          Sprite sprite;
+          if (resources.questsNamed.TryGetValue(this.questID, out sprite))
           {
-            spriteHelperDelegate(outValue);
+            spriteHelperDelegate(sprite);
           }
         };
       }

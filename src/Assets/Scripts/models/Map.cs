@@ -77,9 +77,7 @@ public sealed class Map : ChangeEventSource<Map> {
       assigned = transports.Max(x => x.Value.outpostID);
     }
 
-    int candidate = Models.con.outposts.Where(x => x.Value.outpostID > assigned).Select(x => x.Value.outpostID).DefaultIfEmpty().Min();
-
-    return candidate;
+    return Models.con.outposts.Where(x => x.Value.outpostID > assigned).Select(x => x.Value.outpostID).DefaultIfEmpty().Min();
   }
 
   public sealed class ActiveBattle {
