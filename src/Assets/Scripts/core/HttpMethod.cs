@@ -8,9 +8,9 @@ namespace drataVio.core
 
 		private readonly string _name;
 
-		public HttpMethod(string _name)
+		public HttpMethod(string name)
 		{
-			this._name = _name;
+			_name = name;
 		}
 
 		public override string ToString()

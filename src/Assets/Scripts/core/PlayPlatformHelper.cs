@@ -131,7 +131,7 @@ namespace drataVio.core {
 
 
 		private class GameCenter : PlayPlatform {
-			private bool _isConntected;
+			private bool _isConnected;
 
 			public GameCenter() {
 				Social.Active = new UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform();
@@ -142,8 +142,8 @@ namespace drataVio.core {
 			}
 
 			private void OnAuthFinished(bool success) {
-				if (success && !_isConntected) {
-					_isConntected = true;
+				if (success && !_isConnected) {
+					_isConnected = true;
 					LinkAccount();
 				}
 			}
