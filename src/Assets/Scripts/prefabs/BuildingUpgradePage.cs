@@ -136,7 +136,7 @@ namespace prefabs
             Town.NextEntry next = building.GetNext();
 
             this.buildingImage.sprite = con.image;
-            this.level.text = Models.i18n.Get("buildingUpgrade.level") + ": " + building.level + " | " + (object) con.maxLevel;
+            this.level.text = Models.i18n.Get("buildingUpgrade.level") + ": " + building.level + " | " + con.maxLevel;
             this.SetAdditionalInfo();
             this.unlockHint.SetActive(false);
 
@@ -151,7 +151,7 @@ namespace prefabs
                 {
                     if (Models.town.buildings[buildingRequirement.Key].level < buildingRequirement.Value)
                     {
-                        string buildingName = Models.i18n.Get(string.Format("building.{0}.name", (object) buildingRequirement.Key));
+                        string buildingName = Models.i18n.Get(string.Format("building.{0}.name", buildingRequirement.Key));
                         string levelString = Models.i18n.Get("level") + " " + buildingRequirement.Value;
 
                         requString = buildingName + " " + levelString + " " + Models.i18n.Get("missing");
@@ -207,13 +207,13 @@ namespace prefabs
                 }
                 else
                 {
-                    this.btnUpgrade.SetLabel(Models.i18n.Get("building.buyAndStart", "num", (object) jobCoins));
+                    this.btnUpgrade.SetLabel(Models.i18n.Get("building.buyAndStart", "num", jobCoins));
                     this.btnUpgrade.SetStyle(UpgradeButton2.Style.COINS);
                 }
             }
             else if (next != null)
             {
-                this.btnUpgrade.SetLabel(Models.i18n.Get("building.complete", "num", (object) next.GetCompletionCoins()));
+                this.btnUpgrade.SetLabel(Models.i18n.Get("building.complete", "num", next.GetCompletionCoins()));
                 this.btnUpgrade.SetStyle(UpgradeButton2.Style.COINS);
             }
             else if (building.level >= con.maxLevel)

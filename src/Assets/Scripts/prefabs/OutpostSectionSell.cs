@@ -82,7 +82,7 @@ namespace prefabs {
 
 		private void Refresh(int newAmount) {
 			_avg = Models.con.tradeWares[_type].average;
-			_ratio = (double)Models.all.tradePrices[_type] / _avg;
+			_ratio = Models.all.tradePrices[_type] / _avg;
 			sellMessage.text = Models.i18n.Get("outpost.sell.message", "tradeWare",
 				Models.i18n.Get("outpost.tradeWare." + _type, "num", Models.town.wares[_type].ToString().Color("#01ADEF")));
 			ratio.gameObject.SetActive(_ratio != 1d);

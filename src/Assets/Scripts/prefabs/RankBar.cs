@@ -43,7 +43,7 @@ namespace prefabs
 			User user = Models.user;
 
 			image.sprite = Models.con.GetRankSprite(user.rank);
-			slider.value = (float)user.rankProgress;
+			slider.value = user.rankProgress;
 		}
 	}
 }
