@@ -39,7 +39,7 @@ namespace prefabs {
 		}
 
 		public void OnClearMapEvent(ClearMapEvent e) {
-			var mapIteration = (e.townMapStats.iteration - 1) % 29;
+			var mapIteration = (e.townMapStats.iteration - 1) % Map.ITERATIONS_PER_MAP;
 
 			ResourceHolder.LoadResourceEvent += delegate (ResourceHolder resources) {
 				Sprite sprite;
