@@ -1,4 +1,3 @@
-using drataVio.core.actions;
 using drataVio.core;
 using drataVio.core.actions;
 using drataVio.models.profiles;
