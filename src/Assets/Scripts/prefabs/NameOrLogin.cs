@@ -47,9 +47,8 @@ namespace prefabs {
 		public void OnUsernameValueChanged() {
 			usernameTakenError.SetActive(false);
 
-			if (input.text.Trim().Length >= 3) {
-				var checkNameExists = new CheckNameExists(input.text.Trim());
-				checkNameExists.Run((result) => {
+			if (input.text.Trim().Length >= User.USERNAME_MIN_LENGTH) {
+				new CheckNameExists(input.text.Trim()).Run((result) => {
 					usernameTakenError.SetActive(result.nameExists);
 
 					hintContainer.SetActive(result.nameExists);
@@ -62,13 +61,12 @@ namespace prefabs {
 		public void OnUsernameContinueClicked() {
 			string newName = input.text.Trim();
 
-			if (newName.Length < 3 || newName.Length > 32) {
+			if (newName.Length < User.USERNAME_MIN_LENGTH || newName.Length > User.USERNAME_MAX_LENGTH) {
 				Dialog.Show(Models.i18n.Get("error"), Models.i18n.Get("username.minLengthError"));
 				return;
 			}
 
-			var modifyUser = new ModifyUser("name", newName);
-			modifyUser.Run();
+			new ModifyUser("name", newName).Run();
 		}
 
 		public void OnEndEdit() {
