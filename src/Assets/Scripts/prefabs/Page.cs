@@ -317,8 +317,7 @@ namespace prefabs
             }
 
             gameObject.SetActive(false);
-            var arr = tag.Split('.');
-            var tag2 = arr[0];
+            var pageTag = tag.Split('.')[0];
             if (_current)
             {
                 if (_current.CompareTag(tag))
@@ -330,18 +329,18 @@ namespace prefabs
                 HideCurrent();
             }
 
-            if (!_pages.TryGetValue(tag2, out var value))
+            if (!_pages.TryGetValue(pageTag, out var page))
             {
-                throw new InvalidOperationException("window tag not found (tag = " + tag2 + ")");
+                throw new InvalidOperationException("window tag not found (tag = " + pageTag + ")");
             }
 
-            if (value.gameObject.activeSelf)
+            if (page.gameObject.activeSelf)
             {
-                value.Hide();
+                page.Hide();
             }
             else
             {
-                Show(value, tag, windowContentInit);
+                Show(page, tag, windowContentInit);
             }
         }
 
@@ -360,11 +359,11 @@ namespace prefabs
             float width = dimensions.width;
             float height = dimensions.height;
             _background.rectTransform.sizeDelta = new Vector2(width, height);
-            RectTransform rectTransform = title.transform as RectTransform;
-            rectTransform.sizeDelta = new Vector2(width, rectTransform.rect.height);
-            RectTransform rectTransform2 = content.transform as RectTransform;
-            rectTransform2.sizeDelta = new Vector2(width, height);
-            rectTransform2.anchoredPosition = new Vector2(0f, -height * 0.5f - rectTransform.rect.height);
+            RectTransform titleTransform = title.transform as RectTransform;
+            titleTransform.sizeDelta = new Vector2(width, titleTransform.rect.height);
+            RectTransform contentTransform = content.transform as RectTransform;
+            contentTransform.sizeDelta = new Vector2(width, height);
+            contentTransform.anchoredPosition = new Vector2(0f, -height * 0.5f - titleTransform.rect.height);
         }
     }
 }
