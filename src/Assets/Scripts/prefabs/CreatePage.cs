@@ -71,11 +71,11 @@ namespace prefabs
 
         private void InitRandomLogo()
         {
-            var seed = new System.Random();
+            var random = new System.Random();
 
             // background between 1 and 15
-            var background = string.Format("{0}.{1}.{2}", seed.Next(1, 16), seed.Next(1, 8), seed.Next(1, 8));
-            logo.SetLogo(background);
+            var image = string.Format("{0}.{1}.{2}", random.Next(1, 16), random.Next(1, 8), random.Next(1, 8));
+            logo.SetLogo(image);
         }
     }
 }
