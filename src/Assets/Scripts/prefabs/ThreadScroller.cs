@@ -42,10 +42,10 @@ namespace prefabs {
 
       // add additional space
       var rectTransform = GetComponent<RectTransform>();
-      var height = rectTransform.sizeDelta;
+      var sizeDelta = rectTransform.sizeDelta;
 
-      height.y = infiniteScroll.ItemScale * _max;
-      rectTransform.sizeDelta = height;
+      sizeDelta.y = infiniteScroll.ItemScale * _max;
+      rectTransform.sizeDelta = sizeDelta;
     }
 
     public void OnUpdateItem(int index, GameObject obj) {

@@ -129,16 +129,16 @@ namespace prefabs.profile
             // load bikeItem
             ResourceHolder.LoadResourceEvent += (resources) =>
             {
-                var slot = _preview[item.slot];
+                var image = _preview[item.slot];
                 Sprite sprite;
                 if (resources.bikeItemsNamed.TryGetValue(item.id, out sprite))
                 {
-                    slot.sprite = sprite;
-                    slot.SetActive(true);
+                    image.sprite = sprite;
+                    image.SetActive(true);
                 }
                 else
                 {
-                    slot.SetActive(false);
+                    image.SetActive(false);
                 }
             };
         }
@@ -148,16 +148,16 @@ namespace prefabs.profile
          */
         private void ResetSlot(string slot)
         {
-            var empty = _preview[slot];
+            var image = _preview[slot];
             Sprite sprite;
             if (Models.con.emptyBikeItems.TryGetValue(slot, out sprite))
             {
-                empty.sprite = sprite;
-                empty.SetActive(true);
+                image.sprite = sprite;
+                image.SetActive(true);
             }
             else
             {
-                empty.SetActive(false);
+                image.SetActive(false);
             }
         }
     }
