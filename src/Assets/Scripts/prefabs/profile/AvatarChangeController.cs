@@ -46,7 +46,7 @@ namespace prefabs.profile
 			
 			foreach (var item in currentItems.Values)
 			{
-				var candidate = findAnyCandidate(item);
+				var candidate = FindAnyCandidate(item);
 				if (candidate == null)
 					continue;
 					
@@ -65,7 +65,7 @@ namespace prefabs.profile
 			}
 			
 		}
-		private AvatarItem findAnyCandidate(AvatarItem item)
+		private AvatarItem FindAnyCandidate(AvatarItem item)
 		{
 			var missingCandidates = new List<AvatarItem>();
 

@@ -66,7 +66,7 @@ namespace prefabs.profile
 			Dictionary<string, AvatarItem> candidates = new Dictionary<string, AvatarItem>();
 			foreach (var item in userItems.Values)
 			{
-				var candidate = findUserCandidate(item);
+				var candidate = FindUserCandidate(item);
 				if (candidate == null)
 					continue;
 				candidates.Add(candidate.slot,  candidate);
@@ -116,7 +116,7 @@ namespace prefabs.profile
 			}
 		}
 
-		private AvatarItem findUserCandidate(AvatarItem item)
+		private AvatarItem FindUserCandidate(AvatarItem item)
 		{
 			var missingCandidates = new List<AvatarItem>();
 			

@@ -211,15 +211,15 @@ namespace prefabs.profile
         /** Prepare action buttons based on logged in user and selected user */
         public void PrepareActions()
         {
-            var ismy = _parent.user.IsMyUser();
+            var isMyUser = _parent.user.IsMyUser();
 
-            actionSendMail.SetActive(!ismy);
-            btnVisitTown.SetActive(!ismy);
+            actionSendMail.SetActive(!isMyUser);
+            btnVisitTown.SetActive(!isMyUser);
 
             // addFriend actions are only visible for other users
-            addFriend.SetActive(!ismy);
-            removeFriend.SetActive(!ismy);
-            if (!ismy) 
+            addFriend.SetActive(!isMyUser);
+            removeFriend.SetActive(!isMyUser);
+            if (!isMyUser) 
             {
                 this.SetFriendAction(_parent.user.friendStatus);
             }
