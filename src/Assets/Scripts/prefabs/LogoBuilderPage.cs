@@ -22,7 +22,7 @@ namespace prefabs
                 layer.onValueChanged += OnLayerUpdated;
             }
 
-            _preview.GetComponent<SimpleLogo>().transform.localScale = new Vector3(1f, 1f, 1f);
+            _preview.transform.localScale = new Vector3(1f, 1f, 1f);
             foreach (Transform child in _selectorContainer.transform)
             {
                 child.localScale = new Vector3(1f, 1f, 1f);    

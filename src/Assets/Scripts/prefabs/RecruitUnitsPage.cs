@@ -220,10 +220,7 @@ namespace prefabs
 
         public void OnChangeDefenseClicked()
         {
-            var gc = GameController.instance;
-            var battleController = gc.GetBattleController();
-            
-            battleController.ShowBattleDefense();
+            GameController.instance.GetBattleController().ShowBattleDefense();
             Window.Hide(true);
         }
     }

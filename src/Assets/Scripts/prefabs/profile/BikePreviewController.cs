@@ -90,8 +90,7 @@ namespace prefabs.profile
         /** Apply highlight color to selected slot */
         public void Hover(string slot)
         {
-            var keys = _preview.Keys;
-            foreach (var key in keys)
+            foreach (var key in _preview.Keys)
             {
                 if (key.Equals(slot))
                 {
@@ -107,8 +106,7 @@ namespace prefabs.profile
         /** Reset color modifications */
         public void UnhoverAll()
         {
-            var keys = _preview.Keys;
-            foreach (var key in keys)
+            foreach (var key in _preview.Keys)
             {
                 _preview[key].color = Color.white;
             }
