@@ -9,12 +9,12 @@ namespace prefabs {
 		public Color[] colors;
 		public GroupMemberBadge(){}
 		public void SetColor(string groupImage){
-			string[] array = groupImage.Split('.');
-			if(array.Length == 3){
-				int index = int.Parse(array[2])-1;
+			string[] parts = groupImage.Split('.');
+			if(parts.Length == 3){
+				int index = int.Parse(parts[2])-1;
 				this.txtRank.color = this.colors[index];
 				this.frameImage.color = this.colors[index];
-				index = int.Parse(array[1])-1;
+				index = int.Parse(parts[1])-1;
 				this.bgImage.color = this.colors[index];
 			}
 		}
