@@ -40,8 +40,8 @@ namespace prefabs {
             var tabsAnimation = tabs.GetComponent<Animator>();
             tabsAnimation.Play("ShopTabsSlideIn");
 
-            var bordersOnimation = borders.GetComponent<Animator>();
-            bordersOnimation.Play("ShopBordersSlideIn");
+            var bordersAnimation = borders.GetComponent<Animator>();
+            bordersAnimation.Play("ShopBordersSlideIn");
         }
 
         public void SlideOut() {
@@ -54,8 +54,8 @@ namespace prefabs {
             var tabsAnimation = tabs.GetComponent<Animator>();
             tabsAnimation.Play("ShopTabsSlideOut");
 
-            var bordersOnimation = borders.GetComponent<Animator>();
-            bordersOnimation.Play("ShopBordersSlideOut");
+            var bordersAnimation = borders.GetComponent<Animator>();
+            bordersAnimation.Play("ShopBordersSlideOut");
         }
 
 	    /// <summary>

@@ -34,23 +34,23 @@ public class ShopItemSkin : MonoBehaviour {
 
     public void PrepareEffects(System.Collections.Generic.Dictionary<string, double> effects) {
         // Power
-        double temp;
-        effects.TryGetValue("power.all", out temp);
-        this.powerImage.material = temp > 0 ? null : this.greyscaler;
-        this.powerValue.text = temp > 0 ? "+" + (temp * 0.01).ToString("P0") : "--";
-        this.powerValue.color = temp > 0 ? _active : _inactive;
+        double value;
+        effects.TryGetValue("power.all", out value);
+        this.powerImage.material = value > 0 ? null : this.greyscaler;
+        this.powerValue.text = value > 0 ? "+" + (value * 0.01).ToString("P0") : "--";
+        this.powerValue.color = value > 0 ? _active : _inactive;
 
         // Health
-        effects.TryGetValue("health.all", out temp);
-        this.healthImage.material = temp > 0 ? null : this.greyscaler;
-        this.healthValue.text = temp > 0 ? "+" + (temp * 0.01).ToString("P0") : "--";
-        this.healthValue.color = temp > 0 ? _active : _inactive;
+        effects.TryGetValue("health.all", out value);
+        this.healthImage.material = value > 0 ? null : this.greyscaler;
+        this.healthValue.text = value > 0 ? "+" + (value * 0.01).ToString("P0") : "--";
+        this.healthValue.color = value > 0 ? _active : _inactive;
 
         // MedEvac
-        effects.TryGetValue("medEvac", out temp);
-        this.medEvacImage.material = temp > 0 ? null : this.greyscaler;
-        this.medEvacValue.text = temp > 0 ? "+" + (temp * 0.01).ToString("P0") : "--";
-        this.medEvacValue.color = temp > 0 ? _active : _inactive;
+        effects.TryGetValue("medEvac", out value);
+        this.medEvacImage.material = value > 0 ? null : this.greyscaler;
+        this.medEvacValue.text = value > 0 ? "+" + (value * 0.01).ToString("P0") : "--";
+        this.medEvacValue.color = value > 0 ? _active : _inactive;
     }
 
     public void UpdateState(SkinItemState newState) {

@@ -286,17 +286,17 @@ namespace prefabs
 			btnUpgrade.SetLabel(Models.i18n.Get("building.complete", new object[]{"num", _nextBuilding.GetCompletionCoins().ToString("N0")}));
 			
 			double total = (_nextBuilding.dtEnd - _nextBuilding.dtStart).TotalSeconds;
-			double color = 1.0 - (remaining / total);
-			string toUI = color.ToString("P0");
-			if(toUI != upgradeText.text)
+			double progress = 1.0 - (remaining / total);
+			string progressText = progress.ToString("P0");
+			if(progressText != upgradeText.text)
 			{
-				upgradeText.text = toUI;
+				upgradeText.text = progressText;
 			}
 
-			string toUICountdown = Utilities.FormatTime(remaining);
-			if(toUICountdown != countdown.text)
+			string countdownText = Utilities.FormatTime(remaining);
+			if(countdownText != countdown.text)
 			{
-				countdown.text = toUICountdown;
+				countdown.text = countdownText;
 			}
 		}
 

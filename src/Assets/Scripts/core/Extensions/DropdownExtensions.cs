@@ -12,9 +12,9 @@ public static class DropdownExtensions
 
 	public static Dropdown AddOptions(this Dropdown dd, List<string> options)
 	{
-		foreach (var ddo in options)
+		foreach (var option in options)
 		{
-			dd.options.Add(new Dropdown.OptionData(ddo));
+			dd.options.Add(new Dropdown.OptionData(option));
 		}
 		return dd;
 	}

@@ -37,8 +37,8 @@ namespace prefabs
 		{
 			var scroller = GetComponent<InfiniteScroll>();
 			scroller.onUpdateItem.AddListener(OnUpdateItem);
-			var scroll_rect = transform.parent.GetComponent<ScrollRect>();
-			scroll_rect.movementType = ScrollRect.MovementType.Clamped;
+			var scrollRect = transform.parent.GetComponent<ScrollRect>();
+			scrollRect.movementType = ScrollRect.MovementType.Clamped;
 
 			var rect = GetComponent<RectTransform>();
 			var size = rect.sizeDelta;

@@ -83,12 +83,12 @@ namespace prefabs {
 		}
 
 		private void SetRemaining(double remaining) {
-			string a = App.ServerNow.ToString("MMMM").ToUpper().Bold().Color("#00AA3DFF");
-			string b = Utilities.FormatTime (remaining).Bold().Color("#00AA3DFF");
+			string month = App.ServerNow.ToString("MMMM").ToUpper().Bold().Color("#00AA3DFF");
+			string time = Utilities.FormatTime (remaining).Bold().Color("#00AA3DFF");
 		
 			this.remaining.text = Models.i18n.Get ("hof.remaining", new object[] {
-				"month", a,
-				"remaining", b
+				"month", month,
+				"remaining", time
 			});
 		}
 

@@ -199,11 +199,11 @@ namespace prefabs {
 				button.interactable = (transport.amount > 0);
 			} else if ( transport.IsMoving() ) {
 				button.GetComponent<Image> ().color = _gold;
-				double a = (transport.dtEnd.Value - App.ServerNow).TotalSeconds;
+				double remaining = (transport.dtEnd.Value - App.ServerNow).TotalSeconds;
 				buttonCaption.text = Models.i18n.Get ("outpost.transport.complete", new object[] {
-					"coins", BuyAndStart.GetCoinsForTime( a )
+					"coins", BuyAndStart.GetCoinsForTime( remaining )
 				});
-				button.interactable = a > 0;
+				button.interactable = remaining > 0;
 			}
 		}
 

@@ -38,10 +38,10 @@ namespace prefabs {
 		 * Adds a product prefab to the grid.
 		 **/
 		public void AddProduct(string productID) {
-			PaymentProduct itemList = productContainer.AddInstance<PaymentProduct>(productPrefab);
-			itemList.productID = productID;
-			itemList.hotView.SetActive (true);
-			products.Add(itemList.productID, itemList);
+			PaymentProduct product = productContainer.AddInstance<PaymentProduct>(productPrefab);
+			product.productID = productID;
+			product.hotView.SetActive (true);
+			products.Add(product.productID, product);
 		}
 	}
 }
