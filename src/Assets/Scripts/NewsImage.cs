@@ -46,7 +46,7 @@ public class NewsImage : MonoBehaviour {
     img.sprite = sprite;
 
     var originalSize = GetComponent<RectTransform>().sizeDelta;
-    var aspectRatio = (float)texture.width / (float)texture.height;
+    var aspectRatio = (float)texture.width / texture.height;
 
     var width = (float)texture.width; // default size is fine
     // width has been set 

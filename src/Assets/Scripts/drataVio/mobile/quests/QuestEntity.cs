@@ -30,7 +30,7 @@ namespace prefabs {
 				_imgQuest.sprite = sprite;
 			});
 
-			_progress.value = (float)quest.progress / (float)quest.required * 100f;
+			_progress.value = (float)quest.progress / quest.required * 100f;
 
 			_progressText.text = string.Format ("{0} / {1}", quest.progress, quest.required);
             
