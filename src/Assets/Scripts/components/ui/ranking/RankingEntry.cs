@@ -77,9 +77,10 @@ namespace prefabs
 			_imgRank.gameObject.SetActive(false);
 
 			if (_textBottom != null) {
-				_textBottom.text = string.Format("{0}: {1}/20",
+				_textBottom.text = string.Format("{0}: {1}/{2}",
 					Models.i18n.Get("groupMembers"),
-					groupProfile.numMembers
+					groupProfile.numMembers,
+					Group.MAX_MEMBERS
 				);
 			}
 		}

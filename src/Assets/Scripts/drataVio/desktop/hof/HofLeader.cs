@@ -57,7 +57,7 @@ namespace prefabs {
 
             if (textBottom != null)
             {
-				textBottom.text = string.Format("{0}: {1}/{2}", Models.i18n.Get("groupMembers"), groupProfile.numMembers, 20);
+				textBottom.text = string.Format("{0}: {1}/{2}", Models.i18n.Get("groupMembers"), groupProfile.numMembers, Group.MAX_MEMBERS);
 			}
 		}
 
