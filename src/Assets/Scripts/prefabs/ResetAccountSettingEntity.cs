@@ -13,10 +13,6 @@ namespace prefabs
 
         public Image buttonImage;
 
-        public ResetAccountSettingEntity()
-        {
-        }
-
         private void OnEnable()
         {
             ChangeEventSource<Localization>.Changed += this.OnLocalizationChanged;

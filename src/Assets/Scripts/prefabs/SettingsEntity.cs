@@ -21,10 +21,6 @@ namespace prefabs
 
         private Settings _setting;
 
-        public SettingsEntity()
-        {
-        }
-
         private void OnEnable()
         {
             this._setting = Settings.instance[this.settingName];

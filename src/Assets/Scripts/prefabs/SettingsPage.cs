@@ -4,10 +4,6 @@ namespace prefabs
 {
     public class SettingsPage : Page
     {
-        public SettingsPage()
-        {
-        }
-
         public override string GetTitle()
         {
             return Models.i18n.Get("settings");

@@ -18,10 +18,6 @@ namespace prefabs
 
         public Image buttonImage;
 
-        public WebAccountSettingEntity()
-        {
-        }
-
         private void OnEnable()
         {
             ChangeEventSource<Localization>.Changed += this.OnLocalizationChanged;
