@@ -111,9 +111,9 @@ namespace prefabs {
 		private void CreateRecipientsChoice(List<IProfile> suggestions) {
 			_choicePool.Mark();
 
-			foreach (IProfile sug in suggestions) {
+			foreach (IProfile suggestion in suggestions) {
 				_choicePool.AddTo(choiceContainer)
-					.Init(new RecipientModel(sug), this);
+					.Init(new RecipientModel(suggestion), this);
 			}
 
 			_choicePool.Trim();

@@ -28,8 +28,8 @@ namespace prefabs {
 		}
 
 		public void Refresh() {
-			Vector2 p = transform.parent.GetComponent<ScrollRect>().normalizedPosition;
-			GetComponent<InfiniteScroll> ().Restart (p);
+			Vector2 normalizedPosition = transform.parent.GetComponent<ScrollRect>().normalizedPosition;
+			GetComponent<InfiniteScroll> ().Restart (normalizedPosition);
 		}
 
 		public void OnPostSetupItems() {
