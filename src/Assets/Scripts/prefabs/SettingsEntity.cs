@@ -54,7 +54,7 @@ namespace prefabs
 
         public void OnButtonClicked()
         {
-            this._setting.ToogleValue();
+            this._setting.ToggleValue();
         }
     }
 }

@@ -35,7 +35,7 @@ namespace drataVio.models.types {
         public override string ToString() { return name; }
         public abstract bool IsEnabled();
         public abstract void SetValue(bool value);
-        public void ToogleValue() { SetValue(!IsEnabled()); }
+        public void ToggleValue() { SetValue(!IsEnabled()); }
 
 		protected void FireChanged(bool value) {
 			if (Changed != null) Changed(value);
