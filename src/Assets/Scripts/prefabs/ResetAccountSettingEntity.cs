@@ -1,26 +1,17 @@
+using drataVio.core.actions;
 using drataVio.models;
-using scene.ui;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace prefabs
 {
-    public class WebAccountSettingEntity : MonoBehaviour
+    public class ResetAccountSettingEntity : MonoBehaviour
     {
-
-        public Color buttonColorOn;
-
-        public Color buttonColorOff;
-
         public Text labelText;
 
         public Text buttonText;
 
         public Image buttonImage;
-
-        public WebAccountSettingEntity()
-        {
-        }
 
         private void OnEnable()
         {
@@ -39,15 +30,26 @@ namespace prefabs
 
         private void Refresh()
         {
-            this.buttonImage.color = Models.user.hasEmail ? buttonColorOn : buttonColorOff;
-            this.buttonText.text = Models.user.hasEmail ? Models.i18n.Get("connected") : Models.i18n.Get("connect");
-            this.labelText.text = Models.i18n.Get("setting_webAccount");
+            this.buttonText.text = Models.i18n.Get("reset");
+            this.labelText.text = Models.i18n.Get("setting_reset");
 
         }
 
         public void OnButtonClicked()
         {
-            UiController.overlay.ShowFullscreen("addCredentials");
+            Dialog.Show(
+                Models.i18n.Get("resetAccountDialogTitle"),
+                Models.i18n.Get("resetAccountDialogText"),
+                Models.i18n.Get("resetAccount"),
+                delegate(Dialog dialog)
+                {
+                    new ResetUser().Run(a => {
+                        new Refresh().Run();
+                        dialog.SlideOut();
+                    });
+                },
+                Models.i18n.Get("cancel"));
+
         }
     }
 }

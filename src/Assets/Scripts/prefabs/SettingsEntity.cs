@@ -21,10 +21,6 @@ namespace prefabs
 
         private Settings _setting;
 
-        public SettingsEntity()
-        {
-        }
-
         private void OnEnable()
         {
             this._setting = Settings.instance[this.settingName];
@@ -58,7 +54,7 @@ namespace prefabs
 
         public void OnButtonClicked()
         {
-            this._setting.ToogleValue();
+            this._setting.ToggleValue();
         }
     }
 }
